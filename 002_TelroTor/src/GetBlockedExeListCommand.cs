@@ -1,0 +1,27 @@
+using System.Linq;
+using System.Text;
+
+namespace TelroTor
+{
+    class GetBlockedExeListCommand : Command
+    {
+        public override int
+       getCommandBuffer(ref StringBuilder buffer)
+        {
+            // Writes "518;" (6 | 512 = 518) and then the User argument, each field ended by a
+            // semicolon, e.g. "518;name;".
+            buffer.Append(((int)(6 | 512)).ToString());
+            buffer.Append(";");
+            buffer.Append(getArgumentForIndex("User"));
+            buffer.Append(";");
+            return 0;
+        }
+
+    public override CommandResponse execute()
+    {
+        Service ser = Service.Instance;
+        return ser.SendCommand(this);
+    }
+
+    }
+}

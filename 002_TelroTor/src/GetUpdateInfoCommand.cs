@@ -1,0 +1,20 @@
+using System.Linq;
+using System.Text;
+
+namespace TelroTor
+{
+    class GetUpdateInfoCommand : Command
+    {
+        public override int getCommandBuffer(ref StringBuilder buffer)
+        {
+            buffer.Append(523.ToString());
+            buffer.Append(";");
+            return 0;
+        }
+        public override CommandResponse execute()
+        {
+            Service service = Service.Instance;
+            return service.SendCommand(this);
+        }
+    }
+}

@@ -1,0 +1,637 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Management.Instrumentation;
+using System.Text;
+using System.Windows;
+
+namespace TelroTor
+{
+    /// <summary>
+    /// Single shared client for the local service pipe. Every command goes through SendCommand,
+    /// which writes a request and then reads the matching reply.
+    /// </summary>
+    public class Service
+    {
+        private static Service instance = null;
+        
+         /// <summary>
+         /// Unlike the page helpers, a match at index 0 here returns "" for before, and after
+         /// returns the rest of the string.
+         /// </summary>
+         public string before(string input, string pos)
+        {
+            int posi = input.IndexOf(pos);
+            if (posi == -1) return "";
+            return input.Substring(0, posi);
+        }
+
+        public string after(string input, string pos)
+        {
+            int posi = input.IndexOf(pos);
+            if (posi == -1) return "";
+            return input.Substring(posi + pos.Length);
+        }
+
+        protected Pipe mPipe = new Pipe();
+
+        private Service()
+        {
+        }
+
+        /// <summary>
+        /// Lazy creation with no locking, so it assumes single-threaded use from the UI thread.
+        /// </summary>
+        public static Service Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new Service();
+                    return instance;
+                }
+
+                return instance;
+            }
+        }
+
+        /// <summary>
+        /// Reads one reply from the pipe and parses it according to the request's command code.
+        /// Returns null when the read fails. A zero-size read breaks out with the response still
+        /// empty and status unset. Codes 262, 263, 516 and 517 expect no reply and read nothing.
+        /// </summary>
+        public CommandResponse GetResponse(string cmd)
+        {      
+            CommandResponse response = new CommandResponse();                   
+ 
+            long size = 0;            
+
+            int cmdContext = Convert.ToInt32(cmd);            
+
+            string buffer = "";
+
+	    int passedseqNo = 0;
+	    
+
+            switch (cmdContext)
+            {
+		            case (257):
+
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist cmd " + cmdContext.ToString() + Environment.NewLine);
+                response.setArgument("ChildList", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child list " + buffer.ToString() + Environment.NewLine);
+
+                response.setStatus(1);
+                        
+                break;
+
+            case (260):
+
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("UsersList", buffer);
+                response.setStatus(1);
+                        
+                break;
+
+            case (258):
+
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response usermap pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response usermap cmd " + cmdContext.ToString() + Environment.NewLine);
+                response.setArgument("UserMap", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " UserMap " + buffer.ToString() + Environment.NewLine);
+                response.setStatus(1);
+                        
+                break;
+
+            case (261):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response initialize pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response initialize cmd " + cmdContext.ToString() + Environment.NewLine);
+
+		// The initialize reply has the form "seq;message#...". A non-zero sequence number is
+		// handed to the pipe, and a zero one leaves it unchanged. Convert.ToInt32 throws when
+		// there is no ';', because before then returns "".
+		passedseqNo = Convert.ToInt32(before(buffer, ";"));
+		if (passedseqNo != 0)
+		{
+		     mPipe.setSequenceNo(passedseqNo);
+		}
+		buffer = after(buffer, ";");
+	   
+                // Text from '#' onward is dropped before matching the status. If '#' is the very
+                // first character, before returns "" instead.
+                if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+
+  // Hash and decryption failures are rewritten to the same message SendCommand uses for a failed
+  // write.
+  if (buffer.Contains("Hash Verification failed") || buffer.Contains("Decryption failed"))
+		    buffer = "Connection Error.! Try Again.!";
+
+                response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " message " + buffer.ToString() + Environment.NewLine);
+
+                        // Success is a substring test, so any reply containing "Success" anywhere
+                        // sets status 1.
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+	    case (268):
+
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response dashboard url pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response dashbaord url cmd " + cmdContext.ToString() + Environment.NewLine);
+   
+		if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+               
+                // The dashboard URL reply always counts as success once the read works, so the
+                // check below always sets status 1.
+                response.setArgument("Status", "Success");
+                response.setArgument("URL", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " message " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+	
+
+	    case (264):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response checkin response pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+
+                if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+		response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " checkin response " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (265):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response checkout response pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+
+                if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+		response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " checkout response " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (266):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response token update response pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+
+                if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+		response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " token update response " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (267):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response register device response pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+
+		response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " register device response " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+	   
+           case (256):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response auth response pipe read failed " + Environment.NewLine);
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+
+                if (buffer.Contains("#"))
+		    buffer = before(buffer, "#");
+		response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " auth response " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (259):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("Status", buffer);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " set sys response " + buffer.ToString() + Environment.NewLine);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (515):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("Status", buffer);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+            case (514):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("Status", buffer);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (518):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("BlockedExeList", buffer);
+                response.setStatus(1);
+                
+                break;
+            case (519):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("DeviceList", buffer);
+
+                response.setStatus(1);
+                break;
+
+            case (520):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("Status", buffer);
+
+                response.setStatus(1);
+                break;
+
+            case (521):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("VersionInfo", buffer);
+
+                response.setStatus(1);
+                break;
+
+            case (523):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("UpdateInfo", buffer);
+
+                response.setStatus(1);
+                break;
+
+            case (522):
+                if (mPipe.read(ref size, ref buffer))
+                {
+                    if (size == 0)
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    return null; //return NULL if we dont have valid read
+                }
+                response.setArgument("cmd", cmdContext.ToString());
+                response.setArgument("Status", buffer);
+
+                        if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
+                        {
+                            response.setStatus(1);
+                        }
+                        else
+                        {
+                            response.setStatus(0);
+                        }
+                        
+                break;
+
+            case (262):
+                //No Reply from GUI
+                break;
+            case (263):
+                //No Reply from GUI
+                break;
+            case (516):
+                //No Reply from GUI
+                break;
+            case (517):
+                //No Reply from GUI
+                break;
+            }
+            return response;
+        }
+
+
+        /// <summary>
+        /// The pipe is closed only when the singleton is finalized.
+        /// </summary>
+        ~Service()
+        {
+            mPipe.close();
+        }
+
+        /// <summary>
+        /// Sends the command text and parses the reply by the code before the first ';'. An empty
+        /// buffer or failed write gives COMMAND_FAILED with a connection error status. A failed
+        /// read returns null from GetResponse, which is passed straight to the caller.
+        /// </summary>
+        public CommandResponse SendCommand(Command cmd)
+        {
+            StringBuilder tmp = new StringBuilder();
+            int ret = 0;
+            CommandResponse ret_val = new CommandResponse();
+            ret = cmd.getCommandBuffer(ref tmp);
+            string tmp1 = tmp.ToString();
+            if ((tmp.Length != 0) && (mPipe.write(ret, ref tmp1)))
+            {
+                int idx = tmp1.IndexOf(';');
+                string cmdContext = tmp1.Substring(0, idx);
+                ret_val = GetResponse(cmdContext);
+
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response returned " + Environment.NewLine);
+
+            }
+            else
+            {
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") +" service pipe write failed"+ Environment.NewLine);
+                ret_val.responseStatus = ResponseStatus.COMMAND_FAILED;
+
+                ret_val.setArgument("Status", "Connection Error.! Try Again.!");
+            }
+
+            return ret_val;    
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace TelroTor {
+    /// <summary>
+    /// Interaction logic for AboutPage.xaml
+    /// </summary>
+    public partial class AboutPage: Page {
+        public AboutPage() {
+            InitializeComponent();
+            String aboutImagePath = AppDomain.CurrentDomain.BaseDirectory + @"Images\aboutalaia.png";
+            ImageSource aboutImageSrc = new BitmapImage(new Uri(aboutImagePath));
+            AboutImage.Source = aboutImageSrc;
+        }
+    }
+}

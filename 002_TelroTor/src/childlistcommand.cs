@@ -1,0 +1,22 @@
+using System;
+using System.Linq;
+using System.Text;
+
+namespace TelroTor {
+    class ChildListCommand: Command {
+        public ChildListCommand() {}
+
+        public override int getCommandBuffer(ref StringBuilder buffer) {
+            buffer.Append((Int32)CommandOpcode.GET_CHILD_LIST);
+            buffer.Append(";");
+
+            return 0;
+        }
+
+        public override CommandResponse execute() {
+            Service service = Service.Instance;
+
+            return service.SendCommand(this);
+        }
+    }
+}

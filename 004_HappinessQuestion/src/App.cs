@@ -1,0 +1,34 @@
+namespace HappinessQuestion {
+    
+    
+    /// <summary>
+    /// App
+    /// </summary>
+    public class App : System.Windows.Application {
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent() {
+            
+            #line 5 "..\..\App.xaml"
+            this.StartupUri = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
+            
+            #line default
+            #line hidden
+        }
+        
+        /// <summary>
+        /// Application Entry Point.
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.STAThreadAttribute()]
+        public static void Main() {
+            HappinessQuestion.App app = new HappinessQuestion.App();
+            app.InitializeComponent();
+            app.Run();
+        }
+    }
+}

@@ -1,0 +1,332 @@
+using System;
+using System.Text;
+using System.IO;
+using System.IO.Pipes;
+using System.Collections.Generic;
+using System.Security.Principal;
+using System.Security.AccessControl;
+
+namespace SynoTec
+{
+    /// <summary>
+    /// Wraps two pipes: a per-user server stream this process listens on, and a client stream to
+    /// "talvodor_pipe".
+    /// </summary>
+    public class Pipe
+    {
+        /// <summary>
+        /// Returns the text after the first occurrence of pos, or an empty string when pos is
+        /// absent.
+        /// </summary>
+        public string after(string input,string pos)
+        {
+            int indx = input.IndexOf(pos);
+            if (indx == -1) return "";
+            else return input.Substring(indx + pos.Length); 
+        }
+        /// <summary>
+        /// Returns the text before the first occurrence of pos, or an empty string when pos is
+        /// absent or starts input.
+        /// </summary>
+        public string before(string input,string pos)
+        {
+            int indx = input.IndexOf(pos);
+            if (indx == -1) return "";
+            else return input.Substring(0,indx);
+        }
+        protected NamedPipeServerStream pServer = null;
+        protected NamedPipeClientStream pClient = null;
+        public Pipe()
+        {
+            try
+            {
+                string myUsername = WindowsIdentity.GetCurrent().Name;
+                // Prefixing with the account name gives each logged-on user a separate server
+                // pipe.
+                string pipeName = myUsername + "_galbera_pipe";
+                pServer = new NamedPipeServerStream(pipeName, PipeDirection.InOut);
+
+                pClient = new NamedPipeClientStream(".", "talvodor_pipe", PipeDirection.InOut, PipeOptions.None);
+            }
+            catch (Exception e)
+            {
+                // Failures are swallowed and leave a stream null. Later waits, reads and writes
+                // then fail inside their own catch blocks and return false.
+                string msg = e.Message.ToString();
+            }
+        }
+
+        public bool waitForConnection()
+        {
+            try
+            {
+                // Drop any previous client first, because a server stream cannot wait for a new
+                // connection while still connected.
+                if (pServer.IsConnected)
+                    pServer.Disconnect();
+                pServer.WaitForConnection();
+            }
+            catch (TimeoutException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public bool readFromServer(ref long length, ref string inputBuffer)
+        {
+            try
+            {
+                int bytes;
+                byte[] rbuff = new byte[1024];
+                int rsize = rbuff.Length;
+
+                string szlen = "";
+                // The whole first Read is taken as the length header and parsed as decimal text.
+                // Non-numeric text throws, and the method returns false.
+                bytes = pServer.Read(rbuff, 0, rsize);
+                for (int a = 0; a < bytes; a++)
+                    szlen += ((char)rbuff[a]).ToString();
+                long tmplength = (long)(Convert.ToDouble(szlen));
+                bool stopRead = false;
+                string tmp_inputbuff = "";
+                while (!stopRead)
+                {
+                    tmp_inputbuff = "";
+                    bytes = pServer.Read(rbuff, 0, rsize);
+                    for (int a = 0; a < bytes; a++)
+                        tmp_inputbuff += ((char)rbuff[a]).ToString();
+                    // length is added to rather than reset, so callers must pass 0. It counts
+                    // bytes, which here equals characters.
+                    length += bytes;
+                    inputBuffer += tmp_inputbuff;
+
+                    // Stops once at least the declared count has arrived. Any surplus bytes stay
+                    // in inputBuffer.
+                    if (length < tmplength)
+                    {
+                        continue;
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+                pServer.Flush();
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+        public bool readFromClientNew(ref long length, ref string inputBuffer)
+        {
+            byte[] rbuff = new byte[1024];
+            int rsize = 0;
+            string szlen = "";
+            List<byte> buff_read = new List<byte>();
+
+            try
+            {
+                int bytes;
+                byte[] rbuff1 = new byte[1024];
+                int rsize1 = rbuff1.Length;
+
+                string tmp_rec = "";
+                bytes = pClient.Read(rbuff1, 0, rsize1);
+                for (int a = 0; a < bytes; a++)
+                {
+                    tmp_rec += ((char)rbuff1[a]).ToString();
+                    buff_read.Add(rbuff1[a]);
+                }
+                // Drop the header digits plus the two-byte "\r\n" so buff_read holds only payload
+                // bytes.
+                int numBytes_size = before(tmp_rec, "\r\n").Length;
+                buff_read.RemoveRange(0, numBytes_size + 2);
+                // The header is decimal text before the first "\r\n". Without a "\r\n" this parses
+                // "" and throws, so the method returns false.
+                rsize = Convert.ToInt32(before(tmp_rec, "\r\n"));
+                tmp_rec = after(tmp_rec, "\r\n");
+
+                bool stopRead = false;
+                if (tmp_rec.Length <= rsize)
+                {
+                    stopRead = true;
+                    inputBuffer = tmp_rec;
+                }
+                // length is overwritten with the declared size, discarding the caller's value.
+                length = rsize;
+
+                while (!stopRead)
+                {
+                    bytes = pClient.Read(rbuff1, 0, rsize1);
+                    for (int a = 0; a < bytes; a++)
+                    {
+                        tmp_rec += ((char)rbuff1[a]).ToString();
+                        buff_read.Add(rbuff1[a]);
+                    }
+                    length += bytes;
+                    inputBuffer = tmp_rec;
+
+                    if (length < rsize)
+                    {
+                        continue;
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+                pClient.Flush();
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+        public bool readFromClient(ref long length, ref string inputBuffer)
+        {
+            try
+            {
+                int bytes;
+                byte[] rbuff = new byte[1024];
+                int rsize = rbuff.Length;
+
+                string szlen = "";
+                bytes = pClient.Read(rbuff, 0, rsize);
+                for (int a = 0; a < bytes; a++)
+                    szlen += ((char)rbuff[a]).ToString();
+                long tmplength = (long)(Convert.ToDouble(szlen));
+                bool stopRead = false;
+                string tmp_inputbuff = "";
+                while (!stopRead)
+                {
+                    tmp_inputbuff = "";
+                    bytes = pClient.Read(rbuff, 0, rsize);
+                    for (int a = 0; a < bytes; a++)
+                        tmp_inputbuff += ((char)rbuff[a]).ToString();
+                    length += bytes;
+                    inputBuffer += tmp_inputbuff;
+
+                    if (length < tmplength)
+                    {
+                        continue;
+                    }
+                    else
+                    {
+                        break;
+                    }
+                }
+                pClient.Flush();
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public bool connect()
+        {
+            try
+            {
+                // Connects only once; later writes reuse the open stream. A connect taking over
+                // 5000 ms returns false.
+                if (!pClient.IsConnected)
+                    pClient.Connect(5000);
+            }
+            catch (TimeoutException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public bool write(int size, ref string buff)
+        {
+            if (!connect())
+            {
+                return false;
+            }
+            
+            try
+            {
+                pClient.ReadMode = PipeTransmissionMode.Byte;
+                byte[] buffer = Encoding.Unicode.GetBytes(buff);
+
+                int len = buffer.Length;
+                byte[] corrected = new byte[len / 2];
+
+                // Keep only the low byte of each little-endian UTF-16 code unit, so characters
+                // above U+00FF are truncated. For example, "Hi" as 48 00 69 00 becomes 48 69.
+                for (int i = 0, j = 0; i < len; i+=2, j++)
+                {
+                    corrected[j] = buffer[i];
+                }
+
+
+                byte[] len1 = new byte[4];
+                // The prefix is 4 raw bytes in host byte order (little-endian on x86/x64), not
+                // decimal text.
+                len1 = BitConverter.GetBytes(corrected.Length);
+
+                byte[] newLine = Encoding.ASCII.GetBytes("\r\n");
+                // The frame is the 4-byte length, then "\r\n", then the payload. "Hi" is sent as
+                // 02 00 00 00 0D 0A 48 69.
+                byte[] ret = new byte[len1.Length + newLine.Length + corrected.Length];
+                Buffer.BlockCopy(len1, 0, ret, 0, len1.Length);
+                Buffer.BlockCopy(newLine, 0, ret, len1.Length, newLine.Length);
+                Buffer.BlockCopy(corrected, 0, ret, len1.Length + newLine.Length, corrected.Length);
+
+                pClient.Write(ret, 0, ret.Length);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public bool close()
+        {
+            try
+            {
+                // Only the server stream is closed, and the method returns true even on error.
+                pServer.Close();
+            }
+            catch (IOException)
+            {
+            }
+            catch (Exception)
+            {
+            }
+            return true;
+        }
+    }
+}

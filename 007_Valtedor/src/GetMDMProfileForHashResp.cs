@@ -1,0 +1,11 @@
+using ValtedorWebApiResponse;
+namespace Valtedor
+{
+    /// <summary>
+    /// Adds the fetched profile to the status of the call.
+    /// </summary>
+    public class GetMDMProfileForHashResp: StatusResponse
+    {
+        public responseProfile profile;
+    }
+}

@@ -1,0 +1,89 @@
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Management;
+using System.ServiceProcess;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using System.Windows.Media;
+using System.Net;
+using System.ComponentModel;
+
+namespace TelroTor
+{
+    /// <summary>
+    /// Interaction logic for DownloadingUpdates.xaml
+    /// </summary>
+    public partial class DownloadingUpdates : Page
+    {
+        List<WinUser> winUserList;
+        string downloadUrl;
+        string curVersion;
+        string exeName = "";
+
+        public DownloadingUpdates(List<WinUser> winUserList, string downloadUrl, string curVersion)
+        {
+            this.downloadUrl = downloadUrl;
+            this.curVersion = curVersion;
+            this.winUserList = winUserList;
+            InitializeComponent();
+            ImageBrush back = new ImageBrush();
+            string backImageName = System.AppDomain.CurrentDomain.BaseDirectory + "Images\\ic_back.png";
+            back.ImageSource = new BitmapImage(new Uri(backImageName));
+            currentVersion.Content = "current verion " + curVersion;
+            checkBox1.IsChecked = true;
+        }
+
+        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                WebClient wc = new WebClient();
+                wc.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
+                wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(ProgressChanged);
+                int Lastindex = downloadUrl.LastIndexOf('/');
+                exeName = downloadUrl.Substring(Lastindex + 1);
+
+                wc.DownloadFileAsync(new Uri(downloadUrl), exeName);
+            }
+            catch (Exception)
+            {
+                label1.Content = "Error downloading updates..Try later.!";
+            }
+        }
+        private void ProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
+        {
+            progressBar.Content = e.ProgressPercentage.ToString() + "%";
+        }
+
+        private void Completed(object sender, AsyncCompletedEventArgs e)
+        {
+            try
+            {
+                string errorCode = e.Error.ToString();
+                label1.Content = "Error in downloading updates.Try Again.!";
+                label1.HorizontalContentAlignment = HorizontalAlignment.Center;
+                label2.Visibility = Visibility.Hidden;
+            }
+            catch (Exception)
+            {
+                label1.Content = "Download Complete...installing";
+                try
+                {
+                    if (!exeName.Equals(""))
+                        System.Diagnostics.Process.Start(exeName);
+                }
+                catch (Exception)
+                {
+                    Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                    Application.Current.Shutdown(0);
+                    return;
+                }
+                Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                Application.Current.Shutdown(0);
+            }
+
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.ServiceProcess;
+using System.Text;
+
+
+namespace TelroTor
+{
+    class GetBlockedExeListCommand : Command
+    {
+        public override int getCommandBuffer(ref StringBuilder buffer)
+        {
+            // Request is the code 518, then the user name, each followed by a semicolon.
+            buffer.Append(518.ToString());
+            buffer.Append(";");
+
+            // The value is appended unvalidated, so a semicolon inside it would add an extra field
+            // to the request.
+            buffer.Append(getArgumentForIndex("User"));
+            buffer.Append(";");
+
+            return 0;
+        }
+
+        public override TelroTor.CommandResponse execute()
+        {
+            Service serviceInstance = Service.Instance;
+
+            return (serviceInstance.SendCommand(this));
+        }
+    }
+}

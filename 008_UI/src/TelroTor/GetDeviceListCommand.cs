@@ -1,0 +1,26 @@
+using System.ServiceProcess;
+using System.Text;
+
+
+namespace TelroTor
+{
+    class GetDeviceListCommand : Command
+    {
+        public override int getCommandBuffer(ref StringBuilder buffer)
+        {
+            // The request is only the code 519 and its trailing semicolon; it carries no
+            // arguments.
+            buffer.Append(519.ToString());
+            buffer.Append(";");
+
+            return 0;
+        }
+
+        public override TelroTor.CommandResponse execute()
+        {
+            Service serviceInstance = Service.Instance;
+
+            return (serviceInstance.SendCommand(this));
+        }
+    }
+}

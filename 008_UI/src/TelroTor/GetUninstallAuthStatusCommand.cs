@@ -1,0 +1,25 @@
+using System.ServiceProcess;
+using System.Text;
+
+namespace TelroTor
+{
+    public class GetUninstallAuthStatusCommand : Command
+    {
+        public override int getCommandBuffer(ref StringBuilder buffer)
+        {
+            // The request is only the code 520 and its trailing semicolon; it carries no
+            // arguments.
+            buffer.Append(520.ToString());
+            buffer.Append(";");
+
+            return 0;
+        }
+
+        public override TelroTor.CommandResponse execute()
+        {
+            Service serviceInstance = Service.Instance;
+
+            return (serviceInstance.SendCommand(this));
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
+using System.Diagnostics;
+
+namespace DalmeNex
+{
+    /// <summary>
+    /// Interaction logic for ActiveDirectoryError.xaml
+    /// </summary>
+    public partial class ActiveDirectoryError : Page
+    {
+        /// <summary>
+        /// Loads the error icon from the Images folder beside the executable. Any exception while
+        /// loading leaves imagesource null, and the application then exits with code -1 instead of
+        /// showing this page.
+        /// </summary>
+        public ActiveDirectoryError()
+        {
+            InitializeComponent();
+
+            ImageSource imagesource = null;
+            try
+            {
+                string path = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_error.png";
+                imagesource = new BitmapImage(new Uri(path));
+            }
+            catch (Exception ex)
+            {
+
+            }
+            if (imagesource == null)
+            {
+                Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                Application.Current.Shutdown(-1);
+                return;
+            }
+
+            AD_Error.Source = imagesource;
+        }
+
+        /// <summary>
+        /// Opens the support page in the default browser. Handled stops the hyperlink from also
+        /// navigating inside the hosting frame.
+        /// </summary>
+        private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
+        {
+            Process.Start("http://www.support-site.example/support");
+            e.Handled = true;
+        }
+    }
+}
