@@ -40,9 +40,10 @@ namespace Valtedor
 
                 HttpResponseMessage response = new HttpResponseMessage();
 
-                // Reading Result blocks the calling thread until the post completes, so this async
-                // method never awaits anything.
-                response = postTask.Result;
+                // GetResult blocks the calling thread until the post completes, so this async
+                // method never awaits anything; a failed connection surfaces as the
+                // HttpRequestException itself, which the catch below turns into text.
+                response = postTask.GetAwaiter().GetResult();
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -1,5 +1,5 @@
-using Valtedor.ValtedorWebApiRequest;
-using Valtedor.ValtedorWebApiResponse;
+using ValtedorWebApiRequest;
+using ValtedorWebApiResponse;
 
 namespace Valtedor
 {
