@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
@@ -38,7 +39,7 @@ namespace TelroTor
             
             try
             {
-                NavigationService.Navigate(new LoginPage(imagePath, this));
+                NavigationService.Navigate(new TelroTor.Login());
             }
             catch(Exception ex)
             {
@@ -57,9 +58,9 @@ namespace TelroTor
             
             try
             {
-                GetDeviceList deviceList = new GetDeviceList();
+                GetDeviceListCommand deviceList = new GetDeviceListCommand();
                 deviceList.execute();
-                NavigationService.Navigate(new SetupGalberaPage(imagePath));
+                NavigationService.Navigate(new DeviceSetup(new List<WinUser>(), new Dictionary<string, ChildInfo>(), DateTime.Now));
             }
             catch(Exception ex)
             {

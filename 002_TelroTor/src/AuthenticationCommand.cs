@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Management.Instrumentation;
 using System.Text;
 
 namespace TelroTor

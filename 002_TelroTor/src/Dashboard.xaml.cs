@@ -70,7 +70,7 @@ namespace TelroTor
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Dashboard 1 " + Environment.NewLine);
             // On a non-success status nothing changes here, so the label keeps animating and the
             // browser stays hidden.
-            if (cResponse.getStatus() == (int)CommandResponse.status.RESPONSE_SUCCESS)
+            if (cResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
             {
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " URL " + Environment.NewLine);
                 string url = cResponse.getArgumentForIndex("URL");

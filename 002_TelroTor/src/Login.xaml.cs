@@ -1063,7 +1063,7 @@ namespace TelroTor
             passwordTextBox.Visibility = Visibility.Visible;
             passwordTextBox.Margin = new Thickness(200, 212, 0, 0);
             lastActivityTime = DateTime.Now;
-            System.Diagnostics.Process.Start("https://www.vendor.example/pricing");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.vendor.example/pricing") { UseShellExecute = true });
         }
 
         private void passwordKeyDown(object sender, System.Windows.Input.KeyEventArgs e)

@@ -105,13 +105,13 @@ namespace TelroTor
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read received without length " + Environment.NewLine + buffer + cbRead.ToString() + Environment.NewLine);                
                 bool ReadEnd = false;
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read received length & len " + (buffer.Length) + len + Environment.NewLine);
-                if ((buffer.Length) <= len)
+                if ((buffer.Length) >= len)
                 {
                     ReadEnd = true;
                     inputBuffer = buffer;
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read end in buffer " + inputBuffer + Environment.NewLine);
                 }
-                length = len;
+                length = buffer.Length;
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read current length " + length.ToString() + Environment.NewLine);
                 while (ReadEnd == false)
                 {
@@ -150,7 +150,7 @@ namespace TelroTor
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " decrypted text " + Environment.NewLine + inputBuffer + Environment.NewLine);
             
             len = Convert.ToInt32(before(inputBuffer,"\r\n")) ;
-            inputBuffer = after(inputBuffer,"\r\n");
+            inputBuffer = after(inputBuffer,"\r\n").Substring(0, len);
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " actual message " + Environment.NewLine + inputBuffer + Environment.NewLine);
             return true;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Management.Instrumentation;
 using System.Text;
 using System.Windows;
 

@@ -7,7 +7,7 @@ namespace TelroTor {
         public AllowExeCommand() {}
 
         public override int getCommandBuffer(ref StringBuilder buffer) {
-            buffer.Append((Int32)CommandOpcode.ALLOW_EXE);
+            buffer.Append((Int32)ValtedorReadCommand.UI_ALLOW_EXE_CMD);
             buffer.Append(";");
             buffer.Append(getArgumentForIndex("User"));
             buffer.Append(";");

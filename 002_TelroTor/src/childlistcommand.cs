@@ -7,7 +7,7 @@ namespace TelroTor {
         public ChildListCommand() {}
 
         public override int getCommandBuffer(ref StringBuilder buffer) {
-            buffer.Append((Int32)CommandOpcode.GET_CHILD_LIST);
+            buffer.Append((Int32)ValtedorReadCommand.UI_READ_GET_CHILD_LIST_CMD);
             buffer.Append(";");
 
             return 0;

@@ -236,7 +236,7 @@ namespace TelroTor
             {
                 try
                 {
-                    Process.Start("https://www.vendor.example/pricing");
+                    Process.Start(new ProcessStartInfo("https://www.vendor.example/pricing") { UseShellExecute = true });
                 }
                 catch (Exception)
                 {

@@ -78,7 +78,7 @@ namespace TelroTor
                     try
                     {
                         if(!exeName.Equals(""))
-                            Process.Start(exeName);
+                            Process.Start(new ProcessStartInfo(exeName) { UseShellExecute = true });
                     }
                     catch(Exception ex)
                     {

@@ -7,7 +7,7 @@ namespace TelroTor {
         public EnableAppBlockerCommand() {}
 
         public override int getCommandBuffer(ref StringBuilder buffer) {
-            buffer.Append((Int32)CommandOpcode.ENABLE_APP_BLOCKER);
+            buffer.Append((Int32)ValtedorReadCommand.UI_ENABLE_APP_BLOCKER_CMD);
             buffer.Append(";");
 
             return 0;

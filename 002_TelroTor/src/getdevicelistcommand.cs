@@ -7,7 +7,7 @@ namespace TelroTor {
         public GetDeviceListCommand() {}
 
         public override int getCommandBuffer(ref StringBuilder buffer) {
-            buffer.Append((Int32)CommandOpcode.GET_DEVICE_LIST);
+            buffer.Append((Int32)ValtedorReadCommand.UI_GET_DEVICE_LIST_CMD);
             buffer.Append(";");
 
             return 0;

@@ -7,7 +7,7 @@ namespace TelroTor {
         public GetUninstallAuthStatusCommand() { }
 
         public override int getCommandBuffer(ref StringBuilder buffer) {
-            buffer.Append((Int32)CommandOpcode.GET_CHILD_UNINSTALL_AUTH_STATUS);
+            buffer.Append((Int32)ValtedorReadCommand.UI_GET_UNINSTALL_AUTH_STATUS_CMD);
             buffer.Append(";");
 
             return 0;

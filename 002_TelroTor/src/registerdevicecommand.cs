@@ -7,7 +7,7 @@ namespace TelroTor {
         public RegisterDeviceCommand() {}
 
         public override int getCommandBuffer(ref StringBuilder buffer) {
-            buffer.Append((Int32)CommandOpcode.REGISTER_DEVICE);
+            buffer.Append((Int32)ValtedorReadCommand.UI_READ_REGISTER_DEVICE_CMD);
             buffer.Append(";");
 
             return 0;

@@ -196,7 +196,7 @@ namespace TelroTor
 
                 ToolTip tt = new ToolTip();
                 tt.FontSize = 12;
-                tt.SetValue(ToolTip.FontWeightProperty, FontWeights.Normal);
+                tt.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.Normal);
                 tt.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF191919");
                 tt.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
                 Thickness tempThick = new Thickness(1);
@@ -217,7 +217,7 @@ namespace TelroTor
                 l2.ToolTip = tt;
 
                 l2.FontSize = 14;
-                l2.SetValue(ToolTip.FontWeightProperty, FontWeights.SemiBold);
+                l2.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.SemiBold);
 
                 l2.Height = 28;
                 l2.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
@@ -245,7 +245,7 @@ namespace TelroTor
                 Label l = new Label();
                 l.Content = winUser.getUserType();
                 l.FontSize = 14;
-                l.SetValue(ToolTip.FontWeightProperty, FontWeights.Normal);
+                l.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.Normal);
                 l.Height = 32;
 
                 l.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
@@ -420,7 +420,7 @@ namespace TelroTor
 
                 ToolTip ct = childTip[controlCount];
                 ct.FontSize = 11;
-                ct.SetValue(ToolTip.FontWeightProperty, FontWeights.Regular);
+                ct.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.Regular);
                 ct.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF353535");
                 ct.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
                 Thickness tempThick2 = new Thickness(1);
@@ -441,7 +441,7 @@ namespace TelroTor
                 cuname.ToolTip = ct;
 
                 cuname.FontSize = 16;
-                cuname.SetValue(ToolTip.FontWeightProperty, FontWeights.SemiBold);
+                cuname.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.SemiBold);
 
                 cuname.Height = 32;
                 cuname.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
@@ -681,7 +681,7 @@ namespace TelroTor
             else
             {
                 lastActivityTime = DateTime.Now;
-                Process.Start("https://www.vendor.example/support");
+                Process.Start(new ProcessStartInfo("https://www.vendor.example/support") { UseShellExecute = true });
             }
         }
 

@@ -1,0 +1,32 @@
+// Stand-in for the filter service (IOCP.exe, a Windows service; not the real one): serves the
+// clients' named pipes from one shared in-memory state.
+using System;
+using System.IO;
+
+namespace FilterServiceStandIn
+{
+    public class FilterService : IDisposable
+    {
+        public readonly ServiceState State;
+        readonly string childSeparator;
+        PipeServer galbera;
+
+        /// <param name="childSeparator">"::" for the 002 client (WeldaRel), "," for the 008 one (TelroTor).</param>
+        public FilterService(string dataFile = null, string childSeparator = "::")
+        {
+            State = ServiceState.Load(dataFile ?? Path.Combine(AppContext.BaseDirectory, "service-data.json"));
+            this.childSeparator = childSeparator;
+        }
+
+        public FilterService Start()
+        {
+            galbera = new PipeServer("galbera_pipe", new GalberaPipe(State, childSeparator).Serve);
+            return this;
+        }
+
+        public void Dispose()
+        {
+            galbera?.Dispose();
+        }
+    }
+}
