@@ -105,51 +105,6 @@ namespace TelroTor
     }
 
     /// <summary>
-    /// Commands are serialised as ";"-terminated fields starting with the numeric command code;
-    /// this one gives "521;".
-    /// </summary>
-    class GetVersionCommand : Command
-    {
-        public override int getCommandBuffer(ref StringBuilder buffer)
-        {
-            buffer.Append((int)ValtedorReadCommand.UI_GET_VERSION_CMD);
-            buffer.Append(";");
-            return 0;
-        }
-
-        public override CommandResponse execute()
-        {
-            Service service = Service.Instance;
-            return service.SendCommand(this);
-        }
-    }
-
-    class BlockExeCommand : Command
-    {
-        /// <summary>
-        /// Produces "515;user;sid;blacklist;", with the arguments in that fixed order.
-        /// </summary>
-        public override int getCommandBuffer(ref StringBuilder buffer)
-        {
-            buffer.Append((int)ValtedorReadCommand.UI_BLOCK_EXE_CMD);
-            buffer.Append(";");
-            buffer.Append(getArgumentForIndex("User"));
-            buffer.Append(";");
-            buffer.Append(getArgumentForIndex("UserSid"));
-            buffer.Append(";");
-            buffer.Append(getArgumentForIndex("BlackList"));
-            buffer.Append(";");  
-            return 0;
-        }
-
-        public override CommandResponse execute()
-        {
-            Service service = Service.Instance;
-            return service.SendCommand(this);
-        }
-    }
-
-    /// <summary>
     /// Sends only the code, "266;"; DeviceSetup runs it as step 2 after a successful check-in.
     /// </summary>
     class TokenUpdateCommand : Command

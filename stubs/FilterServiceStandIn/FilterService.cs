@@ -8,19 +8,19 @@ namespace FilterServiceStandIn
     public class FilterService : IDisposable
     {
         public readonly ServiceState State;
-        readonly string childSeparator;
+        /// <summary>Between the fields of a child in the galbera_pipe child list: "::" for the 002 client (WeldaRel), "," for the 008 one (TelroTor).</summary>
+        public string ChildSeparator;
         PipeServer galbera;
 
-        /// <param name="childSeparator">"::" for the 002 client (WeldaRel), "," for the 008 one (TelroTor).</param>
         public FilterService(string dataFile = null, string childSeparator = "::")
         {
             State = ServiceState.Load(dataFile ?? Path.Combine(AppContext.BaseDirectory, "service-data.json"));
-            this.childSeparator = childSeparator;
+            ChildSeparator = childSeparator;
         }
 
         public FilterService Start()
         {
-            galbera = new PipeServer("galbera_pipe", new GalberaPipe(State, childSeparator).Serve);
+            galbera = new PipeServer("galbera_pipe", new GalberaPipe(this).Serve);
             return this;
         }
 

@@ -18,15 +18,14 @@ namespace FilterServiceStandIn
         static readonly byte[] Key = new byte[32];
         static readonly byte[] IV = new byte[16];
 
+        readonly FilterService service;
         readonly ServiceState state;
-        readonly string childSeparator;
         readonly Random random = new Random();
 
-        /// <param name="childSeparator">Between the fields of a child in the 257 reply: "::" for the 002 client, "," for the 008 one.</param>
-        public GalberaPipe(ServiceState state, string childSeparator)
+        public GalberaPipe(FilterService service)
         {
-            this.state = state;
-            this.childSeparator = childSeparator;
+            this.service = service;
+            state = service.State;
         }
 
         public void Serve(Stream pipe)
@@ -137,7 +136,7 @@ namespace FilterServiceStandIn
                 case 257:
                     if (Owner == null || Owner.Children.Count == 0)
                         return "EMPTY";
-                    return string.Concat(Owner.Children.Select(c => string.Join(childSeparator, c.Uuid, c.Name, c.Age, c.FilterLevel, c.Thumbnail) + ";"));
+                    return string.Concat(Owner.Children.Select(c => string.Join(service.ChildSeparator, c.Uuid, c.Name, c.Age, c.FilterLevel, c.Thumbnail) + ";"));
                 case 258:
                     return string.Concat(state.UserMap.Select(m => m.Key + "," + m.Value + ";"));
                 case 259:

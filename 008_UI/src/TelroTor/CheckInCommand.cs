@@ -16,7 +16,7 @@ namespace TelroTor
         }
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(((int)CommandBuffer.COMMAND_CHECKIN_USER).ToString());
+            buffer.Append(((int)ValtedorReadCommand.UI_READ_CHECKIN_CMD).ToString());
             buffer.Append(";");
 
             return 0;

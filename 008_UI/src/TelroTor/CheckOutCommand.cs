@@ -15,7 +15,7 @@ namespace TelroTor
         /// </summary>
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(((int)CommandBuffer.COMMAND_CHECKOUT_USER).ToString());
+            buffer.Append(((int)ValtedorReadCommand.UI_READ_CHECKOUT_CMD).ToString());
             buffer.Append(";");
 
             return 0;

@@ -16,7 +16,7 @@ namespace TelroTor
         /// </summary>
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(((int)CommandBuffer.COMMAND_GET_CHILD_LIST).ToString());
+            buffer.Append(((int)ValtedorReadCommand.UI_READ_GET_CHILD_LIST_CMD).ToString());
             buffer.Append(";");
 
             return 0;

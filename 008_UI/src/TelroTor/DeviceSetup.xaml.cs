@@ -67,7 +67,7 @@ namespace TelroTor
             {
                 try
                 {
-                    System.Diagnostics.Process.Start("https://www.filter-vendor.example/pricing");
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.filter-vendor.example/pricing") { UseShellExecute = true });
                 }
                 catch (Exception) { }
             }

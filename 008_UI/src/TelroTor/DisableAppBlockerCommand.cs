@@ -10,7 +10,7 @@ namespace TelroTor
         /// </summary>
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(((int)CommandBuffer.COMMAND_APP_BLOCKER_DISABLE).ToString());
+            buffer.Append(((int)ValtedorReadCommand.UI_DISABLE_APP_BLOCKER_CMD).ToString());
             buffer.Append(";");
 
             return 0;

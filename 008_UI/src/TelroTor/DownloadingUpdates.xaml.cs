@@ -72,7 +72,7 @@ namespace TelroTor
                 try
                 {
                     if (!exeName.Equals(""))
-                        System.Diagnostics.Process.Start(exeName);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(exeName) { UseShellExecute = true });
                 }
                 catch (Exception)
                 {

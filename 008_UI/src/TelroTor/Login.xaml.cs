@@ -1239,7 +1239,7 @@ namespace TelroTor
             passwordTextBox.Margin = new Thickness(200, 212, 0, 0);
             lastActivityTime = DateTime.Now;
             // Opens the pricing page in the default browser through the shell.
-            Process.Start("https://www.valtedor.example/pricing");
+            Process.Start(new ProcessStartInfo("https://www.valtedor.example/pricing") { UseShellExecute = true });
         }
         
         /// <summary>
@@ -1287,7 +1287,7 @@ namespace TelroTor
             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Falcon Svc Path:" + falconSvc + Environment.NewLine);
 
             // The manager service is stopped before the old service's uninstaller runs.
-            TelroTor.Utils.WindowsServiceUtils.StopService("Valtedor_Manager");
+            Valtedor.Utils.WindowsServiceUtils.StopService("Valtedor_Manager");
             var smClientProc = Process.Start(falconSvc, "-u");
             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Uninstall falcon service started. waiting for exit...\n");
 
@@ -1319,7 +1319,7 @@ namespace TelroTor
             smClientProc1.Close();
             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + @" Peregrine service installed successfully" + "\n");
 
-            TelroTor.Utils.WindowsServiceUtils.StartService("Valtedor_Manager");
+            Valtedor.Utils.WindowsServiceUtils.StartService("Valtedor_Manager");
 
             // Builds the hand-over JSON, for example
             // {"user":{"email":"a@b","password":"<enc>"},"device":{"uuid":"U","profile_hash":"H"},"user_map":{"<sid>":"12"}}.
