@@ -10,7 +10,7 @@ namespace FilterServiceStandIn
         public readonly ServiceState State;
         /// <summary>Between the fields of a child in the galbera_pipe child list: "::" for the 002 client (WeldaRel), "," for the 008 one (TelroTor).</summary>
         public string ChildSeparator;
-        PipeServer galbera;
+        PipeServer galbera, valtedor;
 
         public FilterService(string dataFile = null, string childSeparator = "::")
         {
@@ -21,12 +21,14 @@ namespace FilterServiceStandIn
         public FilterService Start()
         {
             galbera = new PipeServer("galbera_pipe", new GalberaPipe(this).Serve);
+            valtedor = new PipeServer("valtedor_pipe", new ValtedorPipe(State).Serve);
             return this;
         }
 
         public void Dispose()
         {
             galbera?.Dispose();
+            valtedor?.Dispose();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace FilterServiceStandIn
             }
             using (FilterService service = new FilterService(data, separator).Start())
             {
-                Console.WriteLine("Filter service stand-in serving galbera_pipe (child separator \"" + separator + "\")");
+                Console.WriteLine("Filter service stand-in serving galbera_pipe and valtedor_pipe (child separator \"" + separator + "\")");
                 Thread.Sleep(Timeout.Infinite);
             }
         }

@@ -21,6 +21,8 @@ namespace FilterServiceStandIn
     public class Account
     {
         public string Email, Password, Uuid, Name;
+        /// <summary>"falcon" for an account of the other product: the UI's log-in answers 108 for it.</summary>
+        public string Product;
         public int DeviceLimit;
         public List<Device> Devices = new List<Device>();
         public List<Child> Children = new List<Child>();
@@ -55,6 +57,9 @@ namespace FilterServiceStandIn
         public Dictionary<string, string> UserMap = new Dictionary<string, string>();
         public Dictionary<string, string> BlockedApps = new Dictionary<string, string>();
         public string[] Versions;
+        public int ParentModeType;
+        public long ParentModeEndTime;
+        public List<string> LaunchedUrls = new List<string>();
 
         /// <summary>Every pipe handler runs its command under this lock.</summary>
         public readonly object Gate = new object();

@@ -1,18 +1,17 @@
 extern alias TelroTor008;
 
-using Suite.Tests.WeldaRel;
 using Xunit;
 using Client = TelroTor008::TelroTor;
 
 namespace Suite.Tests.TelroTor
 {
     /// <summary>The 008 TelroTor program's own command classes, over 002's transport, against the stand-in serving that client's "," child list.</summary>
-    [Collection("galbera_pipe")]
+    [Collection("filter service")]
     public class TelroTorCommandTests
     {
-        readonly GalberaStandIn standIn;
+        readonly FilterServiceFixture standIn;
 
-        public TelroTorCommandTests(GalberaStandIn standIn) => this.standIn = standIn;
+        public TelroTorCommandTests(FilterServiceFixture standIn) => this.standIn = standIn;
 
         static Client.CommandResponse Run(Client.Command command, params string[] nameValues)
         {

@@ -1,10 +1,12 @@
+extern alias Valtedor007;
+
 using System;
 using System.IO;
 using System.Linq;
-using Valtedor;
-using ValtedorLibrary;
-using ValtedorWebApiRequest;
-using ValtedorWebApiResponse;
+using Valtedor007::Valtedor;
+using Valtedor007::ValtedorLibrary;
+using Valtedor007::ValtedorWebApiRequest;
+using Valtedor007::ValtedorWebApiResponse;
 using WebApiStandIn;
 using Xunit;
 

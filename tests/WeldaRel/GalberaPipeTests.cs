@@ -5,30 +5,13 @@ using Xunit;
 
 namespace Suite.Tests.WeldaRel
 {
-    /// <summary>The filter-service stand-in on galbera_pipe, with the 002 client's child-list separator.</summary>
-    public sealed class GalberaStandIn : IDisposable
-    {
-        public FilterService Service = new FilterService(null, "::").Start();
-
-        public void Restart()
-        {
-            Service.Dispose();
-            Service = new FilterService(null, "::").Start();
-        }
-
-        public void Dispose() => Service.Dispose();
-    }
-
-    [CollectionDefinition("galbera_pipe")]
-    public class GalberaPipeCollection : ICollectionFixture<GalberaStandIn> { }
-
     /// <summary>The jobs of the 002 screens through Service.Instance.SendCommand, as the screens run them.</summary>
-    [Collection("galbera_pipe")]
+    [Collection("filter service")]
     public class GalberaPipeTests
     {
-        readonly GalberaStandIn standIn;
+        readonly FilterServiceFixture standIn;
 
-        public GalberaPipeTests(GalberaStandIn standIn) => this.standIn = standIn;
+        public GalberaPipeTests(FilterServiceFixture standIn) => this.standIn = standIn;
 
         static CommandResponse Run(Command command, params string[] nameValues)
         {

@@ -12,6 +12,7 @@ using System.Text.Json;
 using System.Windows;
 using System.Windows.Input;
 using UI.Models;
+using TelroTor;
 using Logger = Valtedor.Utils.Logger;
 
 namespace UI.ViewModels

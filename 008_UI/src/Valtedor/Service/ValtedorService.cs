@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using UI;
 using UI.Models;
+using TelroTor;
 
 namespace Valtedor.Service
 {

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Text;
 using UI.Models;
-using static Valtedor.Native.Methods;
+using Valtedor.Native.Methods;
 
 namespace Valtedor.Utils
 {
@@ -89,7 +89,7 @@ namespace Valtedor.Utils
 
                     windowsAccounts.Add(new WindowsAccount(user["SID"].ToString(),
                         string.IsNullOrEmpty(user["FullName"].ToString()) ? user["Name"].ToString() : user["FullName"].ToString(),
-                        (WindowsAccount.WindowsAccountType)winUsers.First((winuser) => winuser.usri1_name.Equals(user["Name"])).usri1_priv));
+                        (WindowsAccount.WindowsAccountType)winUsers.First((winuser) => winuser.usri1_name.Equals(user["Name"])).usri1_priv, null));
 
                 }
 
@@ -121,7 +121,7 @@ namespace Valtedor.Utils
                         SecurityIdentifier s = (SecurityIdentifier)f.Translate(typeof(SecurityIdentifier));
                         // The fallback cannot read privileges, so every account in it is typed
                         // Administrator.
-                        windowsAccounts.Add(new WindowsAccount(s.ToString(), userEntry.Name.ToString(), WindowsAccount.WindowsAccountType.Administrator));
+                        windowsAccounts.Add(new WindowsAccount(s.ToString(), userEntry.Name.ToString(), WindowsAccount.WindowsAccountType.Administrator, null));
                     }
                 }
             }
