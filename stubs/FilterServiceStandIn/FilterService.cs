@@ -10,7 +10,8 @@ namespace FilterServiceStandIn
         public readonly ServiceState State;
         /// <summary>Between the fields of a child in the galbera_pipe child list: "::" for the 002 client (WeldaRel), "," for the 008 one (TelroTor).</summary>
         public string ChildSeparator;
-        PipeServer galbera, valtedor;
+        PipeServer galbera, valtedor, synotec;
+        public SynoTecPipe SynoTec { get; private set; }
 
         public FilterService(string dataFile = null, string childSeparator = "::")
         {
@@ -22,6 +23,8 @@ namespace FilterServiceStandIn
         {
             galbera = new PipeServer("galbera_pipe", new GalberaPipe(this).Serve);
             valtedor = new PipeServer("valtedor_pipe", new ValtedorPipe(State).Serve);
+            SynoTec = new SynoTecPipe(State);
+            synotec = new PipeServer("synotec_pipe", SynoTec.Serve);
             return this;
         }
 
@@ -29,6 +32,7 @@ namespace FilterServiceStandIn
         {
             galbera?.Dispose();
             valtedor?.Dispose();
+            synotec?.Dispose();
         }
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the filter service (not the real one): serves the clients' pipes until it is stopped.
 // dotnet run --project stubs/FilterServiceStandIn -- [--child-separator ::|,] [--data service-data.json]
+// Commands on its standard input, one a line:
+//   push <user> settings|app_update|free_time_limit <child uuid>|clear_free_time_toasts   (010 notifier)
 using System;
 using System.Threading;
 
@@ -19,7 +21,24 @@ namespace FilterServiceStandIn
             }
             using (FilterService service = new FilterService(data, separator).Start())
             {
-                Console.WriteLine("Filter service stand-in serving galbera_pipe and valtedor_pipe (child separator \"" + separator + "\")");
+                Console.WriteLine("Filter service stand-in serving galbera_pipe, valtedor_pipe and synotec_pipe (child separator \"" + separator + "\")");
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    try
+                    {
+                        if (words.Length >= 3 && words[0] == "push")
+                            service.SynoTec.Push(words[1], words[2], words.Length > 3 ? words[3] : null);
+                        else if (words.Length > 0)
+                            Console.WriteLine("unknown command: " + line);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("failed: " + e.Message);
+                    }
+                }
+                // Without a console (standard input closed) it serves until it is stopped.
                 Thread.Sleep(Timeout.Infinite);
             }
         }

@@ -60,6 +60,10 @@ namespace FilterServiceStandIn
         public int ParentModeType;
         public long ParentModeEndTime;
         public List<string> LaunchedUrls = new List<string>();
+        /// <summary>The notifiers' reply pipes and account SIDs, by user name, from their init requests.</summary>
+        public Dictionary<string, string> NotifierPipes = new Dictionary<string, string>(), NotifierSids = new Dictionary<string, string>();
+        /// <summary>Seconds of screen time the notifier asked for from a free-time toast.</summary>
+        public List<int> GraceRequests = new List<int>();
 
         /// <summary>Every pipe handler runs its command under this lock.</summary>
         public readonly object Gate = new object();

@@ -7,7 +7,6 @@ using System.Text;
 using System.Security.Principal;
 using System.Security;
 using System.Security.AccessControl;
-using Valtedor.Core.Models;
 using Valtedor.Utils;
 using SynoTec;
 using static System.Net.Mime.MediaTypeNames;
@@ -117,8 +116,6 @@ namespace SynoTec
                 int bufferSize = buffer.Length;
                 string strdata = "";
 
-                // The first read must hold only the decimal length; anything more in the same
-                // chunk makes Convert.ToInt32 throw.
                 nRead = pServer.Read(buffer, 0, bufferSize);
                 for (int i = 0; i < nRead; ++i)
                 {
@@ -127,11 +124,16 @@ namespace SynoTec
                     strdata += ((char)buffer[i]).ToString();
                 }
 
-                var len = Convert.ToInt32(strdata);
-                bool eof = false;
-                strdata = "";
+                // The decimal length ends at "\r\n"; what follows it in the same read is already
+                // part of the JSON.
+                var len = Convert.ToInt32(strdata.Contains("\r\n") ? before(strdata, "\r\n") : strdata);
+                strdata = after(strdata, "\r\n");
+                length += strdata.Length;
+                inputBuffer += strdata;
+                bool eof = length >= len;
                 while (!eof)
                 {
+                    strdata = "";
                     nRead = pServer.Read(buffer, 0, bufferSize);
                     for (int i = 0; i < nRead; ++i)
                     {
@@ -191,16 +193,14 @@ namespace SynoTec
                 strdata = after(strdata,"\r\n");
 
                 bool eof = false;
-                // If the first chunk already holds the whole payload, no further read happens and
-                // length equals the header value.
-                if(strdata.Length <= len)
+                // If the first chunk already holds the whole payload, no further read happens.
+                if(strdata.Length >= len)
                 {
                     eof = true;
                     inputBuffer = strdata;
                 }
-                // The loop then adds every byte read on top of len, so length stops meaning
-                // payload size.
-                length = len;
+                // length counts the payload bytes received so far.
+                length = strdata.Length;
                 while (!eof)
                 {
                     nRead = pClient.Read(buffer, 0, bufferSize);

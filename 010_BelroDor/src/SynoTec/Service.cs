@@ -158,8 +158,9 @@ namespace SynoTec
         {
             
             string user = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-            // The reply pipe name is the account name followed by "_pipe".
-            string pipeName = user + "_pipe";
+            // The reply pipe name is the account name without its domain followed by "_pipe",
+            // the name Pipe listens on.
+            string pipeName = (user.Contains("\\") ? after(user, "\\") : user) + "_pipe";
             
             var idata = new StringBuilder();
             idata.Append(768.ToString()); //Start Notifier

@@ -172,7 +172,7 @@ namespace BelroDor.Service
             try
             {
                 if (iconType == ContextMenuIconType.OnlineHelp)
-                    Process.Start("https://www.valtedor.example/parental-controls/windows");
+                    Process.Start(new ProcessStartInfo("https://www.valtedor.example/parental-controls/windows") { UseShellExecute = true });
                 else if (iconType == ContextMenuIconType.OpenDashboard)
                 {
                     // The dashboard sits one level above this executable's folder: for
