@@ -10,8 +10,9 @@ namespace FilterServiceStandIn
         public readonly ServiceState State;
         /// <summary>Between the fields of a child in the galbera_pipe child list: "::" for the 002 client (WeldaRel), "," for the 008 one (TelroTor).</summary>
         public string ChildSeparator;
-        PipeServer galbera, valtedor, synotec;
+        PipeServer galbera, valtedor, synotec, talvodor;
         public SynoTecPipe SynoTec { get; private set; }
+        public TalvodorPipe Talvodor { get; private set; }
 
         public FilterService(string dataFile = null, string childSeparator = "::")
         {
@@ -25,6 +26,8 @@ namespace FilterServiceStandIn
             valtedor = new PipeServer("valtedor_pipe", new ValtedorPipe(State).Serve);
             SynoTec = new SynoTecPipe(State);
             synotec = new PipeServer("synotec_pipe", SynoTec.Serve);
+            Talvodor = new TalvodorPipe(State);
+            talvodor = new PipeServer("talvodor_pipe", Talvodor.Serve);
             return this;
         }
 
@@ -33,6 +36,7 @@ namespace FilterServiceStandIn
             galbera?.Dispose();
             valtedor?.Dispose();
             synotec?.Dispose();
+            talvodor?.Dispose();
         }
     }
 }

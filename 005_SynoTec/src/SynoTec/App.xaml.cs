@@ -11,9 +11,9 @@ namespace SynoTec
     {
         public static string APP_ID = "Galbera.ToastNotifier";
         private System.Threading.Mutex myMutex;
+        private bool createNew;
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            bool createNew;
             myMutex = new System.Threading.Mutex(true, "TalvoDorApplication", out createNew);
 
             if(!createNew)
@@ -24,6 +24,13 @@ namespace SynoTec
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            // Raises Startup, so the single-instance mutex is taken before anything else runs.
+            base.OnStartup(e);
+            if (!createNew)
+            {
+                return;
+            }
+
             BelroDor.Win10.NotificationManager.Instance.registerForNotifications(App.APP_ID);
 
             if (e.Args.Contains("-ToastActivated"))
@@ -31,10 +38,9 @@ namespace SynoTec
             }
             else
             {
-                    new MainWindow().Show();
+                    // The window hides itself; the notifier lives in the tray icon.
+                    new MainWindow();
             }
-
-            base.OnStartup(e);
         }
     }
 }

@@ -86,14 +86,16 @@ namespace SynoTec
                 int rsize = rbuff.Length;
 
                 string szlen = "";
-                // The whole first Read is taken as the length header and parsed as decimal text.
-                // Non-numeric text throws, and the method returns false.
                 bytes = pServer.Read(rbuff, 0, rsize);
                 for (int a = 0; a < bytes; a++)
                     szlen += ((char)rbuff[a]).ToString();
-                long tmplength = (long)(Convert.ToDouble(szlen));
-                bool stopRead = false;
-                string tmp_inputbuff = "";
+                // The decimal length ends at "\r\n"; what follows it in the same read is already
+                // part of the message. Non-numeric text throws, and the method returns false.
+                long tmplength = (long)(Convert.ToDouble(szlen.Contains("\r\n") ? before(szlen, "\r\n") : szlen));
+                string tmp_inputbuff = after(szlen, "\r\n");
+                length += tmp_inputbuff.Length;
+                inputBuffer += tmp_inputbuff;
+                bool stopRead = length >= tmplength;
                 while (!stopRead)
                 {
                     tmp_inputbuff = "";
@@ -158,13 +160,13 @@ namespace SynoTec
                 tmp_rec = after(tmp_rec, "\r\n");
 
                 bool stopRead = false;
-                if (tmp_rec.Length <= rsize)
+                if (tmp_rec.Length >= rsize)
                 {
                     stopRead = true;
                     inputBuffer = tmp_rec;
                 }
-                // length is overwritten with the declared size, discarding the caller's value.
-                length = rsize;
+                // length counts the payload bytes received so far, discarding the caller's value.
+                length = tmp_rec.Length;
 
                 while (!stopRead)
                 {

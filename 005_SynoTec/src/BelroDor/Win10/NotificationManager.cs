@@ -1,0 +1,54 @@
+using System;
+using Microsoft.Toolkit.Uwp.Notifications;
+
+namespace BelroDor.Win10
+{
+    /// <summary>
+    /// Shows notifications as Windows toasts. Where a toast cannot be shown (no toast support,
+    /// notifications turned off), showNotification gives false and the caller shows a balloon.
+    /// </summary>
+    public class NotificationManager
+    {
+        private static NotificationManager instance = null;
+        private string applicationId;
+
+        public static NotificationManager Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new NotificationManager();
+                }
+                return instance;
+            }
+        }
+
+        public void registerForNotifications(string appId)
+        {
+            applicationId = appId;
+        }
+
+        public bool showNotification(Notification notification)
+        {
+            try
+            {
+                ToastContentBuilder toast = new ToastContentBuilder()
+                    .AddArgument("appId", applicationId)
+                    .AddArgument("type", (int)notification.type)
+                    .AddText(notification.Title)
+                    .AddText(notification.Description);
+                foreach (var arg in notification.args)
+                {
+                    toast.AddArgument(arg.Key, arg.Value);
+                }
+                toast.Show();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,77 @@
+extern alias GalberaNotifier005;
+
+using System;
+using System.IO.Pipes;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using GalberaNotifier005::SynoTec;
+using Xunit;
+
+namespace Suite.Tests.GalberaNotifier
+{
+    /// <summary>The 005 notifier's Service, Pipe and commands against the stand-in's talvodor_pipe and its pushes.</summary>
+    [Collection("filter service")]
+    public class TalvodorPipeTests
+    {
+        readonly FilterServiceFixture standIn;
+        static readonly NamedPipeServerStream pushPipe = new NamedPipeServerStream("tester_galbera_pipe", PipeDirection.InOut);
+
+        /// <summary>
+        /// Pipe's constructor names its server pipe after the Windows account, which Linux has not;
+        /// the notifier's Service is given the same pipes for the user "tester", its client pipe
+        /// new for each test.
+        /// </summary>
+        public TalvodorPipeTests(FilterServiceFixture standIn)
+        {
+            this.standIn = standIn;
+            Pipe pipe = (Pipe)RuntimeHelpers.GetUninitializedObject(typeof(Pipe));
+            typeof(Pipe).GetField("pServer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pipe, pushPipe);
+            typeof(Pipe).GetField("pClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pipe, new NamedPipeClientStream(".", "talvodor_pipe", PipeDirection.InOut, PipeOptions.None));
+            typeof(Service).GetField("mPipe", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Service.Instance, pipe);
+        }
+
+        static string Enable()
+        {
+            EnableNotifierCommand enable = new EnableNotifierCommand();
+            enable.setArgument("User", "PC\\kid");
+            enable.setArgument("PipeName", "tester_galbera_pipe");
+            return Service.Instance.SendCommand(enable);
+        }
+
+        Command Pushed(string command)
+        {
+            Task<Command> received = Task.Run(() => Service.Instance.GetNotificationCommand());
+            standIn.Service.Talvodor.Push("tester", command);
+            Assert.True(received.Wait(10000));
+            return received.Result;
+        }
+
+        [Fact]
+        public void EnableReplyIsTheFilterStateOfTheAccount()
+        {
+            var state = standIn.Service.State;
+            state.Registered = null;
+            Assert.Equal("FilterDisabled", Enable());
+            state.Registered = state.Accounts[0];
+            state.UserMap.Remove("S-1-5-21-1000-1001");
+            Assert.Equal("ChildProfileNotExist", Enable());
+            state.UserMap["S-1-5-21-1000-1001"] = "102";
+            Assert.Equal("Ben", Enable());
+        }
+
+        [Fact]
+        public void PushedShowNotificationIsReadBackWithItsArguments()
+        {
+            Command command = Pushed("1024;Title,Happiness Question Alert;Notification,tok::c1::Ben::q1::Did I read, today?::900;");
+            Assert.IsType<ShowNotificationCommand>(command);
+            Assert.Equal(("Happiness Question Alert", "tok::c1::Ben::q1::Did I read, today?::900"), (command.getArgumentForIndex("Title"), command.getArgumentForIndex("Notification")));
+        }
+
+        [Fact]
+        public void UnknownCodeIsNoCommand()
+        {
+            Assert.Null(Pushed("999;Title,Nothing;"));
+        }
+    }
+}
