@@ -48,7 +48,7 @@ namespace DalmeNex
         /// </summary>
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start("http://www.support-site.example/support");
+            Process.Start(new ProcessStartInfo("http://www.support-site.example/support") { UseShellExecute = true });
             e.Handled = true;
         }
     }

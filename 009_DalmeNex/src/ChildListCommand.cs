@@ -1,15 +1,16 @@
 using System;
 using System.Text;
+using TelroTor;
 
 namespace DalmeNex
 {
-    class ChildListCommand : Command
+    class ChildListCommand : TelroTor.Command
     {
         public override Int32 getCommandBuffer(ref StringBuilder buffer)
         {
             // Writes only the numeric value of the enum member, then a ";" terminator, with no
             // arguments; this always returns 0.
-            buffer.Append(((int)UCCommandEnum.ChildList).ToString());
+            buffer.Append(((int)ValtedorReadCommand.UI_READ_GET_CHILD_LIST_CMD).ToString());
             buffer.Append(";");
             return 0;
         }

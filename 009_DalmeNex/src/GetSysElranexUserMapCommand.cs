@@ -1,14 +1,15 @@
 using System;
 using System.Text;
+using TelroTor;
 
 namespace DalmeNex
 {
-    class GetSysElranexUserMapCommand : Command
+    class GetSysElranexUserMapCommand : TelroTor.Command
     {
         public override Int32 getCommandBuffer(ref StringBuilder buffer)
         {
             // The buffer gets the enum's integer and a ";" terminator, with no arguments after it.
-            buffer.Append(((int)UCCommandEnum.GetSysElranexUserMap).ToString());
+            buffer.Append(((int)ValtedorReadCommand.UI_READ_GET_SYS_ELRANEX_USER_MAP_CMD).ToString());
             buffer.Append(";");
             return 0;
         }

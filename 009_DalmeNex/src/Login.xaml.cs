@@ -18,6 +18,7 @@ using System. DirectoryServices;
 using System. Collections.Generic;
 using System. Diagnostics;
 using Valtedor;
+using TelroTor;
 using System. Linq;
 using System. Management;
 namespace DalmeNex
@@ -444,7 +445,7 @@ namespace DalmeNex
             else
             {
                 File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " ListExMap worker completed status " + listResponse.ToString() + Environment.NewLine);
-                if (listResponse.Equals("001"))
+                if (listResponse.getStatusCode().Equals("001"))
                 {
                     Login_failure_message_box.Content = "Couldn't load user mapping.! (001)";
                 }
@@ -535,7 +536,7 @@ namespace DalmeNex
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process.Start("http://www.vendor.example/pricing");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.vendor.example/pricing") { UseShellExecute = true });
         }
 
         private void passwordKeyDown(object sender, KeyEventArgs e)

@@ -19,7 +19,6 @@ using System.DirectoryServices.AccountManagement;
 using System.Text.RegularExpressions;
 using ValtedorWebApiRequest;
 using ValtedorWebApiResponse;
-using ValtedorAPILibrary;
 
 namespace DalmeNex
 {
@@ -362,13 +361,13 @@ namespace DalmeNex
             if (status)
             {
                 MapToValtedorButton.IsEnabled = true;
-                MapToValtedorButton.SetValue(FontWeightProperty, FontWeights.SemiBold);
+                MapToValtedorButton.SetValue(Control.FontWeightProperty, FontWeights.SemiBold);
                 MapToValtedorButton.Background = (Brush)bc.ConvertFrom("#FF00AE8D");
             }
             else
             {
                 MapToValtedorButton.IsEnabled = false;
-                MapToValtedorButton.SetValue(FontWeightProperty, FontWeights.Bold);
+                MapToValtedorButton.SetValue(Control.FontWeightProperty, FontWeights.Bold);
                 MapToValtedorButton.Background = (Brush)bc.ConvertFrom("#FF959595");
 
             }
@@ -980,7 +979,7 @@ namespace DalmeNex
 
                     WrapPanel usersSP = new WrapPanel();
 
-                    String imagePath = accountPicturesPath + winUser.ToString() + ".bmp";
+                    String imagePath = accountPicturesPath + winUser.getUserName() + ".bmp";
                     Image image = new Image();
                     Image selectImage = new Image();
 
@@ -1076,7 +1075,7 @@ namespace DalmeNex
                         username.Content = winUser.getUserName().Substring(0, 14) + "...";
                     ToolTip userNameTip = new ToolTip();
                     userNameTip.FontSize = 12;
-                    userNameTip.SetValue(FontWeightProperty, FontWeights.Regular);
+                    userNameTip.SetValue(Control.FontWeightProperty, FontWeights.Regular);
                     userNameTip.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF5E5F6F");
                     userNameTip.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
@@ -1095,7 +1094,7 @@ namespace DalmeNex
                         userNameTip.Visibility = Visibility.Hidden;
                     username.ToolTip = userNameTip;
                     username.FontSize = 14;
-                    username.SetValue(FontWeightProperty, FontWeights.SemiBold);
+                    username.SetValue(Control.FontWeightProperty, FontWeights.SemiBold);
                     username.Height = 30;
                     username.HorizontalAlignment = HorizontalAlignment.Left;
                     username.Margin = new Thickness(40, -58, 0, 0);
@@ -1114,7 +1113,7 @@ namespace DalmeNex
                     emailId.Content = winUser.getEmailId();
                     ToolTip emailToolTip = new ToolTip();
                     emailToolTip.FontSize = 12;
-                    emailToolTip.SetValue(FontWeightProperty, FontWeights.Regular);
+                    emailToolTip.SetValue(Control.FontWeightProperty, FontWeights.Regular);
                     emailToolTip.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF5E5F6F");
                     emailToolTip.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
@@ -1144,7 +1143,7 @@ namespace DalmeNex
                     }
                     emailId.ToolTip = emailToolTip;
                     emailId.FontSize = 13;
-                    emailId.SetValue(FontWeightProperty, FontWeights.Regular);
+                    emailId.SetValue(Control.FontWeightProperty, FontWeights.Regular);
                     emailId.Height = 30;
                     emailId.HorizontalAlignment = HorizontalAlignment.Left;
                     emailId.Margin = new Thickness(40, -40, 0, 0);
@@ -1200,7 +1199,7 @@ namespace DalmeNex
                             activeLabel.Content = winUser.getChildUser().Substring(0, 10) + "...";
                         ToolTip tootTip5User = new ToolTip();
                         tootTip5User.FontSize = 12;
-                        tootTip5User.SetValue(FontWeightProperty, FontWeights.Regular);
+                        tootTip5User.SetValue(Control.FontWeightProperty, FontWeights.Regular);
                         tootTip5User.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF00AE8D");
                         tootTip5User.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
@@ -1224,7 +1223,7 @@ namespace DalmeNex
                     else
                         activeLabel.Content = "Disabled";
                     activeLabel.FontSize = 14;
-                    activeLabel.SetValue(FontWeightProperty, FontWeights.Regular);
+                    activeLabel.SetValue(Control.FontWeightProperty, FontWeights.Regular);
                     activeLabel.Height = 28;
                     activeLabel.HorizontalAlignment = HorizontalAlignment.Left;
                     activeLabel.HorizontalContentAlignment = HorizontalAlignment.Left;
