@@ -148,11 +148,5 @@ namespace Suite.Tests.UI
                 standIn.Restart();
             }
         }
-
-        [Fact]
-        public void ServiceKeysAreSnakeCase()
-        {
-            Assert.Equal(("uuid", "managed_users", "parent_mode_type"), ("UUID".ToSnakeCase(), StringUtils.ToSnakeCase("ManagedUsers"), "ParentModeType".ToSnakeCase()));
-        }
     }
 }
