@@ -17,11 +17,25 @@ namespace System.Windows.Forms
         public bool Visible;
         public string Text;
         public System.Drawing.Icon Icon;
+        public ContextMenuStrip ContextMenuStrip;
         public event EventHandler BalloonTipClicked, BalloonTipClosed;
 
         public void ShowBalloonTip(int timeout, string tipTitle, string tipText, ToolTipIcon tipIcon)
         {
         }
+    }
+}
+
+namespace System.Windows.Forms
+{
+    public class ContextMenuStrip
+    {
+        public System.Collections.Generic.List<ToolStripItem> Items = new System.Collections.Generic.List<ToolStripItem>();
+    }
+
+    public class ToolStripItem
+    {
+        public bool Visible;
     }
 }
 

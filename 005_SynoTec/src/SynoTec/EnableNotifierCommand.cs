@@ -32,6 +32,13 @@ namespace SynoTec
                     return false;
                 }
                 notifyIcon.Visible = true;
+                bool filtered = !status.Equals("FilterDisabled") && !status.Equals("ChildProfileNotExist");
+                // The dashboard entry, the first of the menu MainWindow builds, has a child to show
+                // only while the account is filtered.
+                if (notifyIcon.ContextMenuStrip != null && notifyIcon.ContextMenuStrip.Items.Count > 0)
+                {
+                    notifyIcon.ContextMenuStrip.Items[0].Visible = filtered;
+                }
                 if (status.Equals("FilterDisabled"))
                 {
                     notifyIcon.Icon = new System.Drawing.Icon(AppDomain.CurrentDomain.BaseDirectory + "Images\\alaiadisabled.ico");
