@@ -1,34 +1,3 @@
-using System;
-using System.Runtime.InteropServices;
-
-namespace TelroTor
-{
-    /// <summary>
-    /// netapi32 calls that list the local accounts with their privilege level (level 1 entries).
-    /// </summary>
-    public static class NetworkAPI
-    {
-        public const int USER_PRIV_GUEST = 0;
-        public const int USER_PRIV_USER = 1;
-        public const int USER_PRIV_ADMIN = 2;
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        public struct USER_INFO_1
-        {
-            public string usri1_name;
-            public string usri1_password;
-            public int usri1_password_age;
-            public int usri1_priv;
-            public string usri1_home_dir;
-            public string usri1_comment;
-            public int usri1_flags;
-            public string usri1_script_path;
-        }
-
-        [DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
-        public static extern int NetUserEnum(string servername, int level, int filter, out IntPtr bufptr, int prefmaxlen, out int entriesread, out int totalentries, out int resume_handle);
-
-        [DllImport("netapi32.dll")]
-        public static extern int NetApiBufferFree(IntPtr Buffer);
-    }
-}
+// The older clients name netapi32's account calls NetworkAPI: they are the shared Valtedor core's
+// NetUserService (008_UI/src/Valtedor/Native/Methods/NetUserService.cs, linked into these programs).
+global using NetworkAPI = Valtedor.Native.Methods.NetUserService;

@@ -4,11 +4,15 @@ using System.Runtime.InteropServices;
 namespace Valtedor.Native.Methods
 {
     /// <summary>
-    /// netapi32 calls that list the local accounts with their privilege level (level 1 entries).
+    /// netapi32 calls that list the local accounts with their privilege level (level 1 entries);
+    /// the older clients call it NetworkAPI.
     /// </summary>
     public static class NetUserService
     {
         public const int FILTER_NORMAL_ACCOUNT = 2;
+        public const int USER_PRIV_GUEST = 0;
+        public const int USER_PRIV_USER = 1;
+        public const int USER_PRIV_ADMIN = 2;
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         public struct USER_INFO_1
