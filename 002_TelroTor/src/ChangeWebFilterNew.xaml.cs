@@ -33,27 +33,25 @@ namespace TelroTor
         DateTime lastActivityTime;
 
         /// <summary>
-        /// Returns the text before the first occurrence of pos. When pos is missing, or sits at
-        /// index 0, the result is "" and not the whole input. Callers that parse thumbnail colours
-        /// depend on that "" result.
+        /// Returns the text before the first occurrence of pos. When pos is missing, the result
+        /// is "" and not the whole input.
         /// </summary>
         public string before(string input, string pos)
         {
             int pp = input.IndexOf(pos);
-            if (pp == -1 || pp == 0)
+            if (pp == -1)
                 return "";
             return input.Substring(0, pp);
         }
 
         /// <summary>
-        /// Returns the text after the first occurrence of pos. When pos is missing, or the match is
-        /// at index 0, the result is "". So after("(12,34)", "(") gives "" and not "12,34)",
-        /// because the match is at the very start.
+        /// Returns the text after the first occurrence of pos. When pos is missing, the result is
+        /// "". So after("(12,34)", "(") gives "12,34)".
         /// </summary>
         public string after(string input, string pos)
         {
             int pp = input.IndexOf(pos);
-            if (pp == -1 || pp == 0)
+            if (pp == -1)
                 return "";
             return input.Substring(pp + pos.Length);
         }
@@ -332,9 +330,6 @@ namespace TelroTor
                         if (selectedThumbnail.Contains("bg_color"))
                         {
                             var value = after(selectedThumbnail, "bg_color");
-                            // after() returns "" when "(" comes directly after "bg_color", which
-                            // it does in the expected format. The extraction therefore depends on
-                            // the exact spacing or characters in the stored thumbnail text.
                             value = after(value, "(");
                             value = before(value, ")");
                             String colorStringInHexFormat = "#FF";

@@ -28,14 +28,12 @@ namespace TelroTor
 
         /// <summary>
         /// Returns the text before the first occurrence of pos. It returns an empty string when pos
-        /// is missing or sits at the very start.
+        /// is missing.
         /// </summary>
         public string before(string input, string pos)
         {
             int index = input.IndexOf(pos);
             if (index == -1)
-                return "";
-            else if (index == 0)
                 return "";
             else
                 return input.Substring(0, index);
@@ -43,14 +41,12 @@ namespace TelroTor
 
         /// <summary>
         /// Returns the text after the first occurrence of pos. As with before, it returns an empty
-        /// string when pos is missing or at index 0.
+        /// string when pos is missing.
         /// </summary>
         public string after(string input, string pos)
         {
             int index = input.IndexOf(pos);
             if (index == -1)
-                return "";
-            else if (index == 0)
                 return "";
             else
                 return input.Substring(index + pos.Length);

@@ -75,10 +75,8 @@ namespace TelroTor
                     for (i = 0; i < entriesread; i++)
                     {
                         userlist[i] = (NetworkAPI.USER_INFO_1)Marshal.PtrToStructure(temp, typeof(NetworkAPI.USER_INFO_1));
-                        // Advances by one struct size per entry. The (int) cast truncates the
-                        // pointer on a 64-bit process, so this arithmetic assumes a 32-bit address
-                        // space.
-                        temp = (IntPtr)((int)temp + Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
+                        // Advances by one struct size per entry.
+                        temp = IntPtr.Add(temp, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
                     }
                     // The unmanaged buffer is freed only when entriesread > 0. Each copied
                     // struct's string fields are marshaled into managed strings before this point.

@@ -215,7 +215,7 @@ namespace TelroTor
                     {
                         users[i] = (NetworkAPI.USER_INFO_1)Marshal.PtrToStructure(iter, typeof(NetworkAPI.USER_INFO_1));
                         // Moves the pointer one USER_INFO_1 struct ahead in the returned array.
-                        iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
+                        iter = IntPtr.Add(iter, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
                     }
                     NetworkAPI.NetApiBufferFree(buffer);
                 }

@@ -31,7 +31,7 @@ namespace Suite.Tests.TelroTor
 
                 Assert.Equal(1, Run(new Client.CheckInCommand()).getStatus());
                 Assert.True(standIn.Service.State.CheckedIn);
-                Assert.Equal("101,Anna,9,5,;102,Ben,12,6,;", Run(new Client.ChildListCommand()).getArgumentForIndex("ChildList"));
+                Assert.Equal("101,Anna,9,5,;102,Ben,12,6,bg_color(255,0,16)text_color(255,255,255);", Run(new Client.ChildListCommand()).getArgumentForIndex("ChildList"));
 
                 // The service sends no reply to the app blocker codes; the next reply shows they were read.
                 Run(new Client.EnableAppBlockerCommand());

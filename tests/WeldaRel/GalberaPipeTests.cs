@@ -48,7 +48,7 @@ namespace Suite.Tests.WeldaRel
         public void ChildListAndUserMapReadBackWhatWasSet()
         {
             LogIn();
-            Assert.Equal("101::Anna::9::5::;102::Ben::12::6::;", Run(new ChildListCommand()).getArgumentForIndex("ChildList"));
+            Assert.Equal("101::Anna::9::5::;102::Ben::12::6::bg_color(255,0,16)text_color(255,255,255);", Run(new ChildListCommand()).getArgumentForIndex("ChildList"));
             CommandResponse set = Run(new SetSysElranexUserMapCommand(), "UserMap", "S-1-5-21-1000-1001,102;");
             Assert.Equal(("Success", 1), (set.getArgumentForIndex("Status"), set.getStatus()));
             Assert.Contains("S-1-5-21-1000-1001,102;", Run(new GetSysElranexUserMapCommand()).getArgumentForIndex("UserMap"));

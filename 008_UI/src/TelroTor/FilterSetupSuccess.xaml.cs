@@ -26,26 +26,26 @@ namespace TelroTor
         DateTime lastActivityTime;
 
         /// <summary>
-        /// Returns the text before the first pos. Returns "" when pos is missing or at index 0, so
+        /// Returns the text before the first pos. Returns "" when pos is missing, so
         /// before("12,34", ",") is "12".
         /// </summary>
         public string before(string input, string pos)
         {
             int position = input.IndexOf(pos);
-            if ((position == -1) || (position == 0))
+            if (position == -1)
             {
                 return "";
             }
             return input.Substring(0, position);
         }
         /// <summary>
-        /// Returns the text after the first pos. Returns "" when pos is missing or at index 0, so
-        /// after("(1,2,3)", "(") is "" rather than "1,2,3)".
+        /// Returns the text after the first pos. Returns "" when pos is missing, so
+        /// after("(1,2,3)", "(") is "1,2,3)".
         /// </summary>
         public string after(string input, string pos)
         {
             int position = input.IndexOf(pos);
-            if ((position == -1) || (position == 0))
+            if (position == -1)
             {
                 return "";
             }

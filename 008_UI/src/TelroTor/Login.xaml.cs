@@ -81,7 +81,7 @@ namespace TelroTor
                         File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() " + us4[i].usri1_name.ToString()+Environment.NewLine);
                         // Moves to the next USER_INFO_1 record. Records are packed one after
                         // another, each one struct-size long.
-                        iter1 = (IntPtr)((int)iter1 + (Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1))));
+                        iter1 = IntPtr.Add(iter1, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
                     }
                     NetworkAPI.NetApiBufferFree(UsListPtr);
                 }

@@ -224,7 +224,7 @@ namespace TelroTor
                     {
                         arrUserInfo[i] = (NetworkAPI.USER_INFO_1)Marshal.PtrToStructure(iter, typeof(NetworkAPI.USER_INFO_1));
                         // Entries are packed back to back, each sizeof(USER_INFO_1) bytes apart.
-                        iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
+                        iter = IntPtr.Add(iter, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
                     }
                     // The buffer is released only when at least one entry was read.
                     NetworkAPI.NetApiBufferFree(ptrInfo);
