@@ -1,9 +1,11 @@
 extern alias GalberaNotifier005;
 
 using System;
+using System.IO;
 using System.IO.Pipes;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using GalberaNotifier005::SynoTec;
 using Xunit;
@@ -66,6 +68,27 @@ namespace Suite.Tests.GalberaNotifier
             Command command = Pushed("1024;Title,Happiness Question Alert;Notification,tok::c1::Ben::q1::Did I read, today?::900;");
             Assert.IsType<ShowNotificationCommand>(command);
             Assert.Equal(("Happiness Question Alert", "tok::c1::Ben::q1::Did I read, today?::900"), (command.getArgumentForIndex("Title"), command.getArgumentForIndex("Notification")));
+        }
+
+        /// <summary>A click on the happiness question's toast starts HappinessQuestion.exe beside the notifier with the notification.</summary>
+        [Fact]
+        public void ToastClickOnHappinessQuestionStartsHappinessQuestion()
+        {
+            string exe = Path.Combine(AppContext.BaseDirectory, "HappinessQuestion.exe"), started = exe + ".args";
+            File.WriteAllText(exe, "#!/bin/sh\nprintf '%s' \"$*\" > \"" + started + ".tmp\" && mv \"" + started + ".tmp\" \"" + started + "\"\n");
+            File.SetUnixFileMode(exe, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            try
+            {
+                var command = Assert.IsType<ShowNotificationCommand>(Pushed("1024;Title,Happiness Question Alert;Notification,tok::c1::Ben::q1::Did I read?::900;"));
+                command.toastClicked(GalberaNotifier005::BelroDor.Win10.NotificationType.HappinessQuestion);
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(started), 10000));
+                Assert.Equal("tok::c1::Ben::q1::Did I read?::900", File.ReadAllText(started));
+            }
+            finally
+            {
+                File.Delete(exe);
+                File.Delete(started);
+            }
         }
 
         [Fact]

@@ -35,6 +35,8 @@ namespace SynoTec
 
             if (e.Args.Contains("-ToastActivated"))
             {
+                // Started by Windows only for a toast click: NotificationManager acts on it and
+                // then ends this process.
             }
             else
             {

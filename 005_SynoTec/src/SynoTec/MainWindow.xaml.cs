@@ -454,7 +454,7 @@ namespace SynoTec
         {
             try
             {
-                Process.Start("https://www.product.example/support");
+                Process.Start(new ProcessStartInfo("https://www.product.example/support") { UseShellExecute = true });
             }
             catch (System.Exception ex)
             {
@@ -465,7 +465,7 @@ namespace SynoTec
         {
             try
             {
-                Process.Start("https://www.product.example/support");
+                Process.Start(new ProcessStartInfo("https://www.product.example/support") { UseShellExecute = true });
             }
             catch (System.Exception ex)
             {

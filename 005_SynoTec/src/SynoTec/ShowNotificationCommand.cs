@@ -143,6 +143,28 @@ namespace SynoTec
             return true;
         }
 
+        /// <summary>
+        /// A click on the toast of this notification: does what a click on its balloon does.
+        /// </summary>
+        public void toastClicked(BelroDor.Win10.NotificationType type)
+        {
+            switch (type)
+            {
+                case BelroDor.Win10.NotificationType.AppUpdate:
+                    lastMessage = 1;
+                    notifyIcon_Update_BalloonTipClicked(null, EventArgs.Empty);
+                    break;
+                case BelroDor.Win10.NotificationType.NewTask:
+                    lastMessage = 2;
+                    notifyIcon_NewTask_BalloonTipClicked(null, EventArgs.Empty);
+                    break;
+                case BelroDor.Win10.NotificationType.HappinessQuestion:
+                    lastMessage = 3;
+                    notifyIcon_Happiness_BalloonTipClicked(null, EventArgs.Empty);
+                    break;
+            }
+        }
+
         public void notifyIcon_BalloonTipClosed(object sender, EventArgs e, NotifyIcon nIcon)
         {
             try

@@ -27,6 +27,26 @@ namespace BelroDor.Win10
         public void registerForNotifications(string appId)
         {
             applicationId = appId;
+            ToastNotificationManagerCompat.OnActivated += onActivated;
+        }
+
+        /// <summary>
+        /// A click on a toast does what a click on the balloon of the same notification does. A
+        /// process that Windows started only for the click (-ToastActivated) ends once it has acted.
+        /// </summary>
+        private void onActivated(ToastNotificationActivatedEventArgsCompat e)
+        {
+            ToastArguments args = ToastArguments.Parse(e.Argument);
+            SynoTec.ShowNotificationCommand command = new SynoTec.ShowNotificationCommand();
+            foreach (var arg in args)
+            {
+                command.setArgument(arg.Key, arg.Value);
+            }
+            command.toastClicked((NotificationType)args.GetInt("type"));
+            if (ToastNotificationManagerCompat.WasCurrentProcessToastActivated())
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(() => System.Windows.Application.Current.Shutdown());
+            }
         }
 
         public bool showNotification(Notification notification)
