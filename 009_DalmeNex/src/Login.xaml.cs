@@ -265,7 +265,7 @@ namespace DalmeNex
             valtedorInit.setClientID("YOUR_CLIENT_ID");
             valtedorInit.setClientKey("YOUR_CLIENT_KEY");
             valtedorInit.setClientVersion("1.0");
-            valtedorInit.setServerUrl("https://api.service.example/api/");
+            valtedorInit.setServerUrl(Environment.GetEnvironmentVariable("VALTEDOR_SERVER_URL") ?? "https://api.service.example/api/");
             File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Valtedor init success" + Environment.NewLine);
             Valtedor.ValtedorAuthentication valtedorAuthtn = new Valtedor.ValtedorAuthentication();
             ValtedorWebApiRequest.user configInitUser = new ValtedorWebApiRequest.user();

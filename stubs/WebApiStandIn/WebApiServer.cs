@@ -3,7 +3,8 @@
 // state in memory, starting from webapi-data.xml: accounts with their child profiles, log-in with
 // the MD5 of the password, session tokens ("001" for a wrong or missing one), and every list a call
 // stores (profiles, devices, overrides, time limits, integrations and user maps ...) is what a
-// later call reads. Subscription calls answer as for an account with no paid order.
+// later call reads. Subscription calls answer as for an account with no paid order. A plain GET
+// serves the older clients' update check: UpdateInfo.meta and placeholder installers (see Get).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,7 +55,13 @@ namespace WebApiStandIn
                 account.Profiles.AddRange(a.Elements("profile").Select(p => new XElement(p)));
                 accounts.Add(account);
             }
-            listener.Prefixes.Add(Url);
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            // The update check's URLs name hosts on port 80, which the Windows hosts file maps here.
+            if (port == 80)
+            {
+                foreach (XElement host in catalogue.Element("update").Elements("host"))
+                    listener.Prefixes.Add("http://" + (string)host + "/");
+            }
         }
 
         public WebApiServer Start()
@@ -76,6 +83,11 @@ namespace WebApiStandIn
                 HttpListenerContext context;
                 try { context = await listener.GetContextAsync(); }
                 catch (Exception) { return; }
+                if (context.Request.HttpMethod == "GET")
+                {
+                    Get(context);
+                    continue;
+                }
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 XElement reply;
                 try
@@ -93,6 +105,27 @@ namespace WebApiStandIn
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
             }
+        }
+
+        /// <summary>
+        /// A path ending in UpdateInfo.meta gets the update entry as the older clients read it, one
+        /// "Name: value" a line; a download URL of that entry gets a placeholder, not an installer.
+        /// </summary>
+        void Get(HttpListenerContext context)
+        {
+            XElement update = catalogue.Element("update");
+            string path = context.Request.Url.AbsolutePath;
+            string[] downloads = update.Elements("downloadUrl").Select(u => (string)u).ToArray();
+            string text = null;
+            if (path.EndsWith("UpdateInfo.meta"))
+                text = "Version: " + (string)update.Element("version") + "\nVersionInfo: " + (string)update.Element("versionInfo") + "\nDownloadUrl: " + string.Join(",", downloads) + "\n";
+            else if (downloads.Any(u => new Uri(u).AbsolutePath == path))
+                text = "Placeholder of the web API stand-in, not a real installer.\n";
+            if (text == null)
+                context.Response.StatusCode = 404;
+            else
+                context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(text));
+            context.Response.Close();
         }
 
         static string Md5(string text)
