@@ -95,28 +95,128 @@ namespace ValtedorWebApiRequest
         public string organisationUnit;
     }
 
-    public class requestAccount { }
-    public class requestCaptcha { }
-    public class requestProfile { }
-    public class requestHash { }
-    public class requestRegions { }
+    public class requestAccount
+    {
+        public string email;
+        public string password;
+        public string newsletter;
+    }
+
+    public class requestCaptcha
+    {
+        public string id;
+        public string answer;
+    }
+
+    public class requestProfile
+    {
+        public string id;
+        public string name;
+    }
+
+    public class requestHash
+    {
+        public string value;
+    }
+
+    public class requestRegions
+    {
+        public string region;
+    }
+
     public class requestOrder { }
     public class requestOrders { }
     public class card { }
-    public class category { }
-    public class requestFilterLevel { }
-    public class requestCategoryOverride { }
-    public class requestTimeZone { }
-    public class requestTimeLimit { }
-    public class urlOverride { }
-    public class requestWhitelistOnly { }
-    public class phraseOverride { }
-    public class requestReportFilters { }
-    public class requestSort { }
-    public class requestRange { }
-    public class requestEmailReportConfig { }
-    public class requestReportNotification { }
-    public class requestUnblockRequestSetting { }
-    public class requestUnblockRequestFilters { }
-    public class requestUnblockRequest { }
+
+    public class category
+    {
+        public string id;
+    }
+
+    public class requestFilterLevel
+    {
+        public string id;
+    }
+
+    public class requestCategoryOverride
+    {
+        public string id;
+        public string blocked;
+    }
+
+    public class requestTimeZone
+    {
+        public string name;
+    }
+
+    public class requestTimeLimit
+    {
+        public string day;
+        public string start;
+        public string end;
+    }
+
+    public class urlOverride
+    {
+        public string id;
+        public string url;
+        public string allow;
+    }
+
+    public class requestWhitelistOnly
+    {
+        public string enabled;
+    }
+
+    public class phraseOverride
+    {
+        public string id;
+        public string phrase;
+    }
+
+    public class requestReportFilters
+    {
+        public string profileId;
+        public string from;
+        public string to;
+    }
+
+    public class requestSort
+    {
+        public string field;
+        public string order;
+    }
+
+    public class requestRange
+    {
+        public string start;
+        public string count;
+    }
+
+    public class requestEmailReportConfig
+    {
+        public string frequency;
+        public string type;
+    }
+
+    public class requestReportNotification
+    {
+        public string enabled;
+    }
+
+    public class requestUnblockRequestSetting
+    {
+        public string enabled;
+    }
+
+    public class requestUnblockRequestFilters
+    {
+        public string status;
+    }
+
+    public class requestUnblockRequest
+    {
+        public string id;
+        public string status;
+    }
 }

@@ -119,33 +119,171 @@ namespace ValtedorWebApiResponse
     }
 
     public class responseSystem { }
-    public class responseCaptcha { }
-    public class responseProfile { }
-    public class responseAccount { }
-    public class responseDevice { }
-    public class token { }
-    public class responseRegion { }
+
+    public class responseCaptcha
+    {
+        public string id;
+        public string image;
+    }
+
+    public class responseProfile
+    {
+        public string id;
+        public string name;
+    }
+
+    public class responseAccount
+    {
+        public string email;
+        public string newsletter;
+    }
+
+    public class responseDevice
+    {
+        public string id;
+    }
+
+    public class token
+    {
+        public string profileId;
+        public string value;
+    }
+
+    public class responseRegion
+    {
+        public string id;
+        public string server;
+    }
+
     public class responseOrder { }
-    public class responseDeviceType { }
-    public class responseSubscriptionType { }
+
+    public class responseDeviceType
+    {
+        public string id;
+    }
+
+    public class responseSubscriptionType
+    {
+        public string id;
+    }
+
     public class responseAmount { }
     public class responseAmountDetails { }
-    public class responseReport { }
-    public class responseGraph { }
-    public class responseDownloadReport { }
-    public class responseReportFrequency { }
-    public class responseReportType { }
-    public class responseEmailReportConfig { }
-    public class responseReportSummary { }
-    public class responseCategory { }
-    public class responseFilterLevel { }
-    public class responseCategoryOverride { }
-    public class responseTimeZone { }
-    public class responseTimeLimit { }
-    public class responseUrlOverride { }
-    public class responseWhitelistOnly { }
-    public class responsePhraseOverride { }
-    public class responseUnblockRequestSummary { }
-    public class responseUnblockRequestSetting { }
-    public class responseUnblockRequest { }
+
+    public class responseReport
+    {
+        public string profileId;
+        public string date;
+        public string url;
+        public string category;
+        public string blocked;
+    }
+
+    /// <summary>
+    /// The reports per day: one point a date.
+    /// </summary>
+    public class responseGraph
+    {
+        [XmlArrayItem("point")]
+        public responseGraphPoint[] points;
+    }
+
+    public class responseGraphPoint
+    {
+        public string date;
+        public string count;
+    }
+
+    public class responseDownloadReport
+    {
+        public string url;
+    }
+
+    public class responseReportFrequency
+    {
+        public string id;
+    }
+
+    public class responseReportType
+    {
+        public string id;
+    }
+
+    public class responseEmailReportConfig
+    {
+        public string frequency;
+        public string type;
+    }
+
+    public class responseReportSummary
+    {
+        public string allowed;
+        public string blocked;
+    }
+
+    public class responseCategory
+    {
+        public string id;
+        public string name;
+    }
+
+    public class responseFilterLevel
+    {
+        public string id;
+        public string name;
+    }
+
+    public class responseCategoryOverride
+    {
+        public string id;
+        public string blocked;
+    }
+
+    public class responseTimeZone
+    {
+        public string name;
+    }
+
+    public class responseTimeLimit
+    {
+        public string day;
+        public string start;
+        public string end;
+    }
+
+    public class responseUrlOverride
+    {
+        public string id;
+        public string url;
+        public string allow;
+    }
+
+    public class responseWhitelistOnly
+    {
+        public string enabled;
+    }
+
+    public class responsePhraseOverride
+    {
+        public string id;
+        public string phrase;
+    }
+
+    public class responseUnblockRequestSummary
+    {
+        public string pending;
+    }
+
+    public class responseUnblockRequestSetting
+    {
+        public string enabled;
+    }
+
+    public class responseUnblockRequest
+    {
+        public string id;
+        public string profileId;
+        public string url;
+        public string status;
+    }
 }

@@ -159,7 +159,6 @@ namespace FilterServiceStandIn
                 case 521:
                     return state.Version;
                 case 522:
-                    state.Versions = fields.Take(3).ToArray();
                     return "Success";
                 case 523:
                     return state.UpdateInfo.CurrentVersion + "::" + state.UpdateInfo.LatestVersion + "::" + state.UpdateInfo.DownloadUrl + "::";

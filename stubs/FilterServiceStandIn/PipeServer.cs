@@ -69,19 +69,5 @@ namespace FilterServiceStandIn
             catch (EndOfStreamException) { return null; }
             return data;
         }
-
-        /// <summary>Reads the ASCII text up to "\r\n" (the decimal length of a frame); null at the end of the stream.</summary>
-        public static string ReadLine(Stream pipe)
-        {
-            List<byte> line = new List<byte>();
-            int b;
-            while ((b = pipe.ReadByte()) != -1)
-            {
-                if (b == '\n' && line.Count > 0 && line[line.Count - 1] == '\r')
-                    return System.Text.Encoding.ASCII.GetString(line.ToArray(), 0, line.Count - 1);
-                line.Add((byte)b);
-            }
-            return null;
-        }
     }
 }

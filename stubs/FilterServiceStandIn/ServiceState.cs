@@ -56,7 +56,6 @@ namespace FilterServiceStandIn
         public bool CheckedIn, TokenUpdated, UninstallAuthorised, AppBlockerEnabled;
         public Dictionary<string, string> UserMap = new Dictionary<string, string>();
         public Dictionary<string, string> BlockedApps = new Dictionary<string, string>();
-        public string[] Versions;
         public int ParentModeType;
         public long ParentModeEndTime;
         public List<string> LaunchedUrls = new List<string>();

@@ -1,9 +1,11 @@
 // Stand-in for the product's web API (not the real service): a small HTTP server on 127.0.0.1 that
 // answers the XML calls the 007 library posts to "<server url><group>/<method>". It keeps its
-// state in memory, starting from webapi-data.xml: accounts with their child profiles, log-in with
-// the MD5 of the password, session tokens ("001" for a wrong or missing one), and every list a call
-// stores (profiles, devices, overrides, time limits, integrations and user maps ...) is what a
-// later call reads. Subscription calls answer as for an account with no paid order. A plain GET
+// state in memory, starting from webapi-data.xml: accounts with their child profiles, reports and
+// unblock requests, and the catalogue lists. Log-in takes the MD5 of the password, session tokens
+// give "001" when wrong or missing, and every list a call stores (accounts, profiles, devices,
+// per-profile filter settings, integrations and user maps ...) is what a later call reads. A
+// device's hash is the MD5 of its two signatures; its MDM profile is the one it last got a token
+// for. Subscription calls answer as for an account with no paid order. A plain GET
 // serves the older clients' update check: UpdateInfo.meta and placeholder installers (see Get).
 using System;
 using System.Collections.Generic;
@@ -53,6 +55,8 @@ namespace WebApiStandIn
             {
                 Account account = new Account { Email = (string)a.Attribute("email"), PasswordMd5 = Md5((string)a.Attribute("password")) };
                 account.Profiles.AddRange(a.Elements("profile").Select(p => new XElement(p)));
+                account.Lists["reports"] = a.Elements("report").Select(r => new XElement(r)).ToList();
+                account.Lists["unblockRequests"] = a.Elements("unblockRequest").Select(r => new XElement(r)).ToList();
                 accounts.Add(account);
             }
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -172,6 +176,29 @@ namespace WebApiStandIn
             return copy;
         }
 
+        IEnumerable<XElement> Categories()
+        {
+            return catalogue.Element("categories").Elements("category");
+        }
+
+        /// <summary>The account's reports that the call's filters select: profile, and dates from and to (inclusive).</summary>
+        IEnumerable<XElement> Reports(Account account, XElement req)
+        {
+            XElement filters = req.Element("reportFilters");
+            string profileId = (string)filters?.Element("profileId"), from = (string)filters?.Element("from"), to = (string)filters?.Element("to");
+            return List(account, "reports").Where(r => (profileId == null || (string)r.Element("profileId") == profileId)
+                && (from == null || string.CompareOrdinal((string)r.Element("date"), from) >= 0)
+                && (to == null || string.CompareOrdinal((string)r.Element("date"), to) <= 0));
+        }
+
+        /// <summary>The call's range: count items from start.</summary>
+        static IEnumerable<XElement> Range(IEnumerable<XElement> items, XElement req)
+        {
+            XElement range = req.Element("range");
+            items = items.Skip((int?)range?.Element("start") ?? 0);
+            return range?.Element("count") == null ? items : items.Take((int)range.Element("count"));
+        }
+
         List<XElement> List(Account account, string key)
         {
             if (!account.Lists.TryGetValue(key, out List<XElement> list))
@@ -184,7 +211,11 @@ namespace WebApiStandIn
         {
             if (api == "user/createUser")
             {
-                Account created = new Account { Email = (string)req.Element("account")?.Element("user")?.Element("email") ?? "user" + NewId() + "@example.com" };
+                XElement sent = req.Element("account");
+                if (accounts.Any(a => string.Equals(a.Email, (string)sent?.Element("email"), StringComparison.OrdinalIgnoreCase)))
+                    return Status("002", "Email already registered");
+                Account created = new Account { Email = (string)sent?.Element("email"), PasswordMd5 = (string)sent?.Element("password") };
+                created.Values["newsletter"] = new XElement("newsletter", (string)sent?.Element("newsletter"));
                 accounts.Add(created);
                 return Ok(new XElement("session", new XElement("token", NewSession(created))), new XElement("system"));
             }
@@ -197,6 +228,13 @@ namespace WebApiStandIn
                     return Status("002", "Invalid email or password");
                 return Ok(new XElement("session", new XElement("token", NewSession(known))));
             }
+            // For a parent who cannot log in: no session.
+            if (api == "user/resetPasswordRequest")
+            {
+                if (!accounts.Any(a => string.Equals(a.Email, (string)req.Element("user")?.Element("email"), StringComparison.OrdinalIgnoreCase)))
+                    return Status("002", "Unknown email");
+                return Ok();
+            }
             string token = (string)req.Element("session")?.Element("token");
             if (token == null || !sessions.TryGetValue(token, out Account account))
                 return Status("001", "Session expired");
@@ -207,11 +245,13 @@ namespace WebApiStandIn
             switch (api)
             {
                 case "user/requestAccountCaptcha":
-                    return Ok(new XElement("captcha", new XElement("id", NewId())));
-                case "user/createProfile":
                     {
                         string id = NewId();
-                        XElement profile = new XElement("profile", new XElement("id", id), new XElement("name", (string)req.Element("profile")?.Element("name") ?? "Child " + id));
+                        return Ok(new XElement("captcha", new XElement("id", id), new XElement("image", Convert.ToBase64String(Encoding.ASCII.GetBytes(id)))));
+                    }
+                case "user/createProfile":
+                    {
+                        XElement profile = new XElement("profile", new XElement("id", NewId()), new XElement("name", (string)req.Element("profile")?.Element("name")));
                         account.Profiles.Add(profile);
                         return Ok(new XElement(profile));
                     }
@@ -230,14 +270,13 @@ namespace WebApiStandIn
                 case "user/listAllProfiles":
                     return Ok(Wrap("profiles", account.Profiles));
                 case "user/receiveNewsLetter":
-                    account.Values["newsletter"] = new XElement("newsletter", true);
-                    return Ok();
-                case "user/resetPasswordRequest":
-                    if (!accounts.Any(a => string.Equals(a.Email, (string)req.Element("user")?.Element("email"), StringComparison.OrdinalIgnoreCase)))
-                        return Status("002", "Unknown email");
+                    account.Values["newsletter"] = new XElement("newsletter", (string)req.Element("account")?.Element("newsletter"));
                     return Ok();
                 case "user/getAccountInfo":
-                    return Ok(new XElement("account", new XElement("email", account.Email)));
+                    {
+                        account.Values.TryGetValue("newsletter", out XElement newsletter);
+                        return Ok(new XElement("account", new XElement("email", account.Email), newsletter == null ? null : new XElement(newsletter)));
+                    }
 
                 case "device/registerDevice":
                     {
@@ -247,21 +286,45 @@ namespace WebApiStandIn
                         return Ok(new XElement(device));
                     }
                 case "device/getMDMProfileForHash":
-                    return Status("002", "No profile for this hash");
+                    {
+                        XElement device = List(account, "devices").FirstOrDefault(d => Md5((string)d.Element("signature1") + (string)d.Element("signature2")) == (string)req.Element("hash")?.Element("value"));
+                        XElement profile = account.Profiles.FirstOrDefault(p => device != null && (string)p.Element("id") == (string)device.Element("profileId"));
+                        if (profile == null)
+                            return Status("002", "No profile for this hash");
+                        return Ok(new XElement(profile));
+                    }
                 case "device/getTokenForDevice":
-                    return Ok(new XElement("tokens", new XElement("token", new XElement("value", NewSession(account)))));
+                    {
+                        string profileId = (string)req.Element("profile")?.Element("id");
+                        XElement sent = req.Element("device");
+                        List(account, "devices").FirstOrDefault(d => (string)d.Element("signature1") == (string)sent?.Element("signature1") && (string)d.Element("signature2") == (string)sent?.Element("signature2"))
+                            ?.SetElementValue("profileId", profileId);
+                        return Ok(new XElement("tokens", new XElement("token", new XElement("profileId", profileId), new XElement("value", NewSession(account)))));
+                    }
                 case "device/getServerList":
-                    return Ok(CatalogueList("regions"));
+                    {
+                        string region = (string)req.Element("regions")?.Element("region");
+                        return Ok(Wrap("regions", catalogue.Element("regions").Elements().Where(r => region == null || (string)r.Element("id") == region)));
+                    }
                 case "device/lockDeviceToApp":
                 case "device/unlockDeviceFromApp":
                     account.Values["deviceLock"] = new XElement("locked", method == "lockDeviceToApp");
                     return Ok();
 
                 case "filterconfig/listTopLevelCategories":
+                    return Ok(Wrap("categories", Categories().Where(c => c.Attribute("parent") == null)));
                 case "filterconfig/listAllCategories":
-                case "filterconfig/listSubCategories":
-                case "filterconfig/listBlockedCategoriesForFilterLevel":
                     return Ok(CatalogueList("categories"));
+                case "filterconfig/listSubCategories":
+                    return Ok(Wrap("categories", Categories().Where(c => (string)c.Attribute("parent") == (string)req.Element("category")?.Element("id"))));
+                case "filterconfig/listBlockedCategoriesForFilterLevel":
+                    {
+                        XElement level = catalogue.Element("filterLevels").Elements().FirstOrDefault(l => (string)l.Element("id") == (string)req.Element("filterLevel")?.Element("id"));
+                        if (level == null)
+                            return Status("002", "No such filter level");
+                        string[] blocked = ((string)level.Attribute("blocked")).Split(' ');
+                        return Ok(Wrap("categories", Categories().Where(c => blocked.Contains((string)c.Element("id")))));
+                    }
                 case "filterconfig/listFilterLevels":
                     return Ok(CatalogueList("filterLevels"));
                 case "filterconfig/setCategoryOverridesForProfile":
@@ -324,11 +387,20 @@ namespace WebApiStandIn
                     }
 
                 case "reports/listAllReports":
-                    return Ok(Wrap("reports", List(account, "reports")));
+                    {
+                        IEnumerable<XElement> reports = Reports(account, req);
+                        string field = (string)req.Element("sort")?.Element("field");
+                        if (field != null)
+                            reports = (string)req.Element("sort").Element("order") == "desc"
+                                ? reports.OrderByDescending(r => (string)r.Element(field), StringComparer.Ordinal)
+                                : reports.OrderBy(r => (string)r.Element(field), StringComparer.Ordinal);
+                        return Ok(Wrap("reports", Range(reports, req)));
+                    }
                 case "reports/getUsageGraph":
-                    return Ok(new XElement("graph"));
+                    return Ok(new XElement("graph", new XElement("points", Reports(account, req).GroupBy(r => (string)r.Element("date")).OrderBy(g => g.Key, StringComparer.Ordinal)
+                        .Select(g => new XElement("point", new XElement("date", g.Key), new XElement("count", g.Count()))))));
                 case "reports/requestDownloadableReport":
-                    account.Values["downloadReport"] = new XElement("downloadReport", new XElement("id", NewId()));
+                    account.Values["downloadReport"] = new XElement("downloadReport", new XElement("url", Url + "reports/download/" + NewId()));
                     return Ok();
                 case "reports/getDownloadableReport":
                     if (!account.Values.TryGetValue("downloadReport", out XElement report))
@@ -353,7 +425,11 @@ namespace WebApiStandIn
                         return Status("002", "No email report config");
                     return Ok();
                 case "reports/getReportSummary":
-                    return Ok(new XElement("reportSummary", new XElement("reports", List(account, "reports").Count)));
+                    {
+                        List<XElement> reports = Reports(account, req).ToList();
+                        int blocked = reports.Count(r => (bool)r.Element("blocked"));
+                        return Ok(new XElement("reportSummary", new XElement("allowed", reports.Count - blocked), new XElement("blocked", blocked)));
+                    }
                 case "reports/updateReportNotification":
                     account.Values["reportNotification"] = new XElement(req.Element("reportNotification"));
                     return Ok();
@@ -373,7 +449,7 @@ namespace WebApiStandIn
                     return Ok(new XElement("amount", new XElement("total", "0.00")), new XElement("amountDetails"));
 
                 case "request_list/getUnblockRequestSummary":
-                    return Ok(new XElement("unblockRequestSummary", new XElement("pending", List(account, "unblockRequests").Count)));
+                    return Ok(new XElement("unblockRequestSummary", new XElement("pending", List(account, "unblockRequests").Count(u => (string)u.Element("status") == "pending"))));
                 case "request_list/getUnblockRequestSettings":
                     account.Values.TryGetValue("unblockRequestSetting", out XElement setting);
                     return Ok(new XElement(setting ?? new XElement("unblockRequestSetting")));
@@ -381,9 +457,18 @@ namespace WebApiStandIn
                     account.Values["unblockRequestSetting"] = new XElement(req.Element("unblockRequestSetting"));
                     return Ok();
                 case "request_list/listAllUnblockRequests":
-                    return Ok(Wrap("unblockRequests", List(account, "unblockRequests")));
+                    {
+                        string status = (string)req.Element("unblockRequestFilters")?.Element("status");
+                        return Ok(Wrap("unblockRequests", Range(List(account, "unblockRequests").Where(u => status == null || (string)u.Element("status") == status), req)));
+                    }
                 case "request_list/updateUnblockRequest":
-                    return Status("002", "No such unblock request");
+                    {
+                        XElement unblockRequest = List(account, "unblockRequests").FirstOrDefault(u => (string)u.Element("id") == (string)req.Element("unblockRequest")?.Element("id"));
+                        if (unblockRequest == null)
+                            return Status("002", "No such unblock request");
+                        unblockRequest.SetElementValue("status", (string)req.Element("unblockRequest").Element("status"));
+                        return Ok();
+                    }
 
                 case "integration/requestIntegration":
                     {

@@ -46,26 +46,44 @@ namespace Suite.Tests.WebApi
             Assert.Equal(login.session.token, ValtedorUtility.getInstance.getToken());
 
             ValtedorUser valtedorUser = new ValtedorUser();
-            Assert.Equal("000", valtedorUser.getAccountInfo().getStatusCode());
-            Assert.Equal("000", valtedorUser.resetPasswordRequest(new user { email = "parent@example.com" }).getStatusCode());
+            Assert.Equal("parent@example.com", valtedorUser.getAccountInfo().account.email);
 
             LoginResponse refused = LogIn("wrong");
             Assert.NotEqual("000", refused.getStatusCode());
             Assert.Null(refused.session);
         }
 
+        /// <summary>A new parent signs up, can log in, and the same e-mail cannot sign up again; a reset needs no session.</summary>
         [Fact]
-        public void CreatedProfileIsListedWithTheAccountsChildren()
+        public void CreatedAccountCanLogIn()
+        {
+            ValtedorUtility.getInstance.setToken(null);
+            requestAccount account = new requestAccount { email = "new@example.com", password = ValtedorUtility.getInstance.doMd5Hash("fresh"), newsletter = "true" };
+            ValtedorUser valtedorUser = new ValtedorUser();
+            Assert.Equal("000", valtedorUser.resetPasswordRequest(new user { email = "parent@example.com" }).getStatusCode());
+            Assert.Equal("000", valtedorUser.createUser(account, new requestCaptcha(), new device()).getStatusCode());
+            Assert.NotEqual("000", valtedorUser.createUser(account, new requestCaptcha(), new device()).getStatusCode());
+
+            LoginResponse login = new ValtedorAuthentication().doLogin(new user { email = account.email, password = account.password }, new device());
+            Assert.Equal("000", login.getStatusCode());
+            Assert.Equal(("new@example.com", "true"), (valtedorUser.getAccountInfo().account.email, valtedorUser.getAccountInfo().account.newsletter));
+        }
+
+        [Fact]
+        public void ProfileIsCreatedWithANameRenamedAndDeletedById()
         {
             LogIn();
             ValtedorUser valtedorUser = new ValtedorUser();
-            int before = valtedorUser.listAllProfiles().profileslist.Length;
+            responseProfile created = valtedorUser.createProfile(new requestProfile { name = "Dora" }).profile;
+            Assert.Equal("Dora", created.name);
+            Assert.Contains(valtedorUser.listAllProfiles().profileslist, p => p.id == created.id && p.name == "Dora");
 
-            Assert.Equal("000", valtedorUser.createProfile(new requestProfile()).getStatusCode());
+            Assert.Equal("000", valtedorUser.updateProfile(new requestProfile { id = created.id, name = "Dorothy" }).getStatusCode());
+            Assert.Contains(valtedorUser.listAllProfiles().profileslist, p => p.id == created.id && p.name == "Dorothy");
 
-            ListAllProfilesResponse profiles = valtedorUser.listAllProfiles();
-            Assert.Equal(before + 1, profiles.profileslist.Length);
-            Assert.Contains(profiles.profileslist, p => p.name == "Anna" && p.id == "1");
+            Assert.Equal("000", valtedorUser.deleteProfile(new requestProfile { id = created.id }).getStatusCode());
+            Assert.DoesNotContain(valtedorUser.listAllProfiles().profileslist, p => p.id == created.id);
+            Assert.NotEqual("000", valtedorUser.deleteProfile(new requestProfile { id = created.id }).getStatusCode());
         }
 
         [Fact]
@@ -73,12 +91,15 @@ namespace Suite.Tests.WebApi
         {
             LogIn();
             ValtedorDeviceManagement devices = new ValtedorDeviceManagement();
-            RegisterDeviceResponse registered = devices.registerDevice(new device { signature1 = "aa", signature2 = "bb" });
+            device device = new device { signature1 = "aa", signature2 = "bb" };
+            RegisterDeviceResponse registered = devices.registerDevice(device);
             Assert.Equal("000", registered.getStatusCode());
-            Assert.NotNull(registered.device);
-            Assert.Single(devices.getTokenForDevice(new device(), new requestProfile()).tokens);
-            Assert.NotEmpty(devices.getServerList(new requestRegions()).regions);
-            Assert.Equal("000", devices.lockDeviceToApp(new device()).getStatusCode());
+            Assert.NotNull(registered.device.id);
+            token token = Assert.Single(devices.getTokenForDevice(device, new requestProfile { id = "2" }).tokens);
+            Assert.Equal("2", token.profileId);
+            Assert.Equal("Ben", devices.getMDMProfileForHash(new requestHash { value = ValtedorUtility.getInstance.doMd5Hash("aabb") }).profile.name);
+            Assert.Equal("127.0.0.1", Assert.Single(devices.getServerList(new requestRegions { region = "eu" }).regions).server);
+            Assert.Equal("000", devices.lockDeviceToApp(device).getStatusCode());
         }
 
         [Fact]
@@ -86,21 +107,48 @@ namespace Suite.Tests.WebApi
         {
             LogIn();
             ValtedorFilterConfiguration filter = new ValtedorFilterConfiguration();
-            requestProfile profile = new requestProfile();
-            Assert.NotEmpty(filter.listAllCategories().categories);
+            requestProfile profile = new requestProfile { id = "1" };
+            Assert.Equal(new[] { "Chat" }, filter.listSubCategories(new category { id = "3" }).categories.Select(c => c.name));
+            Assert.Equal(new[] { "1", "2" }, filter.listBlockedCategoriesForFilterLevel(new requestFilterLevel { id = "2" }).categories.Select(c => c.id));
 
-            Assert.Equal("000", filter.setTimeZoneForProfile(profile, new requestTimeZone()).getStatusCode());
-            Assert.NotNull(filter.getTimeZoneForProfile(profile).timezone);
+            Assert.Equal("000", filter.setTimeZoneForProfile(profile, new requestTimeZone { name = "Europe/Vienna" }).getStatusCode());
+            Assert.Equal("Europe/Vienna", filter.getTimeZoneForProfile(profile).timezone.name);
 
-            int urls = filter.listUrlOverridesForProfile(profile).urlOverrides?.Length ?? 0;
-            Assert.Equal("000", filter.addUrlOverrideForProfile(profile, new urlOverride()).getStatusCode());
-            Assert.Equal(urls + 1, filter.listUrlOverridesForProfile(profile).urlOverrides.Length);
+            requestTimeLimit school = new requestTimeLimit { day = "monday", start = "08:00", end = "13:00" };
+            filter.addTimeLimitsForProfile(profile, new[] { school, new requestTimeLimit { day = "sunday", start = "10:00", end = "12:00" } });
+            Assert.Equal("000", filter.removeTimeLimitsForProfile(profile, new[] { school }).getStatusCode());
+            Assert.Equal("sunday", Assert.Single(filter.listTimeLimitsForProfile(profile).timelimits).day);
+        }
 
-            int limits = filter.listTimeLimitsForProfile(profile).timelimits?.Length ?? 0;
-            filter.addTimeLimitsForProfile(profile, new[] { new requestTimeLimit(), new requestTimeLimit() });
-            Assert.Equal(limits + 2, filter.listTimeLimitsForProfile(profile).timelimits.Length);
-            Assert.Equal("000", filter.removeTimeLimitsForProfile(profile, new[] { new requestTimeLimit() }).getStatusCode());
-            Assert.Equal(limits + 1, filter.listTimeLimitsForProfile(profile).timelimits.Length);
+        [Fact]
+        public void UrlOverridesAreKeptPerProfileAndRemovedById()
+        {
+            LogIn();
+            ValtedorFilterConfiguration filter = new ValtedorFilterConfiguration();
+            requestProfile anna = new requestProfile { id = "1" }, ben = new requestProfile { id = "2" };
+            responseUrlOverride games = filter.addUrlOverrideForProfile(anna, new urlOverride { url = "games.example", allow = "false" }).urlOverride;
+            filter.addUrlOverrideForProfile(anna, new urlOverride { url = "school.example", allow = "true" });
+            filter.addUrlOverrideForProfile(ben, new urlOverride { url = "news.example", allow = "true" });
+
+            Assert.Equal("000", filter.removeUrlOverridesForProfile(anna, new[] { new urlOverride { id = games.id } }).getStatusCode());
+            Assert.Equal(("school.example", "true"), filter.listUrlOverridesForProfile(anna).urlOverrides.Select(u => (u.url, u.allow)).Single());
+            Assert.Equal("news.example", Assert.Single(filter.listUrlOverridesForProfile(ben).urlOverrides).url);
+        }
+
+        /// <summary>Anna's reports: two on 2026-12-01 (one blocked), one on 2026-12-02.</summary>
+        [Fact]
+        public void ReportsAreListedByProfileAndSummed()
+        {
+            LogIn();
+            ValtedorReports reports = new ValtedorReports();
+            requestReportFilters anna = new requestReportFilters { profileId = "1" };
+            ListAllReportsResp listed = reports.listAllReports(anna, new requestSort { field = "date", order = "desc" }, new requestRange { start = "0", count = "2" });
+            Assert.Equal(new[] { "2026-12-02", "2026-12-01" }, listed.reports.Select(r => r.date));
+            Assert.All(listed.reports, r => Assert.Equal("1", r.profileId));
+
+            responseReportSummary summary = reports.getReportSummary(anna).reportSummary;
+            Assert.Equal(("2", "1"), (summary.allowed, summary.blocked));
+            Assert.Equal(new[] { ("2026-12-01", "2"), ("2026-12-02", "1") }, reports.getUsageGraph(anna).graph.points.Select(p => (p.date, p.count)));
         }
 
         [Fact]
@@ -108,13 +156,13 @@ namespace Suite.Tests.WebApi
         {
             LogIn();
             ValtedorReports reports = new ValtedorReports();
-            Assert.Equal("000", reports.createEmailReportConfig(new requestEmailReportConfig()).getStatusCode());
-            Assert.NotNull(reports.getEmailReportConfig().emailReportConfig);
+            Assert.Equal("000", reports.createEmailReportConfig(new requestEmailReportConfig { frequency = "weekly", type = "activity" }).getStatusCode());
+            Assert.Equal("weekly", reports.getEmailReportConfig().emailReportConfig.frequency);
             Assert.Equal("000", reports.deleteEmailReportConfig().getStatusCode());
             Assert.NotEqual("000", reports.getEmailReportConfig().getStatusCode());
 
             Assert.Equal("000", reports.requestDownloadableReport(new requestReportFilters()).getStatusCode());
-            Assert.NotNull(reports.getDownloadableReport().downloadReport);
+            Assert.NotNull(reports.getDownloadableReport().downloadReport.url);
         }
 
         [Fact]
@@ -131,14 +179,20 @@ namespace Suite.Tests.WebApi
         }
 
         [Fact]
-        public void UnblockRequestSettingsReadBackWhatWasSet()
+        public void UnblockRequestIsAnsweredById()
         {
             LogIn();
             RequestList requests = new RequestList();
-            Assert.Equal("000", requests.updateUnblockRequestSettings(new requestUnblockRequestSetting()).getStatusCode());
-            Assert.NotNull(requests.getUnblockRequestSettings().unblockRequestSetting);
-            Assert.Equal("000", requests.getUnblockRequestSummary().getStatusCode());
-            Assert.Equal("000", requests.listAllUnblockRequests(new requestUnblockRequestFilters(), new requestRange()).getStatusCode());
+            Assert.Equal("000", requests.updateUnblockRequestSettings(new requestUnblockRequestSetting { enabled = "true" }).getStatusCode());
+            Assert.Equal("true", requests.getUnblockRequestSettings().unblockRequestSetting.enabled);
+
+            requestUnblockRequestFilters pending = new requestUnblockRequestFilters { status = "pending" };
+            responseUnblockRequest first = requests.listAllUnblockRequests(pending, new requestRange())
+                .unblockRequests.First();
+            int before = int.Parse(requests.getUnblockRequestSummary().unblockRequestSummary.pending);
+            Assert.Equal("000", requests.updateUnblockRequest(new requestUnblockRequest { id = first.id, status = "approved" }).getStatusCode());
+            Assert.Equal(before - 1, int.Parse(requests.getUnblockRequestSummary().unblockRequestSummary.pending));
+            Assert.DoesNotContain(requests.listAllUnblockRequests(pending, new requestRange()).unblockRequests ?? new responseUnblockRequest[0], u => u.id == first.id);
         }
 
         /// <summary>DalmeNex's order: log-in, profiles, integration for the domain, its maps, then delete, update and create.</summary>
