@@ -176,6 +176,12 @@ namespace WebApiStandIn
             return copy;
         }
 
+        /// <summary>The account with that e-mail (case ignored), or null; createUser keeps e-mails unique.</summary>
+        Account Registered(string email)
+        {
+            return accounts.FirstOrDefault(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
+        }
+
         IEnumerable<XElement> Categories()
         {
             return catalogue.Element("categories").Elements("category");
@@ -212,7 +218,7 @@ namespace WebApiStandIn
             if (api == "user/createUser")
             {
                 XElement sent = req.Element("account");
-                if (accounts.Any(a => string.Equals(a.Email, (string)sent?.Element("email"), StringComparison.OrdinalIgnoreCase)))
+                if (Registered((string)sent?.Element("email")) != null)
                     return Status("002", "Email already registered");
                 Account created = new Account { Email = (string)sent?.Element("email"), PasswordMd5 = (string)sent?.Element("password") };
                 created.Values["newsletter"] = new XElement("newsletter", (string)sent?.Element("newsletter"));
@@ -223,15 +229,15 @@ namespace WebApiStandIn
             {
                 string email = (string)req.Element("user")?.Element("email");
                 string password = (string)req.Element("user")?.Element("password");
-                Account known = accounts.FirstOrDefault(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase) && a.PasswordMd5 == password);
-                if (known == null)
+                Account known = Registered(email);
+                if (known == null || known.PasswordMd5 != password)
                     return Status("002", "Invalid email or password");
                 return Ok(new XElement("session", new XElement("token", NewSession(known))));
             }
             // For a parent who cannot log in: no session.
             if (api == "user/resetPasswordRequest")
             {
-                if (!accounts.Any(a => string.Equals(a.Email, (string)req.Element("user")?.Element("email"), StringComparison.OrdinalIgnoreCase)))
+                if (Registered((string)req.Element("user")?.Element("email")) == null)
                     return Status("002", "Unknown email");
                 return Ok();
             }
