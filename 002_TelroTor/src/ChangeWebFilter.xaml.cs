@@ -297,6 +297,7 @@ namespace TelroTor
             // Start index of this page. It is used both to skip the entries already shown and to
             // stop after three more.
             int childUserCount = currentChildUserIndex;
+            filterProfile1.IsChecked = filterProfile2.IsChecked = filterProfile3.IsChecked = false;
             foreach (var item in childUserList)
             {
                 if (prev > 0)
@@ -330,16 +331,16 @@ namespace TelroTor
                 }
                 currentChildUserIndex++;
 
-                if (currentChildUserIndex >= (childUserCount + 3))
-                {
-                    break;
-                }
                 // At the end of the list the index wraps to 0, so the next click starts again with
                 // the first page. Buttons not reached on a short last page keep their earlier
                 // text.
                 if (currentChildUserIndex >= this.childUserList.Count)
                 {
                     currentChildUserIndex = 0;
+                    break;
+                }
+                if (currentChildUserIndex >= (childUserCount + 3))
+                {
                     break;
                 }
             }

@@ -705,7 +705,10 @@ namespace TelroTor
             else
             {
                 lastActivityTime = DateTime.Now;
-                NavigationService.Navigate(new SelectUserNew(winUserList, childList, lastActivityTime));
+                if (errorInSavingSettings)
+                    NavigationService.Navigate(new SelectUserNew(existingWinUserSettingsList, existingChildList, lastActivityTime));
+                else
+                    NavigationService.Navigate(new SelectUserNew(winUserList, childList, lastActivityTime));
             }
         }
         private void save_Click(object sender, RoutedEventArgs e)

@@ -87,6 +87,8 @@ namespace TelroTor
                 }
                 else
                 {
+                    stopDashboardTimer();
+                    loadingLabel.Visibility = Visibility.Hidden;
                     webBrowser.Visibility = Visibility.Visible;
                     webBrowser.Navigate(url);
                 }

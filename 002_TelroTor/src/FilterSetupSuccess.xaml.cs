@@ -313,13 +313,14 @@ namespace TelroTor
                             }
                         }
                         // If the estimate never reaches 300, or reaches it within the first two
-                        // characters, the label keeps its text and the tooltip stays hidden.
+                        // characters, the label keeps its text, and the tooltip stays only for a
+                        // name already cut to 26 characters.
                         if (indexOfLastLetter > 0)
                             childProfileLabel.Content = childProfileString.Substring(0, indexOfLastLetter) + "...";
-                        else
+                        else if (childProfileString.Length <= 26)
                             toolTip.Visibility = Visibility.Hidden;
                     }
-                    else
+                    else if (childProfileString.Length <= 26)
                         toolTip.Visibility = Visibility.Hidden;
                     userRectangle.Width = boundageLength;
                     // This centres the pill in the 700-wide page. For a width of 100 the left

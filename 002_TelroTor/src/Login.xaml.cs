@@ -357,15 +357,18 @@ namespace TelroTor
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " end of login()" + Environment.NewLine);
         }
         /// <summary>
-        /// Reshows the login page with an error message. Only the auth worker is wired here, so
-        /// initworker and checkoutworker have no handlers on this instance, and settingsExists
-        /// layout is not applied.
+        /// Reshows the login page with an error message. The settingsExists layout is not
+        /// applied.
         /// </summary>
         public Login(string error)
         {
             InitializeComponent();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            initworker.DoWork += new DoWorkEventHandler(initworker_DoWork);
+            initworker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(initworker_RunWorkerCompleted);
+            checkoutworker.DoWork += new DoWorkEventHandler(checkoutworker_DoWork);
+            checkoutworker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(checkoutworker_RunWorkerCompleted);
 
             string PhysicalImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-logo.png";
             ImageSource imgsrc = new BitmapImage(new Uri(PhysicalImagePath));
@@ -823,10 +826,7 @@ namespace TelroTor
                                     isdevregistered = false;
                                 if (isdevregistered)
                                 {
-                                    // GetValue returns null when DeviceInActiveStatus is missing,
-                                    // so ToString throws. The catch below then reports a
-                                    // communication failure.
-                                    string devstatus = regkey.GetValue("DeviceInActiveStatus").ToString();
+                                    string devstatus = regkey.GetValue("DeviceInActiveStatus")?.ToString();
                                     if (devstatus == "true")
                                         isdevregistered = false;
                                     else

@@ -515,7 +515,7 @@ namespace TelroTor
             // Now find other possible running processes...
             foreach (Process processByID in Process.GetProcesses())
             {
-                if (processByID.ProcessName.Contains(currentProcess.ProcessName))
+                if (processByID.ProcessName.Equals(currentProcess.ProcessName))
                 {
                     if (processByID.Id == currentProcess.Id)
                     {

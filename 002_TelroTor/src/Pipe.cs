@@ -148,6 +148,8 @@ namespace TelroTor
             
             inputBuffer = decrypt(Bytebuffer.ToArray());
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " decrypted text " + Environment.NewLine + inputBuffer + Environment.NewLine);
+            if (inputBuffer == null)
+                return false;
             
             len = Convert.ToInt32(before(inputBuffer,"\r\n")) ;
             inputBuffer = after(inputBuffer,"\r\n").Substring(0, len);

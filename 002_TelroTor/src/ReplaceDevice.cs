@@ -88,8 +88,8 @@ namespace TelroTor
                 // A repeated UUID makes Add throw inside the constructor.
                 deviceTypeList.Add(device.UUID, device);
             }
-            // The button appears for more than 3 devices, although up to 5 slots are filled below.
-            if (deviceTypeList.Count() > 3)
+            // The button appears when there are more devices than the 5 slots filled below.
+            if (deviceTypeList.Count() > 5)
                 loadMoreDevicesButton.Visibility = Visibility.Visible;
                         
             // The first pass fills slots 1 to 5 in order. currentDeviceIndex starts at 0 and stops
@@ -99,6 +99,7 @@ namespace TelroTor
                 if (currentDeviceIndex % 5 == 0)
                 {
                     radioButton1.Content         = entry.Value.name;
+                    radioButton1.Tag             = entry.Value.UUID;
                     radioButton1.Visibility      = Visibility.Visible;
                     label1.Content               = entry.Value.type;
                     label1.Visibility            = Visibility.Visible;
@@ -106,6 +107,7 @@ namespace TelroTor
                 else if (currentDeviceIndex % 5 == 1)
                 {
                     radioButton2.Content         = entry.Value.name;
+                    radioButton2.Tag             = entry.Value.UUID;
                     radioButton2.Visibility      = Visibility.Visible;
                     label2.Content               = entry.Value.type;
                     label2.Visibility            = Visibility.Visible;
@@ -113,6 +115,7 @@ namespace TelroTor
                 else if (currentDeviceIndex % 5 == 2)
                 {
                     radioButton3.Content         = entry.Value.name;
+                    radioButton3.Tag             = entry.Value.UUID;
                     radioButton3.Visibility      = Visibility.Visible;
                     label3.Content               = entry.Value.type;
                     label3.Visibility            = Visibility.Visible;
@@ -120,6 +123,7 @@ namespace TelroTor
                 else if (currentDeviceIndex % 5 == 3)
                 {
                     radioButton4.Content         = entry.Value.name;
+                    radioButton4.Tag             = entry.Value.UUID;
                     radioButton4.Visibility      = Visibility.Visible;
                     label4.Content               = entry.Value.type;
                     label4.Visibility            = Visibility.Visible;
@@ -127,6 +131,7 @@ namespace TelroTor
                 else if (currentDeviceIndex % 5 == 4)
                 {
                     radioButton5.Content         = entry.Value.name;
+                    radioButton5.Tag             = entry.Value.UUID;
                     radioButton5.Visibility      = Visibility.Visible;
                     label5.Content               = entry.Value.type;
                     label5.Visibility            = Visibility.Visible;
@@ -152,6 +157,7 @@ namespace TelroTor
         private void load_more_devices(object sender, RoutedEventArgs e)
         {
             Int32 count = 0;
+            Int32 pageStart = currentDeviceIndex;
             foreach (KeyValuePair<string, Device> entry in deviceTypeList)
             {
                 if (count < currentDeviceIndex)
@@ -162,26 +168,31 @@ namespace TelroTor
                 if (currentDeviceIndex % 5 == 0)
                 {
                     radioButton1.Content    = entry.Value.name;
+                    radioButton1.Tag        = entry.Value.UUID;
                     label1.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 1)
                 {
                     radioButton2.Content    = entry.Value.name;
+                    radioButton2.Tag        = entry.Value.UUID;
                     label2.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 2)
                 {
                     radioButton3.Content    = entry.Value.name;
+                    radioButton3.Tag        = entry.Value.UUID;
                     label3.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 3)
                 {
                     radioButton4.Content    = entry.Value.name;
+                    radioButton4.Tag        = entry.Value.UUID;
                     label4.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 4)
                 {
                     radioButton5.Content    = entry.Value.name;
+                    radioButton5.Tag        = entry.Value.UUID;
                     label5.Content          = entry.Value.type;
                 }
                 currentDeviceIndex++;
@@ -192,39 +203,47 @@ namespace TelroTor
                     currentDeviceIndex = 0;
                     break;
                 }
+                if (currentDeviceIndex >= pageStart + 5)
+                {
+                    break;
+                }
             }
         }
         /// <summary>
-        /// Maps the checked radio button back to a UUID by its display name. The first device with
-        /// a matching name wins.
+        /// Maps the checked radio button back to the UUID of the device shown in it.
         /// </summary>
         private void replace_device(object sender, RoutedEventArgs e)
         {
-            String deviceNameUI="",device_name_uuid="";
+            String deviceNameUI="",deviceUuidUI="",device_name_uuid="";
             if (radioButton1.IsChecked.Value)
             {
                 deviceNameUI = radioButton1.Content.ToString();
+                deviceUuidUI = radioButton1.Tag.ToString();
             }
             else if (radioButton2.IsChecked.Value)
             {
                 deviceNameUI = radioButton2.Content.ToString();
+                deviceUuidUI = radioButton2.Tag.ToString();
             }
             else if (radioButton3.IsChecked.Value)
             {
                 deviceNameUI = radioButton3.Content.ToString();
+                deviceUuidUI = radioButton3.Tag.ToString();
             }
             else if (radioButton4.IsChecked.Value)
             {
                 deviceNameUI = radioButton4.Content.ToString();
+                deviceUuidUI = radioButton4.Tag.ToString();
             }
             else if (radioButton5.IsChecked.Value)
             {
                 deviceNameUI = radioButton5.Content.ToString();
+                deviceUuidUI = radioButton5.Tag.ToString();
             }  
             
             foreach (KeyValuePair<string, Device> entry in deviceTypeList)
             {
-                if (deviceNameUI.Equals(entry.Value.name))
+                if (deviceUuidUI.Equals(entry.Value.UUID))
                 {
                     device_name_uuid = entry.Value.UUID;
                     break;

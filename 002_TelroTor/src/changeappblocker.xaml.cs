@@ -232,6 +232,11 @@ namespace TelroTor
                 for(int i=0;i<exeList.Count;i++) {
                     String temp=exeList.ElementAt(i);
                     int pos=temp.IndexOf(';');
+                    if(pos==-1) {
+                        // A browsed file is kept as its bare path, with no name and separator.
+                        AppTreeView.Items.Add(new TreeViewItem{Header=new CheckBox{Content=temp,IsChecked=true}});
+                        continue;
+                    }
 
                     string exePath=temp.Substring(pos+2,temp.Length-pos-2);
 
@@ -251,6 +256,11 @@ namespace TelroTor
                 for(int i=0;i<exeList.Count;i++) {
                     String temp=exeList.ElementAt(i);
                     int pos=temp.IndexOf(';');
+                    if(pos==-1) {
+                        // A browsed file is kept as its bare path, with no name and separator.
+                        AppTreeView.Items.Add(new TreeViewItem{Header=new CheckBox{Content=temp,IsChecked=false}});
+                        continue;
+                    }
 
                     string exePath=temp.Substring(pos+2,temp.Length-pos-2);
 

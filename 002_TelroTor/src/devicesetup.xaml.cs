@@ -269,13 +269,13 @@ File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss
         }
 
         /// <summary>
-        /// Success is a case-sensitive substring match on the Status argument; a null response
-        /// leaves errorMsg empty and takes the failure branch.
+        /// Success is a case-sensitive substring match on the Status argument; a null response or
+        /// a worker error leaves errorMsg empty and takes the failure branch.
         /// </summary>
         private void checkInWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string errorMsg = "";
-            if (cResponse != null)
+            if (cResponse != null && e.Error == null)
                 errorMsg = cResponse.getArgumentForIndex("Status");
             if (errorMsg.Contains("Success"))
             {
@@ -333,7 +333,7 @@ File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss
         private void tokenUpdateWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string errorMsg = "";
-            if (cResponse != null)
+            if (cResponse != null && e.Error == null)
                 errorMsg = cResponse.getArgumentForIndex("Status");
             if (errorMsg.Contains("Success"))
             {
@@ -387,7 +387,7 @@ File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss
         private void registerDeviceWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string errorMsg = "";
-            if(cResponse != null)
+            if(cResponse != null && e.Error == null)
                 errorMsg = cResponse.getArgumentForIndex("Status");
             if (errorMsg.Contains("Success"))
             {

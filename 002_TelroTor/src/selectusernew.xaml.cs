@@ -58,7 +58,7 @@ namespace TelroTor
 
             int totuserinipcliimgwidth = 0;
 
-            String desktop = Environment.SpecialFolder.ApplicationData.ToString();
+            String desktop = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\User Account Pictures\\";
 
             int count = 0;
             int tempCount = winUserList.Count; ;
@@ -152,7 +152,7 @@ namespace TelroTor
                     imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\defaultprofileimage.png";
                     if(File.Exists(imagePath))
                     {
-                        myImageBrush.ImageSource = new BitmapImage(new Uri(imagePath, UriKind.Relative));     
+                        myImageBrush.ImageSource = new BitmapImage(new Uri(imagePath));     
                     }                    
                 }
 
@@ -650,6 +650,7 @@ namespace TelroTor
                     }
                 }
 
+                updateVersion = "";
                 for (int i = 0; i < newVersion.Length; i++)
                 {
                     if (newVersion.ElementAt(i) != '.')

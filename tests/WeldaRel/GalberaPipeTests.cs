@@ -1,4 +1,7 @@
 using System;
+using System.IO.Pipes;
+using System.Text;
+using System.Threading.Tasks;
 using FilterServiceStandIn;
 using TelroTor;
 using Xunit;
@@ -125,6 +128,34 @@ namespace Suite.Tests.WeldaRel
             finally
             {
                 account.Children.RemoveRange(before, 150);
+            }
+        }
+
+        /// <summary>A reply that does not decrypt is a failed read, not a crash.</summary>
+        [Fact]
+        public void UndecryptableReplyIsAFailedRead()
+        {
+            standIn.Service.Dispose();
+            try
+            {
+                using var server = new NamedPipeServerStream("galbera_pipe", PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                Task reply = Task.Run(() =>
+                {
+                    server.WaitForConnection();
+                    server.Read(new byte[4096], 0, 4096);
+                    server.Write(Encoding.ASCII.GetBytes("5\r\nabcde"));
+                });
+                Pipe pipe = new Pipe();
+                string request = "261;";
+                Assert.True(pipe.write(0, ref request));
+                long length = 0;
+                string input = "";
+                Assert.False(pipe.read(ref length, ref input));
+                reply.Wait();
+            }
+            finally
+            {
+                standIn.Restart();
             }
         }
 

@@ -186,7 +186,7 @@ namespace TelroTor
         private void checkInWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string status = "";
-            if (cResponse != null) status = cResponse.getArgumentForIndex("Status");
+            if (cResponse != null && e.Error == null) status = cResponse.getArgumentForIndex("Status");
             if (status.Contains("Success"))
             {
                 deviceSetupProgressBar.Value = 33;
@@ -231,7 +231,7 @@ namespace TelroTor
         private void tokenUpdateWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string status = "";
-            if (cResponse != null) status = cResponse.getArgumentForIndex("Status");
+            if (cResponse != null && e.Error == null) status = cResponse.getArgumentForIndex("Status");
             if (status.Contains("Success"))
             {
                 deviceSetupProgressBar.Value = 67;
@@ -276,7 +276,7 @@ namespace TelroTor
         private void registerDeviceWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             string status = "";
-            if (cResponse != null) status = cResponse.getArgumentForIndex("Status");
+            if (cResponse != null && e.Error == null) status = cResponse.getArgumentForIndex("Status");
             if (status.Contains("Success"))
             {
                 getChildList(ref childList);

@@ -68,6 +68,12 @@ namespace TelroTor
             }
             catch (Exception)
             {
+                // An installer whose signature does not verify was replaced or altered on its way.
+                if (!exeName.Equals("") && !WinApi.IsSignatureTrusted(exeName))
+                {
+                    label1.Content = "Error in downloading updates.Try Again.!";
+                    return;
+                }
                 label1.Content = "Download Complete...installing";
                 try
                 {

@@ -924,10 +924,8 @@ namespace TelroTor
 
                                 if (registeredStatus)
                                 {
-                                    // Read only when registration is "true". If this value is
-                                    // missing, ToString throws and the catch below shows a
-                                    // communication failure.
-                                    String statusVal = key.GetValue("DeviceInActiveStatus").ToString();
+                                    // Read only when registration is "true".
+                                    String statusVal = key.GetValue("DeviceInActiveStatus")?.ToString();
                                     if (statusVal == "true")
                                     {
                                         registeredStatus = false;

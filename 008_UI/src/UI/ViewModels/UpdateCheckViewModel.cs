@@ -72,8 +72,14 @@ namespace UI.ViewModels
             ErrorMessage = string.Empty;
             ShowProgress = true;
             DownloadProgress = 5;
-            var installerUrl = ValtedorSettingsStore.AboutValtedor.DownloadUrl.Split(',').First(url => Environment.Is64BitOperatingSystem
+            var installerUrl = ValtedorSettingsStore.AboutValtedor.DownloadUrl.Split(',').FirstOrDefault(url => Environment.Is64BitOperatingSystem
                                                                            ? url.Contains("x64") : url.Contains("x86"));
+            if (installerUrl == null)
+            {
+                ShowProgress = false;
+                ErrorMessage = "Download Failed.";
+                return;
+            }
 
             _installerFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Valtedor\\Downloads", Path.GetFileName(installerUrl));
             Logger.LogInfo("FileName:" + _installerFile);
@@ -95,6 +101,14 @@ namespace UI.ViewModels
             {
                 Logger.LogError("Download Failed.", e.Error);
                 ErrorMessage = "Download Failed. " + e.Error?.Message;
+                return;
+            }
+
+            // An installer whose signature does not verify was replaced or altered on its way.
+            if (!TelroTor.WinApi.IsSignatureTrusted(_installerFile))
+            {
+                Logger.LogError("Installer signature not trusted.");
+                ErrorMessage = "Download Failed.";
                 return;
             }
 
