@@ -650,19 +650,10 @@ namespace TelroTor
                     }
                 }
 
-                updateVersion = "";
-                for (int i = 0; i < newVersion.Length; i++)
-                {
-                    if (newVersion.ElementAt(i) != '.')
-                    {
-                        updateVersion = updateVersion + newVersion.ElementAt(i);
-                    }
-                }
-
-                if (!updateVersion.Equals(""))
-                    nVersion = Convert.ToInt32(updateVersion);
-
-                if (nVersion != 0 && nVersion > cVersion)
+                // Compared part by part, so 4.0.0 is newer than 3.0.367; a version that does not
+                // parse counts as no update.
+                Version serverVersion;
+                if (Version.TryParse(newVersion, out serverVersion) && serverVersion > new Version(currentVersion))
                 {
                     this.NavigationService.Navigate(new NewUpdateAvailable(winUserList, downloadUrl, newVersion, newVersionInfo, currentVersion, childList, lastActivityTime));
                 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GalberaNotifier005::SynoTec;
@@ -89,6 +90,20 @@ namespace Suite.Tests.GalberaNotifier
                 File.Delete(exe);
                 File.Delete(started);
             }
+        }
+
+        /// <summary>A push whose sender closes before its declared size is no command, not an endless read.</summary>
+        [Fact]
+        public void CutOffPushIsNoCommand()
+        {
+            Task<Command> received = Task.Run(() => Service.Instance.GetNotificationCommand());
+            using (var sender = new NamedPipeClientStream(".", "tester_galbera_pipe", PipeDirection.InOut))
+            {
+                sender.Connect(10000);
+                sender.Write(Encoding.ASCII.GetBytes("100\r\n1024;Title,"));
+            }
+            Assert.True(received.Wait(10000));
+            Assert.Null(received.Result);
         }
 
         [Fact]

@@ -115,7 +115,16 @@ namespace SynoTec
                             String serverPipeName = currentProc_DomainName + "\\" + currentProc_UserName + "_TalvoDorPipe";
 
                             NamedPipeClientStream clientStream = new NamedPipeClientStream(serverPipeName);
-                            clientStream.Connect();
+                            try
+                            {
+                                clientStream.Connect(5000);
+                            }
+                            catch (TimeoutException)
+                            {
+                                // No listener answers, so that process is no running notifier to
+                                // hand over to.
+                                continue;
+                            }
                             StreamWriter sWriter = new StreamWriter(clientStream);
                             sWriter.WriteLine("TalvoDor already running");
                             sWriter.Flush();
@@ -188,12 +197,12 @@ namespace SynoTec
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Galbera" + "\\UserMap");
             if (key != null)
             {
-                String chid = key.GetValue(myRunningUser).ToString();
+                String chid = key.GetValue(myRunningUser)?.ToString();
                 String childInfoKey = "Software\\Wow6432Node\\Galbera" + "\\ChildInfo\\" + chid;
                 Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
-                if (childInfo != null)
+                if (chid != null && childInfo != null)
                 {
-                    String dashboardURL = childInfo.GetValue("DashboardURL").ToString();
+                    String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
                     
                     try
                     { 
@@ -215,12 +224,12 @@ namespace SynoTec
                 key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Galbera" + "\\UserMap");
                 if (key != null)
                 {
-                    String chid = key.GetValue(myRunningUser).ToString();
+                    String chid = key.GetValue(myRunningUser)?.ToString();
                     String childInfoKey = "Software\\Galbera" + "\\ChildInfo\\" + chid;
                     Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
-                    if (childInfo != null)
+                    if (chid != null && childInfo != null)
                     {
-                        String dashboardURL = childInfo.GetValue("DashboardURL").ToString();
+                        String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
 
                         try
                         {
@@ -385,9 +394,7 @@ namespace SynoTec
             {
             }
 
-            int serverVersion = 0;
             String versionString = "";
-            String tempVersionSt = "";
             String downloadURL = "";
             String versInfo = "";
 
@@ -403,20 +410,12 @@ namespace SynoTec
             downloadURL = before(body, "\n");
 
 
-            for (int i = 0; i < versionString.Length; i++)
-            {
-                if (versionString.ElementAt(i) != '.')
-                {
-                    tempVersionSt = tempVersionSt + versionString.ElementAt(i);
-                }
-
-            }
-            if (!tempVersionSt.Equals(""))
-                serverVersion = Convert.ToInt32(tempVersionSt);
-
+            // Compared part by part, so 4.0.0 is newer than 3.0.367; a version that does not
+            // parse counts as no update.
+            Version serverVersion;
             String sendString = currentVersion + "::" + versionString + "::" + downloadURL + "::\"" + versInfo + "\"::";
 
-            if (serverVersion != 0 && serverVersion > cVersion)
+            if (Version.TryParse(versionString, out serverVersion) && serverVersion > new Version(currentVersion))
             {
                 try
                 {

@@ -100,6 +100,9 @@ namespace SynoTec
                 {
                     tmp_inputbuff = "";
                     bytes = pServer.Read(rbuff, 0, rsize);
+                    // No bytes means the other end has closed before the declared size arrived.
+                    if (bytes == 0)
+                        return false;
                     for (int a = 0; a < bytes; a++)
                         tmp_inputbuff += ((char)rbuff[a]).ToString();
                     // length is added to rather than reset, so callers must pass 0. It counts
@@ -171,6 +174,9 @@ namespace SynoTec
                 while (!stopRead)
                 {
                     bytes = pClient.Read(rbuff1, 0, rsize1);
+                    // No bytes means the other end has closed before the declared size arrived.
+                    if (bytes == 0)
+                        return false;
                     for (int a = 0; a < bytes; a++)
                     {
                         tmp_rec += ((char)rbuff1[a]).ToString();
@@ -219,6 +225,9 @@ namespace SynoTec
                 {
                     tmp_inputbuff = "";
                     bytes = pClient.Read(rbuff, 0, rsize);
+                    // No bytes means the other end has closed before the declared size arrived.
+                    if (bytes == 0)
+                        return false;
                     for (int a = 0; a < bytes; a++)
                         tmp_inputbuff += ((char)rbuff[a]).ToString();
                     length += bytes;

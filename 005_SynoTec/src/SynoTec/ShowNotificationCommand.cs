@@ -211,12 +211,12 @@ namespace SynoTec
             key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Galbera" + "\\UserMap");
             if (key != null)
             {
-                String chid = key.GetValue(myRunningUser).ToString();
+                String chid = key.GetValue(myRunningUser)?.ToString();
                 String childInfoKey = "Software\\Wow6432Node\\Galbera" + "\\ChildInfo\\" + chid;
                 Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
-                if (childInfo != null)
+                if (chid != null && childInfo != null)
                 {
-                    String dashboardURL = childInfo.GetValue("DashboardURL").ToString();
+                    String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
 
                     try
                     {
@@ -238,12 +238,12 @@ namespace SynoTec
                 key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Galbera" + "\\UserMap");
                 if (key != null)
                 {
-                    String chid = key.GetValue(myRunningUser).ToString();
+                    String chid = key.GetValue(myRunningUser)?.ToString();
                     String childInfoKey = "Software\\Galbera" + "\\ChildInfo\\" + chid;
                     Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
-                    if (childInfo != null)
+                    if (chid != null && childInfo != null)
                     {
-                        String dashboardURL = childInfo.GetValue("DashboardURL").ToString();
+                        String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
 
                         try
                         {

@@ -12,6 +12,6 @@ namespace Valtedor
         /// </summary>
         public static readonly Version Version = new Version("4.0.448");
         //Version file url
-        public static readonly string UpdateMetaFileUrl = "http://updates.example/windows8/falcon/UpdateInfo.meta";
+        public static readonly string UpdateMetaFileUrl = "https://updates.example/windows8/falcon/UpdateInfo.meta";
     }
 }
