@@ -62,9 +62,9 @@ namespace DalmeNex
             // process is killed. Copies under other users are left alone.
             foreach (Process checkisclientprocess in Process.GetProcesses())
             {
-                // This is a substring match, so any process whose name contains this one's name is
-                // also checked.
-                if (checkisclientprocess.ProcessName.Contains(currentRunningProcess.ProcessName))
+                // The whole name must match, so a process whose name only contains this one's is
+                // not checked.
+                if (checkisclientprocess.ProcessName.Equals(currentRunningProcess.ProcessName))
                 {
                     // The current process always matches its own name, so it is skipped here.
                     if (checkisclientprocess.Id == currentRunningProcess.Id)

@@ -84,7 +84,7 @@ namespace SynoTec
 
             foreach (Process otherProc in Process.GetProcesses())
             {
-                if (otherProc.ProcessName.Contains(currentProc.ProcessName))
+                if (otherProc.ProcessName.Equals(currentProc.ProcessName))
                 {
                     if (otherProc.Id == currentProc.Id)
                     {

@@ -480,11 +480,19 @@ namespace TelroTor
             Process[] theProcs = Process.GetProcesses();
             foreach (Process proc in theProcs)
             {
-                // Another instance needs a name containing this process name, a different id and
-                // the same executable path.
-                if (proc.ProcessName.Contains(currentProc.ProcessName))
+                // Another instance needs this process name, a different id and the same executable
+                // path. Another user's process may deny reading its path; it is no instance of ours.
+                if (proc.ProcessName.Equals(currentProc.ProcessName))
                 {
-                    if ((proc.Id != currentProc.Id) && (proc.MainModule.FileName == currentProc.MainModule.FileName))
+                    string procFileName = null;
+                    try
+                    {
+                        procFileName = proc.MainModule.FileName;
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                    }
+                    if ((proc.Id != currentProc.Id) && (procFileName == currentProc.MainModule.FileName))
                     {
                         // An uninstall run ends every other instance, across all sessions.
                         if (uninstallFlag == true)

@@ -49,7 +49,7 @@ namespace BelroDor {
         /// DashboardURL. Returns null for a blank SID or any missing key or value.
         /// </summary>
         public static string GetDashboardUrlForUser(string userSID) {
-            if (string.IsNullOrWhiteSpace(userSID)) {
+            if (string.IsNullOrWhiteSpace(userSID) || GetRegistryPathFor("UserMap") == null) {
                 return null;
             }
             using (RegistryKey UserMapSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("UserMap"))) {
@@ -64,6 +64,9 @@ namespace BelroDor {
         /// A missing key or blank value means off; any nonzero integer means on.
         /// </summary>
         public static bool IsParentModeEnabled() {
+            if (GetRegistryPathFor("DeviceInfo") == null) {
+                return false;
+            }
             using (RegistryKey deviceInfoSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("DeviceInfo"))) {
                 var parentMode = deviceInfoSetting?.GetValue("ParentModeStatus")?.ToString();
                 if (string.IsNullOrWhiteSpace(parentMode)) {
@@ -78,6 +81,9 @@ namespace BelroDor {
         /// Only the presence of the AdminInfo key counts, not its contents.
         /// </summary>
         public static bool IsUserLoggedIn() {
+            if (GetRegistryPathFor("AdminInfo") == null) {
+                return false;
+            }
             using (RegistryKey adminInfoSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("AdminInfo"))) {
                 return adminInfoSetting != null;
             }

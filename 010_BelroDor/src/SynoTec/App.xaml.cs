@@ -39,17 +39,18 @@ namespace SynoTec
             {
                 Logger.LogInfo("App Uninstall. Deregistering ToastNotifications.");
                 ToastNotificationManagerCompat.Uninstall();
-                // Shutdown only queues the exit, so the service-path check and the startup steps
-                // below still run after an uninstall.
+                // Shutdown only queues the exit; the return keeps the startup steps below from
+                // running after an uninstall.
                 Shutdown(0);
+                return;
             }
 
             string serviceExePath = Valtedor.Utils.WindowsServiceUtils.GetServiceExePath("valtedor_service");
             string appPath = Assembly.GetEntryAssembly().Location;
             // Compares the grandparent folders of the service exe and of this exe; when they
             // differ, the copy under the service's install tree is started instead and this
-            // process ends.
-            if (Directory.GetParent(serviceExePath).Parent.FullName != Directory.GetParent(appPath).Parent.FullName)
+            // process ends. Without the service installed this copy goes on.
+            if (serviceExePath != null && Directory.GetParent(serviceExePath).Parent.FullName != Directory.GetParent(appPath).Parent.FullName)
             {
                 Logger.LogInfo("Falcon service running");
                 Process.Start(Path.Combine(Directory.GetParent(serviceExePath).Parent.FullName, "User Interface Files\\SynoTec.exe"));

@@ -83,6 +83,7 @@ namespace SynoTec
 
                     // The strip is replaced rather than cleared, so each status gets a fresh menu
                     // and repeated notifications never stack duplicate items.
+                    notifyIcon.ContextMenuStrip?.Dispose();
                     notifyIcon.ContextMenuStrip = null;
                     notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                     notifyIcon.ContextMenuStrip.Enabled = true;
@@ -100,6 +101,7 @@ namespace SynoTec
                     notifyIcon.Visible = true;
                     notifyIcon.Text = "Child Profile Not Found...Set a valid child.!";
 
+                    notifyIcon.ContextMenuStrip?.Dispose();
                     notifyIcon.ContextMenuStrip = null;
                     notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                     notifyIcon.ContextMenuStrip.Enabled = true;
@@ -136,6 +138,7 @@ namespace SynoTec
                 if (data.Length >= 64)
                     data = data.Substring(0, 59) + "...";
                 notifyIcon.Text = data;
+                notifyIcon.ContextMenuStrip?.Dispose();
                 notifyIcon.ContextMenuStrip = null;
                 notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                 notifyIcon.ContextMenuStrip.Enabled = true;

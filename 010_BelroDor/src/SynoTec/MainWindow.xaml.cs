@@ -88,9 +88,9 @@ namespace SynoTec
             Process[] allProc = Process.GetProcesses();
             foreach (Process proc in allProc)
             {
-                // Names are matched by substring, and our own Id is skipped. A match counts only
-                // if both the session user name and the domain equal ours.
-                if (proc.ProcessName.Contains(currentProc.ProcessName) && proc.Id != currentProc.Id)
+                // Names are matched whole, and our own Id is skipped. A match counts only if both
+                // the session user name and the domain equal ours.
+                if (proc.ProcessName.Equals(currentProc.ProcessName) && proc.Id != currentProc.Id)
                 {
                     IntPtr ppbuff2, ppbrtn2;
                     // This is reset for every candidate, so a failed query never reuses the
@@ -110,10 +110,17 @@ namespace SynoTec
                         if (procDomainname.Equals(currentProc_DomainName))
                         {
                             // The pipe name must match the server created in
-                            // CheckMultipleInstanceFunction. Connect() has no timeout and blocks
-                            // until the first copy's server is listening.
+                            // CheckMultipleInstanceFunction. When no listener answers, that process
+                            // is no running notifier to hand over to.
                             NamedPipeClientStream pipe = new NamedPipeClientStream(currentProc_DomainName + @"\" + currentProc_UserName + "_SynoTecPipe");
-                            pipe.Connect();
+                            try
+                            {
+                                pipe.Connect(5000);
+                            }
+                            catch (TimeoutException)
+                            {
+                                continue;
+                            }
                             StreamWriter sw1 = new StreamWriter(pipe);
                             sw1.WriteLine("SynoTec already running");
                             sw1.Flush();

@@ -49,11 +49,17 @@ namespace SynoTec
         }
 
 
+        /// <summary>The click handler of the update balloon last shown on the tray icon.</summary>
+        static EventHandler shownUpdateClicked;
+
         // Execute 
         public override bool execute(ref NotifyIcon notifyIcon)
         {
             try
             {
+                // A new balloon replaces the last one, so only its own click handler stays.
+                notifyIcon.BalloonTipClicked -= shownUpdateClicked;
+                shownUpdateClicked = null;
                 // Only this exact title gets the fixed install text. The Notification argument is
                 // not shown; it is passed to the installer when the balloon is clicked.
                 if (getArgumentForIndex("Title").Equals("Valtedor Update Available"))
@@ -61,7 +67,8 @@ namespace SynoTec
                     notifyIcon.ShowBalloonTip(10000, getArgumentForIndex("Title"), "Click here to Install the Update.!", ToolTipIcon.Info);
                     // The handler reads Notification when the balloon is clicked, not when it is
                     // shown.
-                    notifyIcon.BalloonTipClicked += notifyIcon_Update_BalloonTipClicked;
+                    shownUpdateClicked = notifyIcon_Update_BalloonTipClicked;
+                    notifyIcon.BalloonTipClicked += shownUpdateClicked;
                 }
                 else
                 {

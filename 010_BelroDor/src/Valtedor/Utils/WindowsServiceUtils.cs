@@ -22,9 +22,9 @@ namespace Valtedor.Utils
             if (service == null)
                 return false;
 
-            // Pending states are polled once a second until the service settles on Stopped or
-            // Running. There is no timeout, so a service stuck pending blocks this call.
-            while ((service.Status != ServiceControllerStatus.Stopped) && (service.Status != ServiceControllerStatus.Running))
+            // Pending states are polled once a second until the service settles on Stopped, Running
+            // or Paused. There is no timeout, so a service stuck pending blocks this call.
+            while ((service.Status != ServiceControllerStatus.Stopped) && (service.Status != ServiceControllerStatus.Running) && (service.Status != ServiceControllerStatus.Paused))
             {
                 Thread.Sleep(1000);
                 service.Refresh();
@@ -78,10 +78,11 @@ namespace Valtedor.Utils
         {
             ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_Service");
 
-            // Unlike GetService, the name match here ignores case.
+            // Unlike GetService, the name match here ignores case. Null when no service has this
+            // name.
             return mos.Get().Cast<ManagementBaseObject>()
                           .FirstOrDefault(mbo => mbo.GetPropertyValue("Name").ToString().Equals(serviceName, StringComparison.InvariantCultureIgnoreCase))
-                          .GetPropertyValue("PathName").ToString();
+                          ?.GetPropertyValue("PathName").ToString();
         }
     }
 }
