@@ -56,6 +56,8 @@ namespace TelroTor
         /// </summary>
         public void getWindowsUsersList(ref List<WinUser> winuser)
         {
+            // A second log-in on this page reads the accounts anew instead of adding them again.
+            winuser.Clear();
             try
             {
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_UserAccount");
@@ -409,14 +411,18 @@ namespace TelroTor
         }
 
         /// <summary>
-        /// Page shown again with an error message. Only the auth worker is wired here. A missing
-        /// logo file throws, unlike in the main constructor.
+        /// Page shown again with an error message. A missing logo file throws, unlike in the main
+        /// constructor.
         /// </summary>
         public Login(String error)
         {
             InitializeComponent();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            initworker.DoWork += new DoWorkEventHandler(initworker_DoWork);
+            initworker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(initworker_RunWorkerCompleted);
+            checkoutworker.DoWork += new DoWorkEventHandler(checkoutworker_DoWork);
+            checkoutworker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(checkoutworker_RunWorkerCompleted);
 
             String sourceName = AppDomain.CurrentDomain.BaseDirectory + "Images\\valtedor_new_logo.png";
             ImageSource img = new BitmapImage(new Uri(sourceName));
@@ -691,6 +697,7 @@ namespace TelroTor
         /// </summary>
         public void getChildList(ref Dictionary<string, ChildInfo> childList)
         {
+            childList.Clear();
             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getChildList()" + Environment.NewLine);
             ChildListCommand childListCommand = new ChildListCommand();
             CommandResponse response = childListCommand.execute();

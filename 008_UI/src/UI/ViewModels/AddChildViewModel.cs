@@ -204,6 +204,7 @@ namespace UI.ViewModels
                     BirthDateInvalid = true;
                     return;
                 }
+                BirthDateInvalid = false;
 
                 // Set only after the date checks pass; every path after this reaches the reset at
                 // the end, including exceptions.

@@ -121,7 +121,8 @@ namespace UI.ViewModels
         {
             ErrorMessage = string.Empty;
 
-            if (Loading)
+            // Nothing is assigned until a child profile is selected in the list.
+            if (Loading || SelectedChild == null)
             {
                 return;
             }

@@ -100,6 +100,11 @@ namespace UI.ViewModels
         /// </summary>
         private async void ExecuteContinueCommand()
         {
+            // With no account selected there is nothing to assign.
+            if (SelectedWindowsAccount == null)
+            {
+                return;
+            }
             if (SelectedWindowsAccount.AccountType == WindowsAccount.WindowsAccountType.Administrator)
             {
                 var adminWarning = await _adminAccountWarningDialog.Show();

@@ -94,12 +94,13 @@ namespace UI.ViewModels
                 case ParentModeType.Custom:
                     // Blank or whitespace fields count as 0, so entering only hours or only
                     // minutes is allowed.
-                    int hours = string.IsNullOrWhiteSpace(Hours) ? 0 : int.Parse(Hours);
-                    int minutes = string.IsNullOrWhiteSpace(Minutes) ? 0 : int.Parse(Minutes);
+                    int hours = 0, minutes = 0;
+                    bool isNumber = (string.IsNullOrWhiteSpace(Hours) || int.TryParse(Hours, out hours))
+                                    && (string.IsNullOrWhiteSpace(Minutes) || int.TryParse(Minutes, out minutes));
 
-                    // Zero total time is rejected. The busy flag is reset here because this path
-                    // returns early.
-                    if (hours == 0 && minutes == 0)
+                    // Text that is no whole number, and zero total time, are rejected. The busy
+                    // flag is reset here because this path returns early.
+                    if (!isNumber || (hours == 0 && minutes == 0))
                     {
                         ErrorMessage = "Please enter valid time";
                         ApiInProgress = false;

@@ -53,11 +53,13 @@ namespace Valtedor.Stores
         public ViewModelBase CurrentViewModel
         {
             get { return _currentViewModel; }
-            // Every switch disposes the outgoing view model and resets the idle clock.
+            // Every switch disposes the outgoing view model, unless the back stack still holds
+            // it, and resets the idle clock.
             private set
             {
                 // Dispose when the view is switched
-                _currentViewModel?.Dispose();
+                if (!NavBackStack.Contains(_currentViewModel))
+                    _currentViewModel?.Dispose();
                 SetProperty(ref _currentViewModel, value);
                 LastNavigatedAt = DateTime.Now;
 
@@ -106,11 +108,8 @@ namespace Valtedor.Stores
             // we need to keep at least the first ViewModel in the stack.
             if (NavBackStack.Count > 1)
             {
-                //if disposable, cleanup
-                NavBackStack[NavBackStack.Count - 1].Dispose();
+                // The setter disposes the view model that was current, once it is off the stack.
                 NavBackStack.RemoveAt(NavBackStack.Count - 1);
-                // The setter disposes the view model that was current, which is the entry already
-                // disposed above.
                 CurrentViewModel = NavBackStack[NavBackStack.Count - 1];
             }
         }
@@ -131,9 +130,9 @@ namespace Valtedor.Stores
             // back stack until first screen.
             if (!(destination is ISupportNavigateBack))
             {
-                // Disposes every entry, including the current view model, before the stack is
-                // cleared.
-                foreach (var d in NavBackStack) d.Dispose(); // cleanup
+                // Disposes every entry but the current view model, which the setter disposes,
+                // before the stack is cleared.
+                foreach (var d in NavBackStack) if (d != CurrentViewModel) d.Dispose(); // cleanup
                 NavBackStack.Clear();
             }
 
