@@ -259,11 +259,17 @@ namespace DalmeNex
         }
 
         /// <summary>
-        /// Runs on the UI thread. On any of the three save errors the page stays open with the
-        /// selection intact, so Save can be retried.
+        /// Runs on the UI thread. On any of the save errors, or an exception in the save, the page
+        /// stays open with the selection intact, so Save can be retried.
         /// </summary>
         private void changeWebFilter_Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A save that threw has stored nothing for certain, so it is shown as failed.
+            if (e.Error != null)
+            {
+                savingSettings.Content = "Error in Saving filter settings.! try again.!";
+                return;
+            }
             switch (status)
             {
                 case AD_ERROR_USER_MAP_DELETE:
@@ -375,7 +381,9 @@ namespace DalmeNex
         //when user tries to go back 
         private void back_left_button_click(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-          
+            // While a save runs, the page stays, as the save changes the cache and then navigates.
+            if (changeWebFilterBackgroundWorker.IsBusy)
+                return;
             // Left and right clicks on the back image both return to user selection with the
             // current cache.
             NavigationService.Navigate(new SelectUsersNew(ref childList, ref rIntegration, ref serverUserMaps, false,userList,orgList));
@@ -383,6 +391,8 @@ namespace DalmeNex
 
         private void back_right_button_click(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (changeWebFilterBackgroundWorker.IsBusy)
+                return;
             
                
                 NavigationService.Navigate(new SelectUsersNew(ref childList, ref rIntegration, ref serverUserMaps, false,userList,orgList));
@@ -407,6 +417,8 @@ namespace DalmeNex
 
         private void cancel_Click(object sender, RoutedEventArgs e)
         {
+            if (changeWebFilterBackgroundWorker.IsBusy)
+                return;
             NavigationService.Navigate(new SelectUsersNew(ref childList, ref rIntegration, ref serverUserMaps, false,userList,orgList));
         }
 

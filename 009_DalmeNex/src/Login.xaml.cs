@@ -349,6 +349,8 @@ namespace DalmeNex
                     {
                         File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " No of profiles = " + profileInfoList.Count().ToString() + Environment.NewLine);
                         
+                        // A second log-in on this page reads the profiles anew.
+                        childList.Clear();
                         if (profileInfoList.Count() > 0)
                         {
                             for (int i = 0; i < profileInfoList.Count(); i++)

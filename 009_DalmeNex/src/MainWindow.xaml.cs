@@ -29,6 +29,9 @@ namespace DalmeNex
             [Out()] out IntPtr ppBuffer,
             [Out()] out IntPtr pBytesReturned);
 
+        [DllImport("Wtsapi32.dll")]
+        public static extern void WTSFreeMemory(IntPtr pMemory);
+
         public MainWindow()
         {
             InitializeComponent();
@@ -56,6 +59,7 @@ namespace DalmeNex
             {
 
                 currentrunningprocessusername = Marshal.PtrToStringUni(ppBuffer);
+                WTSFreeMemory(ppBuffer);
             }
 
             // Single-instance check: another copy run by the same user is brought forward and this
@@ -79,6 +83,7 @@ namespace DalmeNex
                     {
 
                         currentProcessUserName = Marshal.PtrToStringUni(username);
+                        WTSFreeMemory(username);
                         userfound = true;
                     }
                     // If the user name query fails, that process is treated as belonging to

@@ -1001,13 +1001,13 @@ namespace DalmeNex
                             imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\user.bmp";
                             if (File.Exists(imagePath))
                             {
-                                image.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                                image.Source = new BitmapImage(new Uri(imagePath));
                             }
 
                             imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_filter_selected2.png";
                             if (File.Exists(imagePath))
                             {
-                                selectImage.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                                selectImage.Source = new BitmapImage(new Uri(imagePath));
                             }
                         }
                         else
@@ -1017,13 +1017,13 @@ namespace DalmeNex
                                 imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\user.bmp";
                                 if (File.Exists(imagePath))
                                 {
-                                    image.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                                    image.Source = new BitmapImage(new Uri(imagePath));
                                 }
 
                                 imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_filter_selected2.png";
                                 if (File.Exists(imagePath))
                                 {
-                                    selectImage.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                                    selectImage.Source = new BitmapImage(new Uri(imagePath));
                                 }
                             }
 
@@ -1032,7 +1032,7 @@ namespace DalmeNex
                             imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\user.bmp";
                             if (File.Exists(imagePath))
                             {
-                                image.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                                image.Source = new BitmapImage(new Uri(imagePath));
                             }
                             }
 
@@ -1263,12 +1263,12 @@ namespace DalmeNex
                 imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\user.bmp";
                 if (File.Exists(imagePath))
                 {
-                    image.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                    image.Source = new BitmapImage(new Uri(imagePath));
                 }
                 imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_filter_selected2.png";
                 if (File.Exists(imagePath))
                 {
-                    selectImage.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                    selectImage.Source = new BitmapImage(new Uri(imagePath));
                 }
                 Grid imageGrid = new Grid();
                 imageGrid.Children.Add(image);
@@ -1290,7 +1290,7 @@ namespace DalmeNex
                 imagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\user.bmp";
                 if (File.Exists(imagePath))
                 {
-                    image.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
+                    image.Source = new BitmapImage(new Uri(imagePath));
                 }
                 VisualBrush changeImageBrush = new VisualBrush();
                 changeImageBrush.Visual = (Visual)image;
