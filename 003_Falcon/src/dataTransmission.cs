@@ -37,7 +37,7 @@ namespace Falcon
                     {
                         // The log path is relative, so the file lands in the process's current
                         // directory.
-                        File.AppendAllText("GalberaWebAPILog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Response:" + Environment.NewLine + returnValue.Result + Environment.NewLine);
+                        File.AppendAllText("GalberaWebAPILog.txt", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " Response:" + Environment.NewLine + returnValue.Result + Environment.NewLine);
                         XmlSerialization xmlResponse = new XmlSerialization();
                         mwsResponse res = xmlResponse.deserializeResponse(returnValue.Result);
                         return res;

@@ -315,9 +315,9 @@ namespace HappinessQuestion {
 
                         screentimeMessageLabel2.IsEnabled = true;
                         // The reward is divided by 60 with integer truncation, so "600" gives 10
-                        // and "90" gives 1. Empty or non-numeric text makes Convert.ToInt32 throw
-                        // FormatException.
-                        int rewardInMinutes = System.Convert.ToInt32(reward);
+                        // and "90" gives 1. Empty or non-numeric text counts as 0.
+                        int rewardInMinutes;
+                        int.TryParse(reward, out rewardInMinutes);
                         rewardInMinutes = rewardInMinutes / 60;
                         // Prepends the number to the XAML text " minutes", giving for example "10
                         // minutes".

@@ -512,7 +512,7 @@ internal partial class Module1
         }
         // The decrement happens inside this test, so each call that gets this far consumes one
         // reference.
-        if (wid(xmc(*(int*)((nint)(void*)handler + 8))) <= 0)
+        if (wid(xmc(*(int*)((nint)(void*)handler + 8))) > 0)
         {
             return 0;
         }

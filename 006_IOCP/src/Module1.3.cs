@@ -758,7 +758,7 @@ internal unsafe partial class Module1
     {
         if ((nint)adnb((dd*)fileBuffer) == (nint)fileBuffer + 72)
         {
-            adnh((dd*)fileBuffer, *(sbyte**)((nint)fileBuffer + 60), *(sbyte**)((nint)fileBuffer + 64), *(sbyte**)((nint)fileBuffer + 64));
+            adnh((dd*)fileBuffer, *(sbyte**)((nint)fileBuffer + 60), *(sbyte**)((nint)fileBuffer + 60), *(sbyte**)((nint)fileBuffer + 64));
         }
     }
 
