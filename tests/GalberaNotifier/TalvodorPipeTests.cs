@@ -106,6 +106,28 @@ namespace Suite.Tests.GalberaNotifier
             Assert.Null(received.Result);
         }
 
+        /// <summary>A reply that the service cuts off before its declared size is no reply, not an endless read.</summary>
+        [Fact]
+        public void CutOffReplyIsNoReply()
+        {
+            standIn.Service.Dispose();
+            try
+            {
+                using var service = new NamedPipeServerStream("talvodor_pipe", PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                Task<string> reply = Task.Run(Enable);
+                service.WaitForConnection();
+                service.Read(new byte[4096], 0, 4096);
+                service.Write(Encoding.ASCII.GetBytes("100\r\nBen"));
+                service.Disconnect();
+                Assert.True(reply.Wait(10000));
+                Assert.Null(reply.Result);
+            }
+            finally
+            {
+                standIn.Restart();
+            }
+        }
+
         [Fact]
         public void UnknownCodeIsNoCommand()
         {
