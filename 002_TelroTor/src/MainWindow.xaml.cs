@@ -554,8 +554,16 @@ namespace TelroTor
                             string PipeName = currentProc_UserName + "_GalberaPipe";
                             var PipeClient = new NamedPipeClientStream(PipeName);
 
-                            // Wait for connection to the pipe
-                            PipeClient.Connect();
+                            // Wait for connection to the pipe. When no listener answers, that process
+                            // is no running instance to hand over to.
+                            try
+                            {
+                                PipeClient.Connect(5000);
+                            }
+                            catch (TimeoutException)
+                            {
+                                continue;
+                            }
                             var sw = new StreamWriter(PipeClient);
                             sw.WriteLine(args.ElementAt(1));
                             sw.Flush();

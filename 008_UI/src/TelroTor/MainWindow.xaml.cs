@@ -526,7 +526,16 @@ namespace TelroTor
                                 // user's instance listens on its own pipe.
                                 string pipename = currentProc_UserName + "_ValtedorPipe";
                                 NamedPipeClientStream pipestr = new NamedPipeClientStream(pipename);
-                                pipestr.Connect();
+                                // When no listener answers, that process is no running instance to
+                                // hand over to.
+                                try
+                                {
+                                    pipestr.Connect(5000);
+                                }
+                                catch (TimeoutException)
+                                {
+                                    continue;
+                                }
                                 System.IO.StreamWriter sw = new System.IO.StreamWriter(pipestr);
                                     sw.WriteLine((allArgs).ElementAt(1));
                                 sw.Flush();
