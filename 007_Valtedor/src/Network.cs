@@ -33,7 +33,7 @@ namespace Valtedor
                     result = "Set server Url";
                     return result;
                 }
-                using HttpClient client = new HttpClient();
+                HttpClient client = new HttpClient();
                 Uri ur = new Uri(uri);
                 StringContent httpContent = new StringContent(xml, Encoding.UTF8, "application/xml");
                 Task<HttpResponseMessage> postTask = client.PostAsync(ur, (System.Net.Http.HttpContent)httpContent);
