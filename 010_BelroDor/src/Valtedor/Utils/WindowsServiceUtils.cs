@@ -54,8 +54,8 @@ namespace Valtedor.Utils
         public static void StopService(string serviceName)
         {
             // IsServiceRunning first waits out any pending state, so Stop is only called on a
-            // service that has settled on Running.
-            if (!IsServiceRunning(serviceName))
+            // service that has settled on Running or Paused.
+            if (!IsServiceRunning(serviceName) && GetService(serviceName)?.Status != ServiceControllerStatus.Paused)
                 return;
 
             ServiceController service = GetService(serviceName);
