@@ -118,6 +118,9 @@ namespace TelroTor
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read not readend " + Environment.NewLine);
                     cbRead = pClient.Read(buff, 0, cbBuff);
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read cbRead " + cbRead.ToString() + Environment.NewLine);
+                    // No bytes means the service has closed before the declared size arrived.
+                    if (cbRead == 0)
+                        return false;
                     for (int i = 0; i < cbRead; i++)
                     {
                         buffer = buffer + (char)buff[i];

@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Pipes;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GalberaNotifier005::SynoTec;
@@ -96,14 +95,7 @@ namespace Suite.Tests.GalberaNotifier
         [Fact]
         public void CutOffPushIsNoCommand()
         {
-            Task<Command> received = Task.Run(() => Service.Instance.GetNotificationCommand());
-            using (var sender = new NamedPipeClientStream(".", "tester_galbera_pipe", PipeDirection.InOut))
-            {
-                sender.Connect(10000);
-                sender.Write(Encoding.ASCII.GetBytes("100\r\n1024;Title,"));
-            }
-            Assert.True(received.Wait(10000));
-            Assert.Null(received.Result);
+            Assert.Null(FilterServiceFixture.PushOnce("tester_galbera_pipe", "100\r\n1024;Title,", Service.Instance.GetNotificationCommand));
         }
 
         /// <summary>A reply that the service cuts off before its declared size is no reply, not an endless read.</summary>
@@ -113,14 +105,7 @@ namespace Suite.Tests.GalberaNotifier
             standIn.Service.Dispose();
             try
             {
-                using var service = new NamedPipeServerStream("talvodor_pipe", PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-                Task<string> reply = Task.Run(Enable);
-                service.WaitForConnection();
-                service.Read(new byte[4096], 0, 4096);
-                service.Write(Encoding.ASCII.GetBytes("100\r\nBen"));
-                service.Disconnect();
-                Assert.True(reply.Wait(10000));
-                Assert.Null(reply.Result);
+                Assert.Null(FilterServiceFixture.AnswerOnce("talvodor_pipe", "100\r\nBen", Enable));
             }
             finally
             {

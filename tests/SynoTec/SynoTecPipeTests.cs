@@ -105,6 +105,24 @@ namespace Suite.Tests.SynoTec
             Assert.Null(Pushed("screen_time_report"));
         }
 
+        /// <summary>A push or a reply cut off before its declared size is nothing read, not an endless read.</summary>
+        [Fact]
+        public void CutOffMessagesAreNotRead()
+        {
+            Assert.True(listening.Value);
+            Assert.Null(FilterServiceFixture.PushOnce("tester_pipe", "100\r\n{\"settings", Service.Instance.GetNotificationCommand));
+
+            standIn.Service.Dispose();
+            try
+            {
+                Assert.Null(FilterServiceFixture.AnswerOnce("synotec_pipe", "100\r\n{\"status", () => Service.Instance.SendCommand("270;{}")));
+            }
+            finally
+            {
+                standIn.Restart();
+            }
+        }
+
         /// <summary>The notifier's requests wait for the service; they go through once it is there.</summary>
         [Fact]
         public void RequestWaitsForAnAbsentService()

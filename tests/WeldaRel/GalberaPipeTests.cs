@@ -1,7 +1,4 @@
 using System;
-using System.IO.Pipes;
-using System.Text;
-using System.Threading.Tasks;
 using FilterServiceStandIn;
 using TelroTor;
 using Xunit;
@@ -131,27 +128,27 @@ namespace Suite.Tests.WeldaRel
             }
         }
 
-        /// <summary>A reply that does not decrypt is a failed read, not a crash.</summary>
+        /// <summary>Pipe.read of the reply to one request, on a pipe of its own.</summary>
+        static bool ReadReply()
+        {
+            Pipe pipe = new Pipe();
+            string request = "261;";
+            long length = 0;
+            string input = "";
+            return pipe.write(0, ref request) && pipe.read(ref length, ref input);
+        }
+
+        /// <summary>A reply that does not decrypt, or that the service cuts off, is a failed read, not a crash or an endless read.</summary>
         [Fact]
-        public void UndecryptableReplyIsAFailedRead()
+        public void BrokenRepliesAreFailedReads()
         {
             standIn.Service.Dispose();
             try
             {
-                using var server = new NamedPipeServerStream("galbera_pipe", PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-                Task reply = Task.Run(() =>
-                {
-                    server.WaitForConnection();
-                    server.Read(new byte[4096], 0, 4096);
-                    server.Write(Encoding.ASCII.GetBytes("5\r\nabcde"));
-                });
-                Pipe pipe = new Pipe();
-                string request = "261;";
-                Assert.True(pipe.write(0, ref request));
-                long length = 0;
-                string input = "";
-                Assert.False(pipe.read(ref length, ref input));
-                reply.Wait();
+                // The program's own pipe finds the service gone, so it connects anew afterwards.
+                Run(new InitializeCommand());
+                Assert.False(FilterServiceFixture.AnswerOnce("galbera_pipe", "5\r\nabcde", ReadReply));
+                Assert.False(FilterServiceFixture.AnswerOnce("galbera_pipe", "100\r\nabcde", ReadReply));
             }
             finally
             {

@@ -135,6 +135,9 @@ namespace SynoTec
                 {
                     strdata = "";
                     nRead = pServer.Read(buffer, 0, bufferSize);
+                    // No bytes means the other end has closed before the declared size arrived.
+                    if (nRead == 0)
+                        return false;
                     for (int i = 0; i < nRead; ++i)
                     {
                         strdata += ((char)buffer[i]).ToString();
@@ -204,6 +207,9 @@ namespace SynoTec
                 while (!eof)
                 {
                     nRead = pClient.Read(buffer, 0, bufferSize);
+                    // No bytes means the other end has closed before the declared size arrived.
+                    if (nRead == 0)
+                        return false;
                     for (int i = 0; i < nRead; ++i)
                     {
                         strdata += ((char)buffer[i]).ToString();
