@@ -592,7 +592,7 @@ namespace TelroTor
                 String temp = "";
                 try
                 {
-                    WebRequest request = WebRequest.Create("http://downloads.vendor.example/windows8/client/UpdateInfo.meta");
+                    WebRequest request = WebRequest.Create("https://downloads.vendor.example/windows8/client/UpdateInfo.meta");
                     request.Credentials = CredentialCache.DefaultCredentials;
 
                     // Get the response.

@@ -60,11 +60,15 @@ namespace WebApiStandIn
                 accounts.Add(account);
             }
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            // The update check's URLs name hosts on port 80, which the Windows hosts file maps here.
+            // The update check's URLs name hosts on port 443 (its metadata) and 80 (the downloads),
+            // which the Windows hosts file maps here.
             if (port == 80)
             {
                 foreach (XElement host in catalogue.Element("update").Elements("host"))
+                {
                     listener.Prefixes.Add("http://" + (string)host + "/");
+                    listener.Prefixes.Add("https://" + (string)host + "/");
+                }
             }
         }
 

@@ -379,7 +379,7 @@ namespace SynoTec
             String body = "";
             try
             {
-                WebRequest request = WebRequest.Create("http://downloads.example/windows8/notifier/UpdateInfo.meta");
+                WebRequest request = WebRequest.Create("https://downloads.example/windows8/notifier/UpdateInfo.meta");
                 request.Credentials = CredentialCache.DefaultCredentials;
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 Console.WriteLine(response.StatusDescription);
