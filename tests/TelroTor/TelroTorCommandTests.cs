@@ -56,6 +56,7 @@ namespace Suite.Tests.TelroTor
         {
             string argument = "-p" + Client.AESCrypto.Encrypt("pa55 wörd\"x");
             Assert.Equal("pa55 wörd\"x", Client.AESCrypto.Decrypt(argument.Substring(2)));
+            Assert.NotEqual(argument, "-p" + Client.AESCrypto.Encrypt("pa55 wörd\"x"));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using TelroTor;
@@ -8,17 +9,24 @@ namespace TelroTor
 {
 	public static class AESCrypto
 	{		
+	    /// <summary>
+	    /// Each text gets a random IV, sent before the ciphertext, so equal texts encrypt
+	    /// differently.
+	    /// </summary>
 	    public static string Encrypt(string text) {
             var data = Encoding.UTF8.GetBytes(text);
-            var tr = getAes().CreateEncryptor();
+            var aes = getAes();
+            var tr = aes.CreateEncryptor();
             var encrypted = tr.TransformFinalBlock(data, 0, data.Length);            
-            return Convert.ToBase64String(encrypted);
+            return Convert.ToBase64String(aes.IV.Concat(encrypted).ToArray());
         }
 
         public static string Decrypt(string encrypted) {
             var encData = Convert.FromBase64String(encrypted);
-            var tr = getAes().CreateDecryptor();
-            var data = tr.TransformFinalBlock(encData, 0, encData.Length);
+            var aes = getAes();
+            aes.IV = encData.Take(16).ToArray();
+            var tr = aes.CreateDecryptor();
+            var data = tr.TransformFinalBlock(encData, 16, encData.Length - 16);
             return Encoding.UTF8.GetString(data);
         }
 
@@ -34,7 +42,7 @@ namespace TelroTor
             aes.KeySize = 128;
 
             aes.Key = key;            
-            aes.IV = key;
+            aes.GenerateIV();
             return aes;
         }
 	}	
