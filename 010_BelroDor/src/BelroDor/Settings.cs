@@ -40,6 +40,14 @@ namespace BelroDor {
             return valtedorKey + "\\" + subKey;
         }
 
+        /// <summary>
+        /// Opens the key under the product key, or gives null when neither product key exists.
+        /// </summary>
+        private static RegistryKey OpenSettingKey(string subKey) {
+            string path = GetRegistryPathFor(subKey);
+            return path == null ? null : Registry.LocalMachine.OpenSubKey(path);
+        }
+
         public static string GetDashboardUrlForCurrentUser() {
             return GetDashboardUrlForUser((WindowsIdentity.GetCurrent().User).ToString());
         }
@@ -49,12 +57,12 @@ namespace BelroDor {
         /// DashboardURL. Returns null for a blank SID or any missing key or value.
         /// </summary>
         public static string GetDashboardUrlForUser(string userSID) {
-            if (string.IsNullOrWhiteSpace(userSID) || GetRegistryPathFor("UserMap") == null) {
+            if (string.IsNullOrWhiteSpace(userSID)) {
                 return null;
             }
-            using (RegistryKey UserMapSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("UserMap"))) {
+            using (RegistryKey UserMapSetting = OpenSettingKey("UserMap")) {
                 var childUUId = UserMapSetting?.GetValue(userSID)?.ToString();
-                using (RegistryKey childInfoSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("ChildInfo\\" + childUUId))) {
+                using (RegistryKey childInfoSetting = OpenSettingKey("ChildInfo\\" + childUUId)) {
                     return childInfoSetting?.GetValue("DashboardURL")?.ToString();
                 }
             }
@@ -64,10 +72,7 @@ namespace BelroDor {
         /// A missing key or blank value means off; any nonzero integer means on.
         /// </summary>
         public static bool IsParentModeEnabled() {
-            if (GetRegistryPathFor("DeviceInfo") == null) {
-                return false;
-            }
-            using (RegistryKey deviceInfoSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("DeviceInfo"))) {
+            using (RegistryKey deviceInfoSetting = OpenSettingKey("DeviceInfo")) {
                 var parentMode = deviceInfoSetting?.GetValue("ParentModeStatus")?.ToString();
                 if (string.IsNullOrWhiteSpace(parentMode)) {
                     return false;
@@ -81,10 +86,7 @@ namespace BelroDor {
         /// Only the presence of the AdminInfo key counts, not its contents.
         /// </summary>
         public static bool IsUserLoggedIn() {
-            if (GetRegistryPathFor("AdminInfo") == null) {
-                return false;
-            }
-            using (RegistryKey adminInfoSetting = Registry.LocalMachine.OpenSubKey(GetRegistryPathFor("AdminInfo"))) {
+            using (RegistryKey adminInfoSetting = OpenSettingKey("AdminInfo")) {
                 return adminInfoSetting != null;
             }
         }
