@@ -214,45 +214,32 @@ namespace TelroTor
         /// </summary>
         private void replace_device(object sender, RoutedEventArgs e)
         {
-            String deviceNameUI="",deviceUuidUI="",device_name_uuid="";
+            String device_name_uuid="";
             if (radioButton1.IsChecked.Value)
             {
-                deviceNameUI = radioButton1.Content.ToString();
-                deviceUuidUI = radioButton1.Tag.ToString();
+                device_name_uuid = radioButton1.Tag.ToString();
             }
             else if (radioButton2.IsChecked.Value)
             {
-                deviceNameUI = radioButton2.Content.ToString();
-                deviceUuidUI = radioButton2.Tag.ToString();
+                device_name_uuid = radioButton2.Tag.ToString();
             }
             else if (radioButton3.IsChecked.Value)
             {
-                deviceNameUI = radioButton3.Content.ToString();
-                deviceUuidUI = radioButton3.Tag.ToString();
+                device_name_uuid = radioButton3.Tag.ToString();
             }
             else if (radioButton4.IsChecked.Value)
             {
-                deviceNameUI = radioButton4.Content.ToString();
-                deviceUuidUI = radioButton4.Tag.ToString();
+                device_name_uuid = radioButton4.Tag.ToString();
             }
             else if (radioButton5.IsChecked.Value)
             {
-                deviceNameUI = radioButton5.Content.ToString();
-                deviceUuidUI = radioButton5.Tag.ToString();
+                device_name_uuid = radioButton5.Tag.ToString();
             }  
-            
-            foreach (KeyValuePair<string, Device> entry in deviceTypeList)
-            {
-                if (deviceUuidUI.Equals(entry.Value.UUID))
-                {
-                    device_name_uuid = entry.Value.UUID;
-                    break;
-                }
-            }        
+
             AuthenticationCommand authenticationCommand     = new AuthenticationCommand();            
             authenticationCommand.setArgument("UserName", userName);
             authenticationCommand.setArgument("Password", password);
-            // When no device is matched, this falls back to Command "1" with no S3. A match sends
+            // When no device is checked, this falls back to Command "1" with no S3. A checked one sends
             // Command "2" with that UUID in S3.
             if (device_name_uuid.Equals(""))
                 authenticationCommand.setArgument("Command", "1");

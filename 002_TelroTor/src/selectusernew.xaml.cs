@@ -19,11 +19,8 @@ namespace TelroTor
     {
         private List<WinUser> winUserList = new List<WinUser>();
         private Dictionary<String, ChildInfo> childList = new Dictionary<string, ChildInfo>();
-        private int nVersion = 0;
-        private int cVersion = 30367;
         private String currentVersion = "3.0.367";
         private String newVersion = "";
-        private String updateVersion = "";
         private String newVersionInfo = "";
         private String downloadUrl = "";
         private DateTime lastActivityTime;

@@ -37,7 +37,6 @@ namespace SynoTec
         [System.Runtime.InteropServices.DllImport("Wtsapi32.dll", EntryPoint = "WTSQuerySessionInformationW")]
         public extern static bool WTSQuerySessionInformationW(System.IntPtr hServer, int SessionId, int WTSInfoClass, out System.IntPtr ppBuffer, out System.IntPtr pBytesReturned);
 
-        private int cVersion = 30367; 
         private String currentVersion = "3.0.367";
         #endregion
 
