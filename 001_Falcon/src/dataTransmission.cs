@@ -35,34 +35,31 @@ namespace Falcon
                     System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " result returned" + Environment.NewLine));
                     
                     responseString = task.Result;
-                    System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Response: " + responseString.ToString() + Environment.NewLine));
+                    System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Response: " + responseString + Environment.NewLine));
 
                     // Only the substring "?xml" is checked, so any reply containing it goes to the
                     // deserializer, and a parse failure there lands in the catch as 10001.
                     if (task.Result.Contains("?xml") == false)
                     {
                         FalconWebApiResponse.mwsResponse mwsResp = new FalconWebApiResponse.mwsResponse();
-                        mwsResp = new FalconWebApiResponse.mwsResponse();
                         mwsResp.Status = new FalconWebApiResponse.mwsResponseStatus();
                         mwsResp.Status.code = "10003";
                         // The raw reply text becomes the error message, so the caller sees what
                         // the service actually sent.
                         mwsResp.Status.message = task.Result;
-                        System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " 10003:" + Environment.NewLine + mwsResp.Status.message.ToString() + Environment.NewLine));
+                        System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " 10003:" + Environment.NewLine + mwsResp.Status.message + Environment.NewLine));
                         return mwsResp;
                     }
                    
                         System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Response:" + Environment.NewLine + task.Result + Environment.NewLine));
                         XmlSerialization xml = new XmlSerialization();
 
-                        System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Result: " + Environment.NewLine + task.Result.ToString()));
-                        FalconWebApiResponse.mwsResponse resp = xml.deserializeResponse(task.Result);
-                        return resp;
+                        System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Result: " + Environment.NewLine + task.Result));
+                        return xml.deserializeResponse(task.Result);
                  }
                 else
                 {
                     FalconWebApiResponse.mwsResponse mwsResp = new FalconWebApiResponse.mwsResponse();
-                    mwsResp = new FalconWebApiResponse.mwsResponse();
                     mwsResp.Status = new FalconWebApiResponse.mwsResponseStatus();
                     mwsResp.Status.code = "10002";
                     mwsResp.Status.message = "request cannot be null. assign request parameters";
@@ -72,11 +69,10 @@ namespace Falcon
             catch (Exception e)
             {
                 FalconWebApiResponse.mwsResponse mwsResp = new FalconWebApiResponse.mwsResponse();
-                mwsResp = new FalconWebApiResponse.mwsResponse();
                 mwsResp.Status = new FalconWebApiResponse.mwsResponseStatus();
                 mwsResp.Status.code = "10001";
                 mwsResp.Status.message = e.Message;
-                System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " 10001:" + Environment.NewLine + e.Message.ToString() + Environment.NewLine));
+                System.IO.File.AppendAllText("FalconWebAPILog.txt", (DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " 10001:" + Environment.NewLine + e.Message + Environment.NewLine));
                 return mwsResp;
             }
         }

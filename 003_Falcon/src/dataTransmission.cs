@@ -39,12 +39,10 @@ namespace Falcon
                         // directory.
                         File.AppendAllText("GalberaWebAPILog.txt", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " Response:" + Environment.NewLine + returnValue.Result + Environment.NewLine);
                         XmlSerialization xmlResponse = new XmlSerialization();
-                        mwsResponse res = xmlResponse.deserializeResponse(returnValue.Result);
-                        return res;
+                        return xmlResponse.deserializeResponse(returnValue.Result);
                     }
                     else
                     {
-                        returnResponse = new mwsResponse();
                         returnResponse = new mwsResponse();
                         returnResponse.Status = new mwsResponseStatus();
                         returnResponse.Status.code = "10003";
@@ -55,7 +53,6 @@ namespace Falcon
                 else
                 {
                     returnResponse = new mwsResponse();
-                    returnResponse = new mwsResponse();
                     returnResponse.Status = new mwsResponseStatus();
                     returnResponse.Status.code = "10002";
                     returnResponse.Status.message = "request cannot be null. assign request parameters";
@@ -64,7 +61,6 @@ namespace Falcon
             }
             catch (Exception e)
             {
-                returnResponse = new mwsResponse();
                 returnResponse = new mwsResponse();
                 returnResponse.Status = new mwsResponseStatus();
                 returnResponse.Status.code = "10001";
