@@ -61,7 +61,7 @@ namespace HappinessQuestion {
                 {
                     return question;
                 }
-                Microsoft.Win32.RegistryKey childKey64 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path64.ToString());
+                Microsoft.Win32.RegistryKey childKey64 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path64);
                 if (childKey64 != null)
                 {
                     // If the key exists but has no HappinessQuestion value, GetValue returns null
@@ -70,7 +70,7 @@ namespace HappinessQuestion {
                 }
                 else
                 {
-                    Microsoft.Win32.RegistryKey childKey32 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path32.ToString());
+                    Microsoft.Win32.RegistryKey childKey32 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path32);
                     if (childKey32 != null)
                     {
                         question = childKey32.GetValue("HappinessQuestion").ToString();
@@ -114,12 +114,11 @@ namespace HappinessQuestion {
 
             if(arguments.Length >= 1) 
             {
-                int count = arguments.Length;
                 string cArg = "";
 
-                for (int idx = 0; idx < count; ++idx)
+                for (int idx = 0; idx < arguments.Length; ++idx)
                 {
-                    cArg += arguments[idx].ToString();
+                    cArg += arguments[idx];
                 }
 
                 // Fields are read in a fixed order: token, child UUID, name, question UUID,
@@ -150,24 +149,18 @@ namespace HappinessQuestion {
             string noStar = AppDomain.CurrentDomain.BaseDirectory + "Images\\nostar.png";
 
             // All stars start empty, and clicks replace these images.
-            System.Windows.Media.ImageSource s1 = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
-            star1.Source = s1;
+            star1.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
 
-            System.Windows.Media.ImageSource s2 = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
-            star2.Source = s2;
+            star2.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
 
-            System.Windows.Media.ImageSource s3 = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
-            star3.Source = s3;
+            star3.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
 
-            System.Windows.Media.ImageSource s4 = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
-            star4.Source = s4;
+            star4.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
 
-            System.Windows.Media.ImageSource s5 = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
-            star5.Source = s5;
+            star5.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(noStar));
 
             string trophyImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\trophy.png";
-            System.Windows.Media.ImageSource trophyLogo = new System.Windows.Media.Imaging.BitmapImage(new Uri(trophyImagePath));
-            trophyImage.Source = trophyLogo;
+            trophyImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(trophyImagePath));
         }
 
         /// <summary>
@@ -276,7 +269,7 @@ namespace HappinessQuestion {
                 {
                     // CreateSubKey opens the key if it already exists, so each submit overwrites
                     // the previous response and date.
-                    Microsoft.Win32.RegistryKey childKey = wowSoftwareKey.CreateSubKey(path.ToString(), Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    Microsoft.Win32.RegistryKey childKey = wowSoftwareKey.CreateSubKey(path, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
                     if (childKey != null)
                     {
                         childKey.SetValue("HappinessQuestionResponse", currentRating.ToString());
@@ -284,8 +277,8 @@ namespace HappinessQuestion {
                         // The format is day-month-year with a two-digit day and month and a
                         // four-digit year. The "-" is a literal, not the culture's date separator.
                         // DateTime.Today gives the local date.
-                        string CurrentDateString = myDateTime.ToString("dd-MM-yyyy");
-                        childKey.SetValue("HappinessQuestionLastResponseDate", CurrentDateString.ToString());
+                        string currentDateString = myDateTime.ToString("dd-MM-yyyy");
+                        childKey.SetValue("HappinessQuestionLastResponseDate", currentDateString);
 
                         happinessQuestionLabel.Visibility = System.Windows.Visibility.Hidden;
                         happinessQuestionLabel.IsEnabled = false;
@@ -334,17 +327,16 @@ namespace HappinessQuestion {
                 else
                 {
                     // Same steps as the branch above, but under HKCU\Software.
-                    path = @"Galbera\ChildInfo\" + childUUID;
                     Microsoft.Win32.RegistryKey softwareKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true);
                     if (softwareKey != null)
                     {
-                        Microsoft.Win32.RegistryKey childKey = softwareKey.CreateSubKey(path.ToString(), Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
+                        Microsoft.Win32.RegistryKey childKey = softwareKey.CreateSubKey(path, Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
                         if (childKey != null)
                         {
                             childKey.SetValue("HappinessQuestionResponse", currentRating.ToString());
                             DateTime myDateTime = DateTime.Today;
-                            string CurrentDateString = myDateTime.ToString("dd-MM-yyyy");
-                            childKey.SetValue("HappinessQuestionLastResponseDate", CurrentDateString.ToString());
+                            string currentDateString = myDateTime.ToString("dd-MM-yyyy");
+                            childKey.SetValue("HappinessQuestionLastResponseDate", currentDateString);
 
                             happinessQuestionLabel.Visibility = System.Windows.Visibility.Hidden;
                             happinessQuestionLabel.IsEnabled = false;

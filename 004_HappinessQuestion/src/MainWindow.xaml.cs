@@ -37,13 +37,11 @@ namespace HappinessQuestion {
         {
             InitializeComponent();
 
-           string minimizePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-4.png";
-            System.Windows.Media.ImageSource minimizeImageWindow = new System.Windows.Media.Imaging.BitmapImage(new Uri(minimizePath));
-            minimizeImage.Source = minimizeImageWindow;
+            string minimizePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-4.png";
+            minimizeImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(minimizePath));
 
             string closePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-7.png";
-            System.Windows.Media.ImageSource closeImageWindow = new System.Windows.Media.Imaging.BitmapImage(new Uri(closePath));
-            closeImage.Source = closeImageWindow;
+            closeImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(closePath));
         }
 
         /// <summary>
