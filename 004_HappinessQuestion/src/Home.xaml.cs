@@ -360,7 +360,8 @@ namespace HappinessQuestion {
                             screentimeMessageLabel1.Visibility = System.Windows.Visibility.Visible;
 
                             screentimeMessageLabel2.IsEnabled = true;
-                            int rewardInMinutes = System.Convert.ToInt32(reward);
+                            int rewardInMinutes;
+                            int.TryParse(reward, out rewardInMinutes);
                             rewardInMinutes = rewardInMinutes / 60;
                             screentimeMessageLabel2.Content = rewardInMinutes.ToString() + screentimeMessageLabel2.Content;
                             screentimeMessageLabel2.Visibility = System.Windows.Visibility.Visible;
