@@ -431,7 +431,7 @@ namespace IOCP
 					uyd(vector, newLast, *last);
 					*last = *first + uur(right);
 				}
-				else if (uur(right) <= wad(vector))
+				else if (uur(right) <= VectorCapacity(vector))
 				{
 					// middle splits right into the part copied over existing elements and the part
 					// built after last. With size 3 and right size 5, 3 are copied and 2 are
@@ -641,9 +641,9 @@ namespace IOCP
 			else
 			{
 				size = size + count;
-				if (size > wad(vector))
+				if (size > VectorCapacity(vector))
 				{
-					znd(vector, wae(vector, size));
+					znd(vector, GrowCapacity(vector, size));
 				}
 			}
 		}
