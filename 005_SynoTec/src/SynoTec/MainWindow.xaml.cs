@@ -135,7 +135,6 @@ namespace SynoTec
                 }
             }
 
-            String programdataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
 
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
@@ -176,13 +175,13 @@ namespace SynoTec
         {
             try
             {
-                String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                 String args = "AboutGalbera";
-                ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                dashboardinfo.UseShellExecute = true;
-                dashboardinfo.Verb = "runas";
-                dashboardinfo.Arguments = args;
-                Process.Start(dashboardinfo);
+                ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                weldaRelInfo.UseShellExecute = true;
+                weldaRelInfo.Verb = "runas";
+                weldaRelInfo.Arguments = args;
+                Process.Start(weldaRelInfo);
             }
             catch (System.Exception ex)
             {
@@ -198,7 +197,7 @@ namespace SynoTec
             {
                 String chid = key.GetValue(myRunningUser)?.ToString();
                 String childInfoKey = "Software\\Wow6432Node\\Galbera" + "\\ChildInfo\\" + chid;
-                Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
+                Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey);
                 if (chid != null && childInfo != null)
                 {
                     String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
@@ -225,7 +224,7 @@ namespace SynoTec
                 {
                     String chid = key.GetValue(myRunningUser)?.ToString();
                     String childInfoKey = "Software\\Galbera" + "\\ChildInfo\\" + chid;
-                    Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
+                    Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey);
                     if (chid != null && childInfo != null)
                     {
                         String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
@@ -250,7 +249,7 @@ namespace SynoTec
 
         bool OnValidateCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            String issuerString = certificate.Issuer.ToString();
+            String issuerString = certificate.Issuer;
 
             String organisation = "";
 
@@ -325,10 +324,6 @@ namespace SynoTec
                 {
                     isAdminInstalled = true;
                 }
-                else
-                {
-                    isAdminInstalled = false;
-                }
             }
 
             if (!isAdminInstalled)
@@ -342,7 +337,6 @@ namespace SynoTec
             {
                 try
                 {
-                    RemoteCertificateValidationCallback previousValidator = ServicePointManager.ServerCertificateValidationCallback;
                     ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(OnValidateCertificate);
                     string URLAuth = "https://www.google.com";
                     HttpWebRequest req = (HttpWebRequest)WebRequest.Create(URLAuth);
@@ -418,13 +412,13 @@ namespace SynoTec
             {
                 try
                 {
-                    String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                    String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                     String args = "Update:" + sendString;
-                    ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                    dashboardinfo.UseShellExecute = true;
-                    dashboardinfo.Verb = "runas";
-                    dashboardinfo.Arguments = args;
-                    Process.Start(dashboardinfo);
+                    ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                    weldaRelInfo.UseShellExecute = true;
+                    weldaRelInfo.Verb = "runas";
+                    weldaRelInfo.Arguments = args;
+                    Process.Start(weldaRelInfo);
                 }
                 catch (System.Exception ex)
                 {
@@ -434,13 +428,13 @@ namespace SynoTec
             {
                 try
                 {
-                    String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                    String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                     String args = "GalberaUptodate:" + currentVersion + "::";
-                    ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                    dashboardinfo.UseShellExecute = true;
-                    dashboardinfo.Verb = "runas";
-                    dashboardinfo.Arguments = args;
-                    Process.Start(dashboardinfo);
+                    ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                    weldaRelInfo.UseShellExecute = true;
+                    weldaRelInfo.Verb = "runas";
+                    weldaRelInfo.Arguments = args;
+                    Process.Start(weldaRelInfo);
                 }
                 catch (System.Exception ex)
                 {

@@ -48,11 +48,10 @@ namespace SynoTec
 
                 pClient = new NamedPipeClientStream(".", "talvodor_pipe", PipeDirection.InOut, PipeOptions.None);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Failures are swallowed and leave a stream null. Later waits, reads and writes
                 // then fail inside their own catch blocks and return false.
-                string msg = e.Message.ToString();
             }
         }
 
@@ -91,7 +90,7 @@ namespace SynoTec
                     szlen += ((char)rbuff[a]).ToString();
                 // The decimal length ends at "\r\n"; what follows it in the same read is already
                 // part of the message. Non-numeric text throws, and the method returns false.
-                long tmplength = (long)(Convert.ToDouble(szlen.Contains("\r\n") ? before(szlen, "\r\n") : szlen));
+                long tmplength = (long)Convert.ToDouble(szlen.Contains("\r\n") ? before(szlen, "\r\n") : szlen);
                 string tmp_inputbuff = after(szlen, "\r\n");
                 length += tmp_inputbuff.Length;
                 inputBuffer += tmp_inputbuff;
@@ -112,11 +111,7 @@ namespace SynoTec
 
                     // Stops once at least the declared count has arrived. Any surplus bytes stay
                     // in inputBuffer.
-                    if (length < tmplength)
-                    {
-                        continue;
-                    }
-                    else
+                    if (length >= tmplength)
                     {
                         break;
                     }
@@ -135,9 +130,7 @@ namespace SynoTec
         }
         public bool readFromClientNew(ref long length, ref string inputBuffer)
         {
-            byte[] rbuff = new byte[1024];
             int rsize = 0;
-            string szlen = "";
             List<byte> buff_read = new List<byte>();
 
             try
@@ -185,11 +178,7 @@ namespace SynoTec
                     length += bytes;
                     inputBuffer = tmp_rec;
 
-                    if (length < rsize)
-                    {
-                        continue;
-                    }
-                    else
+                    if (length >= rsize)
                     {
                         break;
                     }
@@ -218,7 +207,7 @@ namespace SynoTec
                 bytes = pClient.Read(rbuff, 0, rsize);
                 for (int a = 0; a < bytes; a++)
                     szlen += ((char)rbuff[a]).ToString();
-                long tmplength = (long)(Convert.ToDouble(szlen));
+                long tmplength = (long)Convert.ToDouble(szlen);
                 bool stopRead = false;
                 string tmp_inputbuff = "";
                 while (!stopRead)
@@ -233,11 +222,7 @@ namespace SynoTec
                     length += bytes;
                     inputBuffer += tmp_inputbuff;
 
-                    if (length < tmplength)
-                    {
-                        continue;
-                    }
-                    else
+                    if (length >= tmplength)
                     {
                         break;
                     }
@@ -298,10 +283,9 @@ namespace SynoTec
                 }
 
 
-                byte[] len1 = new byte[4];
                 // The prefix is 4 raw bytes in host byte order (little-endian on x86/x64), not
                 // decimal text.
-                len1 = BitConverter.GetBytes(corrected.Length);
+                byte[] len1 = BitConverter.GetBytes(corrected.Length);
 
                 byte[] newLine = Encoding.ASCII.GetBytes("\r\n");
                 // The frame is the 4-byte length, then "\r\n", then the payload. "Hi" is sent as

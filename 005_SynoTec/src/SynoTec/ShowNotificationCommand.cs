@@ -187,13 +187,13 @@ namespace SynoTec
 
             try
             {
-                String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                 String args = "Update:" + getArgumentForIndex("Notification");
-                ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                dashboardinfo.UseShellExecute = true;
-                dashboardinfo.Verb = "runas";
-                dashboardinfo.Arguments = args;
-                Process.Start(dashboardinfo);
+                ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                weldaRelInfo.UseShellExecute = true;
+                weldaRelInfo.Verb = "runas";
+                weldaRelInfo.Arguments = args;
+                Process.Start(weldaRelInfo);
             }
             catch (System.Exception ex)
             {
@@ -213,16 +213,16 @@ namespace SynoTec
             {
                 String chid = key.GetValue(myRunningUser)?.ToString();
                 String childInfoKey = "Software\\Wow6432Node\\Galbera" + "\\ChildInfo\\" + chid;
-                Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
+                Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey);
                 if (chid != null && childInfo != null)
                 {
                     String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
 
                     try
                     {
-                        String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "Screentime.exe";
+                        String screentimePath = AppDomain.CurrentDomain.BaseDirectory + "Screentime.exe";
                         String args = "DashboardURL:" + dashboardURL;
-                        ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
+                        ProcessStartInfo dashboardinfo = new ProcessStartInfo(screentimePath);
                         dashboardinfo.UseShellExecute = true;
                         dashboardinfo.Arguments = args;
                         Process.Start(dashboardinfo);
@@ -240,16 +240,16 @@ namespace SynoTec
                 {
                     String chid = key.GetValue(myRunningUser)?.ToString();
                     String childInfoKey = "Software\\Galbera" + "\\ChildInfo\\" + chid;
-                    Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey.ToString());
+                    Microsoft.Win32.RegistryKey childInfo = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(childInfoKey);
                     if (chid != null && childInfo != null)
                     {
                         String dashboardURL = childInfo.GetValue("DashboardURL")?.ToString();
 
                         try
                         {
-                            String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "Screentime.exe";
+                            String screentimePath = AppDomain.CurrentDomain.BaseDirectory + "Screentime.exe";
                             String args = "DashboardURL:" + dashboardURL;
-                            ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
+                            ProcessStartInfo dashboardinfo = new ProcessStartInfo(screentimePath);
                             dashboardinfo.UseShellExecute = true;
                             dashboardinfo.Arguments = args;
                             Process.Start(dashboardinfo);
@@ -271,11 +271,11 @@ namespace SynoTec
 
             try
             {
-                String date = getArgumentForIndex("Notification");
+                String questionArgs = getArgumentForIndex("Notification");
                 String happinessexepath = AppDomain.CurrentDomain.BaseDirectory + "HappinessQuestion.exe";
                 ProcessStartInfo happinessinfo = new ProcessStartInfo(happinessexepath);
                 happinessinfo.UseShellExecute = true;
-                happinessinfo.Arguments = date;
+                happinessinfo.Arguments = questionArgs;
                 Process.Start(happinessinfo);
             }
             catch (System.Exception ex)
@@ -290,13 +290,13 @@ namespace SynoTec
             lastMessage = 0;
             try
             {
-                String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                 String args = "Update:" + getArgumentForIndex("Notification");
-                ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                dashboardinfo.UseShellExecute = true;
-                dashboardinfo.Verb = "runas";
-                dashboardinfo.Arguments = args;
-                Process.Start(dashboardinfo);
+                ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                weldaRelInfo.UseShellExecute = true;
+                weldaRelInfo.Verb = "runas";
+                weldaRelInfo.Arguments = args;
+                Process.Start(weldaRelInfo);
             }
             catch (System.Exception ex)
             {
@@ -310,13 +310,13 @@ namespace SynoTec
             lastMessage = 0; 
             try
             {
-                String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                 String args = "Update:" + getArgumentForIndex("Notification");
-                ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                dashboardinfo.UseShellExecute = true;
-                dashboardinfo.Verb = "runas";
-                dashboardinfo.Arguments = args;
-                Process.Start(dashboardinfo);
+                ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                weldaRelInfo.UseShellExecute = true;
+                weldaRelInfo.Verb = "runas";
+                weldaRelInfo.Arguments = args;
+                Process.Start(weldaRelInfo);
             }
             catch (System.Exception ex)
             {
@@ -331,13 +331,13 @@ namespace SynoTec
 
             try
             {
-                String dashboardexepath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
+                String weldaRelPath = AppDomain.CurrentDomain.BaseDirectory + "WeldaRel.exe";
                 String args = "Update:" + getArgumentForIndex("Notification");
-                ProcessStartInfo dashboardinfo = new ProcessStartInfo(dashboardexepath);
-                dashboardinfo.UseShellExecute = true;
-                dashboardinfo.Verb = "runas";
-                dashboardinfo.Arguments = args;
-                Process.Start(dashboardinfo);
+                ProcessStartInfo weldaRelInfo = new ProcessStartInfo(weldaRelPath);
+                weldaRelInfo.UseShellExecute = true;
+                weldaRelInfo.Verb = "runas";
+                weldaRelInfo.Arguments = args;
+                Process.Start(weldaRelInfo);
             }
             catch (System.Exception ex)
             {
