@@ -59,7 +59,7 @@ namespace SynoTec
         /// </summary>
         override public int getCommandBuffer(ref StringBuilder buffer)
         {
-            return (0);
+            return 0;
         }
 
         /// <summary>
@@ -84,30 +84,27 @@ namespace SynoTec
                     // The strip is replaced rather than cleared, so each status gets a fresh menu
                     // and repeated notifications never stack duplicate items.
                     notifyIcon.ContextMenuStrip?.Dispose();
-                    notifyIcon.ContextMenuStrip = null;
                     notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                     notifyIcon.ContextMenuStrip.Enabled = true;
-                    var openDashboardmi = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
-                    notifyIcon.ContextMenuStrip.Items.Add("View my account", openDashboardmi, viewMyAccount);
-                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", openDashboardmi, checkUpdate);
+                    var menuImage = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
+                    notifyIcon.ContextMenuStrip.Items.Add("View my account", menuImage, viewMyAccount);
+                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", menuImage, checkUpdate);
                     notifyIcon.ContextMenuStrip.Items.Add("About Valtedor", null, about_click);
                     notifyIcon.ContextMenuStrip.Items.Add("Get Help", null, onlineHelp);
                     return false;
                 }
                 else if (data.Equals("ChildProfileNotExist"))
                 {
-                    notifyIcon.Icon = null;
                     notifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/disabled.ico")).Stream);
                     notifyIcon.Visible = true;
                     notifyIcon.Text = "Child Profile Not Found...Set a valid child.!";
 
                     notifyIcon.ContextMenuStrip?.Dispose();
-                    notifyIcon.ContextMenuStrip = null;
                     notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                     notifyIcon.ContextMenuStrip.Enabled = true;
-                    var openDashboardmi = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
-                    notifyIcon.ContextMenuStrip.Items.Add("View my account", openDashboardmi, viewMyAccount);
-                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", openDashboardmi, checkUpdate);
+                    var menuImage = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
+                    notifyIcon.ContextMenuStrip.Items.Add("View my account", menuImage, viewMyAccount);
+                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", menuImage, checkUpdate);
                     notifyIcon.ContextMenuStrip.Items.Add("About Valtedor", null, about_click);
                     notifyIcon.ContextMenuStrip.Items.Add("Get Help", null, onlineHelp);
                     return false;
@@ -123,7 +120,6 @@ namespace SynoTec
                 if (bParentModeEnabled)
                     iconFile = "disabled.ico";
 
-                notifyIcon.Icon = null;
                 notifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/" + iconFile)).Stream);
                 notifyIcon.Visible = true;
                 // The name is kept before data is overwritten with tooltip text, because the
@@ -139,7 +135,6 @@ namespace SynoTec
                     data = data.Substring(0, 59) + "...";
                 notifyIcon.Text = data;
                 notifyIcon.ContextMenuStrip?.Dispose();
-                notifyIcon.ContextMenuStrip = null;
                 notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                 notifyIcon.ContextMenuStrip.Enabled = true;
                 var mi = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
@@ -156,10 +151,10 @@ namespace SynoTec
                 notifyIcon.ContextMenuStrip.Items.Add("About Valtedor", null, about_click);
                 notifyIcon.ContextMenuStrip.Items.Add("Get Help", null, onlineHelp);
 
-                return (true);
+                return true;
             }
             catch (Exception ex) { }
-            return (false);
+            return false;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace SynoTec
         override public int getCommandBuffer(ref StringBuilder messageBuffer)
         {
             var sb = new StringBuilder();
-            sb.Append(768.ToString());
+            sb.Append(768);
             sb.Append(";");
             sb.Append(getArgumentForIndex("User"));
             sb.Append(";");
@@ -65,7 +65,7 @@ namespace SynoTec
             messageBuffer.Append("\r\n");
 
             messageBuffer.Append(sb);
-            return (0);
+            return 0;
         }
 
         override public bool execute(ref NotifyIcon notifyIcon)        
@@ -80,29 +80,26 @@ namespace SynoTec
                     notifyIcon.Visible = true;
                     notifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/disabled.ico")).Stream);
                     notifyIcon.Text = "Valtedor Filter Disabled";
-                    notifyIcon.ContextMenuStrip = null;
                     notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                     notifyIcon.ContextMenuStrip.Enabled = true;
-                    var openDashboardmi = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
-                    notifyIcon.ContextMenuStrip.Items.Add("View my account", openDashboardmi, viewMyAccount);
-                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", openDashboardmi, checkUpdate);
+                    var menuImage = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
+                    notifyIcon.ContextMenuStrip.Items.Add("View my account", menuImage, viewMyAccount);
+                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", menuImage, checkUpdate);
                     notifyIcon.ContextMenuStrip.Items.Add("About Valtedor", null, about_click);
                     notifyIcon.ContextMenuStrip.Items.Add("Get Help", null, onlineHelp);
                     return false;
                 }
                 else if (data.Equals("ChildProfileNotExist"))
                 {
-                    notifyIcon.Icon = null;
                     notifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/disabled.ico")).Stream);
                     notifyIcon.Visible = true;
                     notifyIcon.Text = "Child Profile Not Found...Set a valid child.!";
 
-                    notifyIcon.ContextMenuStrip = null;
                     notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                     notifyIcon.ContextMenuStrip.Enabled = true;
-                    var openDashboardmi = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
-                    notifyIcon.ContextMenuStrip.Items.Add("View my account", openDashboardmi, viewMyAccount);
-                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", openDashboardmi, checkUpdate);
+                    var menuImage = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
+                    notifyIcon.ContextMenuStrip.Items.Add("View my account", menuImage, viewMyAccount);
+                    notifyIcon.ContextMenuStrip.Items.Add("Check for update", menuImage, checkUpdate);
                     notifyIcon.ContextMenuStrip.Items.Add("About Valtedor", null, about_click);
                     notifyIcon.ContextMenuStrip.Items.Add("Get Help", null, onlineHelp);
                     return false;
@@ -121,7 +118,6 @@ namespace SynoTec
                 if (data.Length >= 64)
                     data = data.Substring(0, 59) + "...";
                 notifyIcon.Text = data;
-                notifyIcon.ContextMenuStrip = null;
                 notifyIcon.ContextMenuStrip = new ContextMenuStrip();
                 notifyIcon.ContextMenuStrip.Enabled = true;
                 var mi = System.Drawing.Image.FromStream(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Resources/Images/rectangle.png")).Stream);
@@ -143,10 +139,10 @@ namespace SynoTec
                 notifyIcon.ContextMenuStrip.Items.Add("About Valtedor", null, about_click);
                 notifyIcon.ContextMenuStrip.Items.Add("Get Help", null, onlineHelp);
 
-                return (true);
+                return true;
             }
             catch (Exception ex) { }
-            return (false);
+            return false;
         }
 
         /// <summary>

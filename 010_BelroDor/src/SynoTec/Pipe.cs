@@ -9,7 +9,6 @@ using System.Security;
 using System.Security.AccessControl;
 using Valtedor.Utils;
 using SynoTec;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace SynoTec
 {
@@ -69,7 +68,6 @@ namespace SynoTec
             {
                 // On failure pServer stays null and every later server call throws or is caught.
                 Logger.LogError("Create pipe error", ex);
-                ex.Message.ToString();
             }
         }
 

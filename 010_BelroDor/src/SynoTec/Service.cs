@@ -12,7 +12,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Encodings.Web;
 using System.Windows.Forms;
-using System.Diagnostics.Eventing.Reader;
 using System.Linq;
 
 namespace SynoTec
@@ -119,7 +118,7 @@ namespace SynoTec
         {
             StringBuilder sb = new StringBuilder();
             cmd.getCommandBuffer(ref sb);
-            return (SendCommand(sb.ToString()));
+            return SendCommand(sb.ToString());
         }
 
         public string SendCommand(string cmd)
@@ -163,7 +162,7 @@ namespace SynoTec
             string pipeName = (user.Contains("\\") ? after(user, "\\") : user) + "_pipe";
             
             var idata = new StringBuilder();
-            idata.Append(768.ToString()); //Start Notifier
+            idata.Append(768); //Start Notifier
             idata.Append(";");
             idata.Append(user);
             idata.Append(";");
