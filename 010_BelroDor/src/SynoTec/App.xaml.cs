@@ -24,7 +24,7 @@ namespace SynoTec
     public partial class App : Application
     {
         /// <summary>
-        /// Cancelled in OnExit; NoticationReceiver checks it only between blocking
+        /// Cancelled in OnExit; NotificationReceiver checks it only between blocking
         /// GetNotificationCommand calls, so a pending wait is not interrupted by it.
         /// </summary>
         CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
@@ -69,7 +69,7 @@ namespace SynoTec
             // marshalled back through the dispatcher.
             Task.Run(InitNotificationStatus);
 
-            Task.Run(() => NoticationReceiver(cancellationTokenSource.Token));
+            Task.Run(() => NotificationReceiver(cancellationTokenSource.Token));
         }
 
         private void ToastNotificationManagerCompat_OnActivated(ToastNotificationActivatedEventArgsCompat e)
@@ -130,7 +130,7 @@ namespace SynoTec
             }
         }
 
-        private void NoticationReceiver(CancellationToken token)
+        private void NotificationReceiver(CancellationToken token)
         {
             while (!token.IsCancellationRequested)
             {
@@ -204,12 +204,5 @@ namespace SynoTec
             base.OnExit(e);
             Environment.Exit(0);
         }
-    }
-
-    internal enum ValtedorReadCommand
-    {
-        NOTIFIER_ENABLE_CMD = 0x0300,  //768
-        NOTIFIER_SHOW_NOTIFICATION_CMD = 0x400,  // 1024
-        NOTIFIER_CHANGE_ICON_CMD = 0x401  //1025
     }
 }

@@ -53,7 +53,7 @@ namespace SynoTec
         override public int getCommandBuffer(ref StringBuilder messageBuffer)
         {
             var sb = new StringBuilder();
-            sb.Append(768);
+            sb.Append((int)ValtedorReadCommand.NOTIFIER_ENABLE_CMD);
             sb.Append(";");
             sb.Append(getArgumentForIndex("User"));
             sb.Append(";");

@@ -92,7 +92,7 @@ namespace SynoTec
             switch (cmddata)
             {
                 case 270:
-                case 768:
+                case (int)ValtedorReadCommand.NOTIFIER_ENABLE_CMD:
                 case 769:
                 case 1024:
                     if (!Pipe.ReadFromClient(pClient, ref size, ref message))
@@ -162,7 +162,7 @@ namespace SynoTec
             string pipeName = (user.Contains("\\") ? after(user, "\\") : user) + "_pipe";
             
             var idata = new StringBuilder();
-            idata.Append(768); //Start Notifier
+            idata.Append((int)ValtedorReadCommand.NOTIFIER_ENABLE_CMD);
             idata.Append(";");
             idata.Append(user);
             idata.Append(";");

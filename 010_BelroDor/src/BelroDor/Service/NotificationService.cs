@@ -45,10 +45,10 @@ namespace BelroDor.Service
             _trayIcon.MouseClick += OnTrayIconMouseClick;
             // Each item's Name is its enum name; RemoveByKey depends on this for the items
             // inserted by HandleSettingsUpdateNotification.
-            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("View my account", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.ViewAccount), ContextMenuIconType.ViewAccount.ToString()));
-            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("Check for update", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.CheckUpdate), ContextMenuIconType.CheckUpdate.ToString()));
-            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("About Valtedor", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.AboutValtedor), ContextMenuIconType.AboutValtedor.ToString()));
-            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("Get Help", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.OnlineHelp), ContextMenuIconType.OnlineHelp.ToString()));
+            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("View my account", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.ViewAccount), ContextMenuIconType.ViewAccount.ToString()));
+            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("Check for update", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.CheckUpdate), ContextMenuIconType.CheckUpdate.ToString()));
+            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("About Valtedor", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.AboutValtedor), ContextMenuIconType.AboutValtedor.ToString()));
+            _trayIcon.ContextMenuStrip.Items.Add(new ToolStripLabel("Get Help", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.OnlineHelp), ContextMenuIconType.OnlineHelp.ToString()));
         }
 
         private void OnTrayIconMouseClick(object sender, MouseEventArgs e)
@@ -56,7 +56,7 @@ namespace BelroDor.Service
             // Left click opens the account page; right click shows the context menu.
             if (e.Button == MouseButtons.Left)
             {
-                OnContextMenuCliecked(ContextMenuIconType.ViewAccount);
+                OnContextMenuClicked(ContextMenuIconType.ViewAccount);
             }
         }
 
@@ -152,13 +152,13 @@ namespace BelroDor.Service
             {
                 // Each insert goes to index 0, so the last one ends on top. With parent mode off
                 // the order is Enable Parent mode, Open Dashboard, Reassign, then the fixed items.
-                _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Reassign Child user", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.ReassignChild), ContextMenuIconType.ReassignChild.ToString()));
+                _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Reassign Child user", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.ReassignChild), ContextMenuIconType.ReassignChild.ToString()));
                 if (settings.ParentModeEnabled)
-                    _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Disable Parent mode", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.DisableParentMode), ContextMenuIconType.DisableParentMode.ToString()));
+                    _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Disable Parent mode", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.DisableParentMode), ContextMenuIconType.DisableParentMode.ToString()));
                 else
                 {
-                    _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Open " + settings.ChildName + "'s Dashboard", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.OpenDashboard), ContextMenuIconType.OpenDashboard.ToString()));
-                    _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Enable Parent mode", null, false, (s, e) => OnContextMenuCliecked(ContextMenuIconType.EnableParentMode), ContextMenuIconType.EnableParentMode.ToString()));
+                    _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Open " + settings.ChildName + "'s Dashboard", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.OpenDashboard), ContextMenuIconType.OpenDashboard.ToString()));
+                    _trayIcon.ContextMenuStrip.Items.Insert(0, new ToolStripLabel("Enable Parent mode", null, false, (s, e) => OnContextMenuClicked(ContextMenuIconType.EnableParentMode), ContextMenuIconType.EnableParentMode.ToString()));
                 }
             }
         }
@@ -167,7 +167,7 @@ namespace BelroDor.Service
         /// Any launch failure, including a declined elevation prompt, is caught here so a menu
         /// click never brings down the tray.
         /// </summary>
-        private void OnContextMenuCliecked(ContextMenuIconType iconType)
+        private void OnContextMenuClicked(ContextMenuIconType iconType)
         {
             try
             {
