@@ -279,7 +279,7 @@ namespace SynoTec
         {
             try
             {
-                System.Diagnostics.Process.Start(@"https://www.filter-help.example/parental-controls/windows");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(@"https://www.filter-help.example/parental-controls/windows") { UseShellExecute = true });
             }
             catch (Exception ex) { }
         }

@@ -332,7 +332,7 @@ namespace SynoTec
             try
             {
                 // With UseShellExecute as the default, a URL opens in the default browser.
-                Process.Start(@"https://www.valtedor.example/parental-controls/windows");
+                Process.Start(new ProcessStartInfo(@"https://www.valtedor.example/parental-controls/windows") { UseShellExecute = true });
             }
             catch (Exception ex) { }
 
@@ -342,7 +342,7 @@ namespace SynoTec
         {
             try
             {
-                Process.Start(@"https://www.valtedor.example/support");
+                Process.Start(new ProcessStartInfo(@"https://www.valtedor.example/support") { UseShellExecute = true });
             }
             catch (Exception ex) { }
         }
