@@ -60,7 +60,7 @@ namespace Valtedor
             request.session = session;
 
             xml = new XmlSerialization();
-            return (xml.serializeRequest(request));
+            return xml.serializeRequest(request);
         }
 
         private string getUnblockRequestSettingsRequest()
@@ -69,7 +69,7 @@ namespace Valtedor
             request.session = session;
 
             xml = new XmlSerialization();
-            return (xml.serializeRequest(request));
+            return xml.serializeRequest(request);
         }
 
         private string updateUnblockRequestSettingsRequest()
@@ -81,7 +81,7 @@ namespace Valtedor
             request.unblockRequestSetting = unblockRequestSetting;
 
             xml = new XmlSerialization();
-            return (xml.serializeRequest(request));
+            return xml.serializeRequest(request);
         }
 
         private string getlistAllUnblockRequests()
@@ -94,7 +94,7 @@ namespace Valtedor
             request.range = range;
 
             xml = new XmlSerialization();
-            return (xml.serializeRequest(request));
+            return xml.serializeRequest(request);
         }
 
         private string getUpdateUnblockRequest()
@@ -104,7 +104,7 @@ namespace Valtedor
             request.unblockRequest = unblockRequest;
 
             xml = new XmlSerialization();
-            return (xml.serializeRequest(request));
+            return xml.serializeRequest(request);
         }
 
         /// <summary>

@@ -46,18 +46,15 @@ namespace Valtedor
             /// </summary>
             private void setDevice(device d)
             {
-                device = new device();
                 device = d;
             }
             private void setHash(requestHash hashValue)
             {
-                hash = new requestHash();
                 hash = hashValue;
             }
 
             private void setProfile(requestProfile prof)
             {
-                profile = new requestProfile();
                 profile = prof;
             }
 

@@ -79,7 +79,6 @@ namespace Valtedor
 
                 private void setCategory(category pCategory)
                 {
-                    category = new category();
                     category = pCategory;
                 }
 
@@ -93,13 +92,11 @@ namespace Valtedor
 
                 private void setFilterLevel(requestFilterLevel pFilterlevel)
                 {
-                    filterLevel = new requestFilterLevel();
                     filterLevel = pFilterlevel;
                 }
 
                 private void setProfile(requestProfile pProfile)
                 {
-                    profile = new requestProfile();
                     profile = pProfile;
                 }
 
@@ -110,13 +107,11 @@ namespace Valtedor
 
                 private void setTimeZone(requestTimeZone  time)
                 {
-                    timeZone = new requestTimeZone();
                     timeZone = time;
                 }
                
                 private void setUrlOverride(urlOverride url)
                 {
-                    urlOverride = new urlOverride();
                     urlOverride = url;
                 }
 
@@ -127,7 +122,6 @@ namespace Valtedor
 
                 private void setWhitelistOnly(requestWhitelistOnly whitelist)
                 {
-                    whitelistOnly = new requestWhitelistOnly();
                     whitelistOnly = whitelist;
                 }
                /// <summary>
@@ -667,7 +661,6 @@ namespace Valtedor
                 /// </summary>
                 public void setPhraseOverride(phraseOverride phrase)
                 {
-                    phraseOverride = new phraseOverride();
                     phraseOverride = phrase;
                 }
 

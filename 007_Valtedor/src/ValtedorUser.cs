@@ -33,19 +33,16 @@ namespace Valtedor
 
         private void setAccount(ValtedorWebApiRequest.requestAccount acc)
         {
-            account = new ValtedorWebApiRequest.requestAccount();
             account = acc;
         }
 
         private void setCaptcha(ValtedorWebApiRequest.requestCaptcha capt)
         {
-            captcha = new ValtedorWebApiRequest.requestCaptcha();
             captcha = capt;
         }
 
         private void setDevice(ValtedorWebApiRequest.device dev)
         {
-            device = new ValtedorWebApiRequest.device();
             device = dev;
         }
 
@@ -58,13 +55,11 @@ namespace Valtedor
 
         private void setProfile(ValtedorWebApiRequest.requestProfile prof)
         {
-            profile = new ValtedorWebApiRequest.requestProfile();
             profile = prof;
         }
 
         private void setUser(ValtedorWebApiRequest.user u)
         {
-            user = new ValtedorWebApiRequest.user();
             user = u;
         }
 
@@ -144,7 +139,6 @@ namespace Valtedor
         private string getAccountInfoReq()
         {
             request = new ValtedorWebApiRequest.request();
-            request.session = new ValtedorWebApiRequest.requestSession();
             request.session = session;
             xml = new XmlSerialization();
             return xml.serializeRequest(request);
