@@ -93,9 +93,8 @@ namespace DalmeNex
             updateUserMapList = new List<requestUserMap>();
             deleteUserMapList = new List<requestUserMap>();
             
-            foreach (WinUser winUser1 in selectedUserList.Values)
+            foreach (WinUser winUser in selectedUserList.Values)
             {
-                WinUser winUser = winUser1;
                 // Every selected user gets the chosen profile. The child id stays "0" unless the
                 // profile name matches a childList value, so " DISABLE WEB FILTERING" resolves to
                 // "0".
@@ -114,9 +113,8 @@ namespace DalmeNex
 
             /* to create list of user maps to create, update and delete, this loop checks for all users with both same and different preferences
              */
-            foreach (WinUser winUser1 in selectedUserList.Values)
+            foreach (WinUser winUser in selectedUserList.Values)
             {
-                WinUser winUser = winUser1;
                 winUser.setChildUser(selectedChild);
 
                 // Id "0" means filtering is removed. Only users that already have a server map

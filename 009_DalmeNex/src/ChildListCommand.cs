@@ -10,7 +10,7 @@ namespace DalmeNex
         {
             // Writes only the numeric value of the enum member, then a ";" terminator, with no
             // arguments; this always returns 0.
-            buffer.Append(((int)ValtedorReadCommand.UI_READ_GET_CHILD_LIST_CMD).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_CHILD_LIST_CMD);
             buffer.Append(";");
             return 0;
         }

@@ -9,7 +9,7 @@ namespace DalmeNex
         public override Int32 getCommandBuffer(ref StringBuilder buffer)
         {
             // The buffer gets the enum's integer and a ";" terminator, with no arguments after it.
-            buffer.Append(((int)ValtedorReadCommand.UI_READ_GET_SYS_ELRANEX_USER_MAP_CMD).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_SYS_ELRANEX_USER_MAP_CMD);
             buffer.Append(";");
             return 0;
         }

@@ -384,7 +384,7 @@ namespace DalmeNex
             
             ri = new ValtedorWebApiRequest.requestIntegration();
             rid = new ValtedorWebApiRequest.requestIntegrationDomain();
-            rid.name = Environment.UserDomainName.ToString();
+            rid.name = Environment.UserDomainName;
             ri.domain = rid;
 
             File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Domain " + rid.name.ToString() + Environment.NewLine);
@@ -525,8 +525,8 @@ namespace DalmeNex
                 //3. requestIntegration
                 //4. listExternalUserMapping
 
-                gUserName = UsernameBox.Text.ToString();
-                gPassword = passwordBox.Password.ToString();
+                gUserName = UsernameBox.Text;
+                gPassword = passwordBox.Password;
                 File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " UserName " + gUserName.ToString() + Environment.NewLine);
                 if (!loginBackgroundWorker.IsBusy)
                     loginBackgroundWorker.RunWorkerAsync();

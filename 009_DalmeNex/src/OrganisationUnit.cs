@@ -68,7 +68,7 @@ namespace DalmeNex
         {
             subOUList = subous;
         }
-        public void setuserList(List<WinUser> users)
+        public void setUserList(List<WinUser> users)
         {
             userList = users;
         }

@@ -670,21 +670,21 @@ namespace DalmeNex
             image.VerticalAlignment = VerticalAlignment.Top;
             image.Stretch = Stretch.Fill;
 
-            TextBlock Notifytext = new TextBlock();
-            Notifytext.Height = 50;
-            Notifytext.Width = 300;
-            Notifytext.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
-            Notifytext.HorizontalAlignment = HorizontalAlignment.Center;
-            Notifytext.Text = "There is no users available in the" + Environment.NewLine + "selected organisation";
-            Notifytext.TextAlignment = TextAlignment.Center;
-            Notifytext.TextWrapping = TextWrapping.WrapWithOverflow;
-            Notifytext.FontFamily = new FontFamily("Segoe UI");
-            Notifytext.FontWeight = FontWeights.SemiBold;
-            Notifytext.FontSize = 18;
-            Notifytext.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#5e5f6f");
+            TextBlock notifyText = new TextBlock();
+            notifyText.Height = 50;
+            notifyText.Width = 300;
+            notifyText.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
+            notifyText.HorizontalAlignment = HorizontalAlignment.Center;
+            notifyText.Text = "There is no users available in the" + Environment.NewLine + "selected organisation";
+            notifyText.TextAlignment = TextAlignment.Center;
+            notifyText.TextWrapping = TextWrapping.WrapWithOverflow;
+            notifyText.FontFamily = new FontFamily("Segoe UI");
+            notifyText.FontWeight = FontWeights.SemiBold;
+            notifyText.FontSize = 18;
+            notifyText.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#5e5f6f");
 
             NotifyStackPanel.Children.Add(image);
-            NotifyStackPanel.Children.Add(Notifytext);
+            NotifyStackPanel.Children.Add(notifyText);
             UsersListScroll.Content = NotifyStackPanel;
             UsersListScroll.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("White");
 
@@ -1197,28 +1197,28 @@ namespace DalmeNex
 
                         else
                             activeLabel.Content = winUser.getChildUser().Substring(0, 10) + "...";
-                        ToolTip tootTip5User = new ToolTip();
-                        tootTip5User.FontSize = 12;
-                        tootTip5User.SetValue(Control.FontWeightProperty, FontWeights.Regular);
-                        tootTip5User.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF00AE8D");
-                        tootTip5User.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
+                        ToolTip childUserToolTip = new ToolTip();
+                        childUserToolTip.FontSize = 12;
+                        childUserToolTip.SetValue(Control.FontWeightProperty, FontWeights.Regular);
+                        childUserToolTip.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF00AE8D");
+                        childUserToolTip.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
                         Thickness tooltipMargin2 = new Thickness(1);
-                        tootTip5User.BorderThickness = tooltipMargin2;
-                        tootTip5User.BorderBrush = (Brush)new BrushConverter().ConvertFrom("#FFDBDBDB");
-                        tootTip5User.Content = winUser.getChildUser();
-                        tootTip5User.VerticalOffset = 0;
-                        tootTip5User.HorizontalOffset = 10;
-                        tootTip5User.HorizontalAlignment = HorizontalAlignment.Left;
-                        tootTip5User.HorizontalContentAlignment = HorizontalAlignment.Left;
-                        tootTip5User.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
-                        tootTip5User.VerticalAlignment = VerticalAlignment.Top;
-                        tootTip5User.VerticalContentAlignment = VerticalAlignment.Top;
+                        childUserToolTip.BorderThickness = tooltipMargin2;
+                        childUserToolTip.BorderBrush = (Brush)new BrushConverter().ConvertFrom("#FFDBDBDB");
+                        childUserToolTip.Content = winUser.getChildUser();
+                        childUserToolTip.VerticalOffset = 0;
+                        childUserToolTip.HorizontalOffset = 10;
+                        childUserToolTip.HorizontalAlignment = HorizontalAlignment.Left;
+                        childUserToolTip.HorizontalContentAlignment = HorizontalAlignment.Left;
+                        childUserToolTip.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
+                        childUserToolTip.VerticalAlignment = VerticalAlignment.Top;
+                        childUserToolTip.VerticalContentAlignment = VerticalAlignment.Top;
                         if (winUser.getChildUser().Length <= 12)
-                            tootTip5User.Visibility = System.Windows.Visibility.Hidden;
+                            childUserToolTip.Visibility = System.Windows.Visibility.Hidden;
                         else
-                            tootTip5User.Visibility = System.Windows.Visibility.Visible;
-                        activeLabel.ToolTip = tootTip5User;
+                            childUserToolTip.Visibility = System.Windows.Visibility.Visible;
+                        activeLabel.ToolTip = childUserToolTip;
                     }
                     else
                         activeLabel.Content = "Disabled";
