@@ -43,7 +43,7 @@ namespace TelroTor
             }
             catch(Exception ex)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Login Exception:" + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Login Exception:" + ex.Message + Environment.NewLine);
             }
             
             
@@ -64,7 +64,7 @@ namespace TelroTor
             }
             catch(Exception ex)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " SetupAuth Exception:" + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " SetupAuth Exception:" + ex.Message + Environment.NewLine);
             }
         }
 

@@ -13,7 +13,7 @@ namespace TelroTor
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
             // Must match case 256 in Service.GetResponse, which parses the auth reply.
-            buffer.Append((256).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_AUTHENTICATION_CMD);
 
             buffer.Append(";");
 

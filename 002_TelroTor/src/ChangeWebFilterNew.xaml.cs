@@ -665,7 +665,7 @@ namespace TelroTor
             }
             catch (Exception expF)
             {
-                File.AppendAllText("WeldaRelLog.txt", System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " set sys map failed ex " + expF.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " set sys map failed ex " + expF.Message + Environment.NewLine);
                 savingSettings.Content = "Error in saving filter settings.!";
                 errorInSavingSettings = true;
             }

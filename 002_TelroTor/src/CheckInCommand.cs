@@ -12,7 +12,7 @@ namespace TelroTor
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
             //Header
-            buffer.Append(((int)8 | 256).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_CHECKIN_CMD);
             buffer.Append(";");
             return 0;
         }

@@ -7,7 +7,7 @@ namespace TelroTor
     {
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(513.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_DISABLE_APP_BLOCKER_CMD);
             buffer.Append(";");
             return 0;
         }

@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // Writes "518;" (6 | 512 = 518) and then the User argument, each field ended by a
             // semicolon, e.g. "518;name;".
-            buffer.Append(((int)(6 | 512)).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_BLOCKED_EXELIST_CMD);
             buffer.Append(";");
             buffer.Append(getArgumentForIndex("User"));
             buffer.Append(";");

@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the command number followed by a semicolon, and it carries no
             // arguments.
-            buffer.Append(268.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_DASHBOARD_URL_CMD);
             buffer.Append(";");
             return 0;
         }

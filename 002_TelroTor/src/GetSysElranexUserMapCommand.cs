@@ -11,7 +11,7 @@ namespace TelroTor
     {
          public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append((258).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_SYS_ELRANEX_USER_MAP_CMD);
 
             buffer.Append(";");
             

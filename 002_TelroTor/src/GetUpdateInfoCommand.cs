@@ -7,7 +7,7 @@ namespace TelroTor
     {
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(523.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_UPDATE_INFO_CMD);
             buffer.Append(";");
             return 0;
         }

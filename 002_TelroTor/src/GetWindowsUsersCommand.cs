@@ -11,7 +11,7 @@ namespace TelroTor
     {
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append((260).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_WINDOWS_USERS_CMD);
 
             buffer.Append(";");
             

@@ -607,7 +607,7 @@ namespace TelroTor
             }
             catch (Exception ex1)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " init failed ex " + ex1.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " init failed ex " + ex1.Message + Environment.NewLine);
                 Login_failure_message_box.Content = "Initialization failed..Try Again.!";
                 LoginButton.Content = "LOGIN";
                 stopTimer();
@@ -674,7 +674,7 @@ namespace TelroTor
             }
             catch (Exception ex1)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + ex1.Message.ToString() + System.Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + ex1.Message + System.Environment.NewLine);
             }
             GetSysElranexUserMapCommand getSysElranexUserMapCommand = new GetSysElranexUserMapCommand();
             response = getSysElranexUserMapCommand.execute();
@@ -865,7 +865,7 @@ namespace TelroTor
             }
             catch (Exception ex1)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " ex in worker " + ex1.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " ex in worker " + ex1.Message + Environment.NewLine);
                 Login_failure_message_box.Content = "Communication failure..Try Again.!";
                 LoginButton.Content = "LOGIN";
                 stopTimer();

@@ -74,7 +74,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe connect ex " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe connect ex " + ex.Message + Environment.NewLine);
                 return false;
             }
             return true;
@@ -145,9 +145,9 @@ namespace TelroTor
                 pClient.Flush();
             }
             catch (IOException ioex)
-            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe read io ex " + ioex.Message.ToString() + Environment.NewLine); return false; }
+            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe read io ex " + ioex.Message + Environment.NewLine); return false; }
             catch (Exception ex)
-            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe read ex " + ex.Message.ToString() + Environment.NewLine); return false; }
+            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe read ex " + ex.Message + Environment.NewLine); return false; }
             
             inputBuffer = decrypt(Bytebuffer.ToArray());
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " decrypted text " + Environment.NewLine + inputBuffer + Environment.NewLine);
@@ -315,7 +315,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " encrypt ex " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " encrypt ex " + ex.Message + Environment.NewLine);
                 return null;
             }
         }
@@ -341,7 +341,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " decrypt ex " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " decrypt ex " + ex.Message + Environment.NewLine);
                 return null;
             }
         }
@@ -378,9 +378,9 @@ namespace TelroTor
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Before pipe write send bytes length " + dataToBeWritten.Length.ToString() + Environment.NewLine);
             }
             catch (IOException cbsioe)
-            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " write failed ioex " + cbsioe.Message.ToString() + Environment.NewLine); return false; }
+            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " write failed ioex " + cbsioe.Message + Environment.NewLine); return false; }
             catch (Exception cbse)
-            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " write failed ex " + cbse.Message.ToString() + Environment.NewLine); return false; }
+            { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " write failed ex " + cbse.Message + Environment.NewLine); return false; }
             return true;
         }
         public bool close()

@@ -75,7 +75,7 @@ namespace TelroTor
 
             switch (cmdContext)
             {
-		            case (257):
+		            case (int)ValtedorReadCommand.UI_READ_GET_CHILD_LIST_CMD:
 
                 if (mPipe.read(ref size, ref buffer))
                 {
@@ -98,7 +98,7 @@ namespace TelroTor
                         
                 break;
 
-            case (260):
+            case (int)ValtedorReadCommand.UI_READ_GET_WINDOWS_USERS_CMD:
 
                 if (mPipe.read(ref size, ref buffer))
                 {
@@ -117,7 +117,7 @@ namespace TelroTor
                         
                 break;
 
-            case (258):
+            case (int)ValtedorReadCommand.UI_READ_GET_SYS_ELRANEX_USER_MAP_CMD:
 
                 if (mPipe.read(ref size, ref buffer))
                 {
@@ -139,7 +139,7 @@ namespace TelroTor
                         
                 break;
 
-            case (261):
+            case (int)ValtedorReadCommand.UI_INITIALIZE_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -190,7 +190,7 @@ namespace TelroTor
                         }
                         
                 break;
-	    case (268):
+	    case (int)ValtedorReadCommand.UI_READ_GET_DASHBOARD_URL_CMD:
 
                 if (mPipe.read(ref size, ref buffer))
                 {
@@ -228,7 +228,7 @@ namespace TelroTor
                 break;
 	
 
-	    case (264):
+	    case (int)ValtedorReadCommand.UI_READ_CHECKIN_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -259,7 +259,7 @@ namespace TelroTor
                         
                 break;
 
-            case (265):
+            case (int)ValtedorReadCommand.UI_READ_CHECKOUT_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -290,7 +290,7 @@ namespace TelroTor
                         
                 break;
 
-            case (266):
+            case (int)ValtedorReadCommand.UI_READ_TOKEN_UPDATE_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -321,7 +321,7 @@ namespace TelroTor
                         
                 break;
 
-            case (267):
+            case (int)ValtedorReadCommand.UI_READ_REGISTER_DEVICE_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -352,7 +352,7 @@ namespace TelroTor
                         
                 break;
 	   
-           case (256):
+           case (int)ValtedorReadCommand.UI_READ_AUTHENTICATION_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -383,7 +383,7 @@ namespace TelroTor
                         
                 break;
 
-            case (259):
+            case (int)ValtedorReadCommand.UI_READ_SET_SYS_ELRANEX_USER_MAP_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -410,7 +410,7 @@ namespace TelroTor
                         
                 break;
 
-            case (515):
+            case (int)ValtedorReadCommand.UI_BLOCK_EXE_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -435,7 +435,7 @@ namespace TelroTor
                         }
                         
                 break;
-            case (514):
+            case (int)ValtedorReadCommand.UI_ALLOW_EXE_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -461,7 +461,7 @@ namespace TelroTor
                         
                 break;
 
-            case (518):
+            case (int)ValtedorReadCommand.UI_GET_BLOCKED_EXELIST_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -478,7 +478,7 @@ namespace TelroTor
                 response.setStatus(1);
                 
                 break;
-            case (519):
+            case (int)ValtedorReadCommand.UI_GET_DEVICE_LIST_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -496,7 +496,7 @@ namespace TelroTor
                 response.setStatus(1);
                 break;
 
-            case (520):
+            case (int)ValtedorReadCommand.UI_GET_UNINSTALL_AUTH_STATUS_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -514,7 +514,7 @@ namespace TelroTor
                 response.setStatus(1);
                 break;
 
-            case (521):
+            case (int)ValtedorReadCommand.UI_GET_VERSION_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -532,7 +532,7 @@ namespace TelroTor
                 response.setStatus(1);
                 break;
 
-            case (523):
+            case (int)ValtedorReadCommand.UI_GET_UPDATE_INFO_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -550,7 +550,7 @@ namespace TelroTor
                 response.setStatus(1);
                 break;
 
-            case (522):
+            case (int)ValtedorReadCommand.UI_SET_VERSION_CMD:
                 if (mPipe.read(ref size, ref buffer))
                 {
                     if (size == 0)
@@ -576,16 +576,16 @@ namespace TelroTor
                         
                 break;
 
-            case (262):
+            case (int)ValtedorReadCommand.UI_READ_SET_CHILD_LIST_CMD:
                 //No Reply from GUI
                 break;
-            case (263):
+            case (int)ValtedorReadCommand.UI_READ_DEFAULT_CMD:
                 //No Reply from GUI
                 break;
-            case (516):
+            case (int)ValtedorReadCommand.UI_ALLOW_INSTALL_CMD:
                 //No Reply from GUI
                 break;
-            case (517):
+            case (int)ValtedorReadCommand.UI_BLOCK_INSTALL_CMD:
                 //No Reply from GUI
                 break;
             }

@@ -7,7 +7,7 @@ namespace TelroTor
     {
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(259.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_SET_SYS_ELRANEX_USER_MAP_CMD);
             buffer.Append(";");
             buffer.Append(getArgumentForIndex("UserMap"));
             return 0;

@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // Writes "522;" (10 | 512 = 522), then V1, V2 and V3 in that order, each followed by a
             // semicolon, e.g. "522;a;b;c;".
-            buffer.Append(((int)(10|512)).ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_SET_VERSION_CMD);
             buffer.Append(";");
             buffer.Append(getArgumentForIndex("V1"));
             buffer.Append(";");

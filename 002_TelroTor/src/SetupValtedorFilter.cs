@@ -217,7 +217,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + ex.Message + Environment.NewLine);
             }
 
 

@@ -125,7 +125,7 @@ namespace TelroTor
             }
             catch (Exception e)
             {
-    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + e.Message.ToString() + Environment.NewLine);
+    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + e.Message + Environment.NewLine);
             }
 
             GetSysElranexUserMapCommand command2 = new GetSysElranexUserMapCommand();

@@ -72,7 +72,7 @@ namespace WeldaRel
             }
             catch (Exception exception)
             {
-                System.IO.File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " set sys map failed ex "+exception.Message.ToString() + Environment.NewLine);
+                System.IO.File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " set sys map failed ex "+exception.Message + Environment.NewLine);
                 status.Content = STATUS_SAVE_SETTINGS_FAILED;
             }
         }
