@@ -7,7 +7,7 @@ namespace TelroTor
 
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(515.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_BLOCK_EXE_CMD);
             buffer.Append(";");
             buffer.Append(getArgumentForIndex("User"));
             buffer.Append(";");

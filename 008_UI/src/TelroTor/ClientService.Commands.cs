@@ -9,7 +9,7 @@ namespace TelroTor
 
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
-            buffer.Append(514.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_ALLOW_EXE_CMD);
             buffer.Append(";");
             buffer.Append(getArgumentForIndex("User"));
             buffer.Append(";");

@@ -115,7 +115,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + ex.Message + Environment.NewLine);
             }
             GetSysElranexUserMapCommand sysElranexMapCommand = new GetSysElranexUserMapCommand();
             commandResponse = sysElranexMapCommand.execute();

@@ -9,7 +9,7 @@ namespace TelroTor
         public override int getCommandBuffer(ref StringBuilder buffer)
         {
             // Request is the code 518, then the user name, each followed by a semicolon.
-            buffer.Append(518.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_BLOCKED_EXELIST_CMD);
             buffer.Append(";");
 
             // The value is appended unvalidated, so a semicolon inside it would add an extra field

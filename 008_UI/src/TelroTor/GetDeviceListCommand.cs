@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the code 519 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(519.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_DEVICE_LIST_CMD);
             buffer.Append(";");
 
             return 0;

@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the code 258 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(258.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_SYS_ELRANEX_USER_MAP_CMD);
             buffer.Append(";");
 
             return 0;

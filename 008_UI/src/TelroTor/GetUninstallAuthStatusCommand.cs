@@ -9,7 +9,7 @@ namespace TelroTor
         {
             // The request is only the code 520 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(520.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_UNINSTALL_AUTH_STATUS_CMD);
             buffer.Append(";");
 
             return 0;

@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the code 523 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(523.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_UPDATE_INFO_CMD);
             buffer.Append(";");
 
             return 0;

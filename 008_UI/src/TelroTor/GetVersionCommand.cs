@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the code 521 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(521.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_GET_VERSION_CMD);
             buffer.Append(";");
 
             return 0;

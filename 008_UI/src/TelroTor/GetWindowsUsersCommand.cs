@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the code 260 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(260.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_READ_GET_WINDOWS_USERS_CMD);
             buffer.Append(";");
 
             return 0;

@@ -10,7 +10,7 @@ namespace TelroTor
         {
             // The request is only the code 261 and its trailing semicolon; it carries no
             // arguments.
-            buffer.Append(261.ToString());
+            buffer.Append((int)ValtedorReadCommand.UI_INITIALIZE_CMD);
             buffer.Append(";");
 
             return 0;

@@ -149,7 +149,7 @@ namespace TelroTor
             }
             catch (Exception e)
             {
-                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() Exception " + e.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() Exception " + e.Message + Environment.NewLine);
                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getWindowsUsersList()" + Environment.NewLine);
                 // Fallback when WMI or the enumeration fails. The list is not cleared first, so
                 // entries added before the failure remain.
@@ -680,7 +680,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " init failed ex " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " init failed ex " + ex.Message + Environment.NewLine);
                 Login_failure_message_box.Content = "Initialization failed..Try Again.!";
                 LoginButton.Content = "LOGIN";
                 stopTimer();
@@ -762,7 +762,7 @@ namespace TelroTor
             }
             catch (Exception e1)
             {
-                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + e1.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist ex " + e1.Message + Environment.NewLine);
             }
             GetSysElranexUserMapCommand usermapcommand = new GetSysElranexUserMapCommand();
             response = usermapcommand.execute();
@@ -1029,7 +1029,7 @@ namespace TelroTor
             {
                 // Both the message and the full exception are logged. The UI is reset the same way
                 // as for a failed login.
-                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " ex in worker " + ex.Message.ToString() + Environment.NewLine);
+                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " ex in worker " + ex.Message + Environment.NewLine);
                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " ex in worker " + ex.ToString() + Environment.NewLine);
                 Login_failure_message_box.Content = "Communication failure..Try Again.!";
                 LoginButton.Content = "LOGIN";

@@ -105,7 +105,7 @@ namespace UI
             if (AppLaunchType == AppLaunchType.Uninstall)
             {
                 var uninstallInfo = await valtedorService.GetUninstallInfoAsync();
-                if (uninstallInfo.Success && !uninstallInfo.Data.Aunthentication)
+                if (uninstallInfo.Success && !uninstallInfo.Data.Authentication)
                 {
                     Shutdown(0);
                     return;

@@ -5,11 +5,11 @@ namespace UI.Models
     /// </summary>
     public class UninstallInfo
     {
-        public bool Aunthentication { get; }
+        public bool Authentication { get; }
 
         public UninstallInfo(bool authenticate)
         {
-            Aunthentication = authenticate;
+            Authentication = authenticate;
         }
     }
 }
