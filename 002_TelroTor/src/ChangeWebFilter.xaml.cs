@@ -199,7 +199,7 @@ namespace TelroTor
             CommandResponse setSysElranexUserResponse = setSysElranexUserCommand.execute();
             // On any non-success status the user is left with an empty child id and name, not with
             // the previous assignment. A null response from the pipe would throw here.
-            if (setSysElranexUserResponse.getStatus() != 1) //SUCCESS
+            if (setSysElranexUserResponse.getStatus() != (int)ResponseStatus.COMMAND_SUCCESS)
             {
                 winUser.setChildId("");
                 winUser.setChildUser("");

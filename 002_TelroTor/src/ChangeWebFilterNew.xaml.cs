@@ -652,7 +652,7 @@ namespace TelroTor
             try
             {
                 lastActivityTime = DateTime.Now;
-                if (cResponse.getStatus() != 1)
+                if (cResponse.getStatus() != (int)ResponseStatus.COMMAND_SUCCESS)
                 {
                     File.AppendAllText("WeldaRelLog.txt", System.DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " set sys map failed " + Environment.NewLine);
                     savingSettings.Content = "Error in saving filter settings.!";

@@ -59,12 +59,12 @@ namespace TelroTor
                 string admindomain = string.Empty; 
                 ManagementObjectSearcher winuserlist = new ManagementObjectSearcher("SELECT * FROM Win32_UserAccount Where LocalAccount = 'true'");
                 ManagementObjectCollection result = winuserlist.Get();
-                int entriesread, totalentries, resumehande = 0, i;
+                int entriesread, totalentries, resumeHandle = 0, i;
                 IntPtr bufptr;
                 // Level 1 with a preferred length of -1 asks for every account in one buffer. The
                 // return code is not checked; entriesread alone decides whether the buffer is
                 // read.
-                int feasable = NetworkAPI.NetUserEnum(null, 1, 0, out bufptr, -1, out entriesread, out totalentries, out resumehande);
+                NetworkAPI.NetUserEnum(null, 1, 0, out bufptr, -1, out entriesread, out totalentries, out resumeHandle);
                 // Sized from entriesread, so the lookup loop further down never indexes past what
                 // was copied out of the native buffer.
                 NetworkAPI.USER_INFO_1[] userlist = new NetworkAPI.USER_INFO_1[entriesread];
@@ -216,7 +216,7 @@ namespace TelroTor
                     // uninstall started, check whether password protection is enabled or not
                     GetUninstallAuthStatusCommand getUninstallAuthStatusCommand = new GetUninstallAuthStatusCommand();
                     CommandResponse status = getUninstallAuthStatusCommand.execute();
-                    if (status.getStatus() == 1)
+                    if (status.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
                     {
                         if (status.getArgumentForIndex("Status") == "PASSED")
                         {
@@ -542,7 +542,7 @@ namespace TelroTor
                     LoginButton.IsEnabled = true;
                     return;
                 }
-                if (cResponse.getStatus() == 1)
+                if (cResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
                 {
                     initializeStatus = true;
 
@@ -769,7 +769,7 @@ namespace TelroTor
                     LoginButton.IsEnabled = true;
                     return;
                 }
-                if (cResponse.getStatus() == 1)
+                if (cResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
                 {
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " auth response not null" + Environment.NewLine);
                     if (stArgs.Length >= 2)

@@ -251,7 +251,7 @@ namespace TelroTor
             
             CommandResponse response                        = authenticationCommand.execute();
             // Navigation happens only on status 1. Any other status leaves the page where it is.
-            if (response.getStatus() == 1)
+            if (response.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
             {
                 NavigationService.Navigate(new Uri("SelectUser.xaml", UriKind.Relative));
             }
@@ -268,7 +268,7 @@ namespace TelroTor
             authenticationCommand.setArgument("S3", "");
             
             CommandResponse response                        = authenticationCommand.execute();
-            if (response.getStatus() == 1)
+            if (response.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
             {
                 NavigationService.Navigate(new Uri("SelectUser.xaml", UriKind.Relative));
             }

@@ -94,7 +94,7 @@ namespace TelroTor
                 response.setArgument("ChildList", buffer);
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child list " + buffer.ToString() + Environment.NewLine);
 
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         
                 break;
 
@@ -113,7 +113,7 @@ namespace TelroTor
                 }
                 response.setArgument("cmd", cmdContext.ToString());
                 response.setArgument("UsersList", buffer);
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         
                 break;
 
@@ -135,7 +135,7 @@ namespace TelroTor
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response usermap cmd " + cmdContext.ToString() + Environment.NewLine);
                 response.setArgument("UserMap", buffer);
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " UserMap " + buffer.ToString() + Environment.NewLine);
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         
                 break;
 
@@ -182,11 +182,11 @@ namespace TelroTor
                         // sets status 1.
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -218,11 +218,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -250,11 +250,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -281,11 +281,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -312,11 +312,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -343,11 +343,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -374,11 +374,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -401,11 +401,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -427,11 +427,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -452,11 +452,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;
@@ -475,7 +475,7 @@ namespace TelroTor
                 }
                 response.setArgument("cmd", cmdContext.ToString());
                 response.setArgument("BlockedExeList", buffer);
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                 
                 break;
             case (int)ValtedorReadCommand.UI_GET_DEVICE_LIST_CMD:
@@ -493,7 +493,7 @@ namespace TelroTor
                 response.setArgument("cmd", cmdContext.ToString());
                 response.setArgument("DeviceList", buffer);
 
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                 break;
 
             case (int)ValtedorReadCommand.UI_GET_UNINSTALL_AUTH_STATUS_CMD:
@@ -511,7 +511,7 @@ namespace TelroTor
                 response.setArgument("cmd", cmdContext.ToString());
                 response.setArgument("Status", buffer);
 
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                 break;
 
             case (int)ValtedorReadCommand.UI_GET_VERSION_CMD:
@@ -529,7 +529,7 @@ namespace TelroTor
                 response.setArgument("cmd", cmdContext.ToString());
                 response.setArgument("VersionInfo", buffer);
 
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                 break;
 
             case (int)ValtedorReadCommand.UI_GET_UPDATE_INFO_CMD:
@@ -547,7 +547,7 @@ namespace TelroTor
                 response.setArgument("cmd", cmdContext.ToString());
                 response.setArgument("UpdateInfo", buffer);
 
-                response.setStatus(1);
+                response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                 break;
 
             case (int)ValtedorReadCommand.UI_SET_VERSION_CMD:
@@ -567,11 +567,11 @@ namespace TelroTor
 
                         if (response.getArgumentForIndex("Status").Contains("Success")) //SUCCESS
                         {
-                            response.setStatus(1);
+                            response.setStatus((int)ResponseStatus.COMMAND_SUCCESS);
                         }
                         else
                         {
-                            response.setStatus(0);
+                            response.setStatus((int)ResponseStatus.COMMAND_FAILED);
                         }
                         
                 break;

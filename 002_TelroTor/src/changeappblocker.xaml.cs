@@ -68,7 +68,7 @@ namespace TelroTor
             blockedExeListCmd.setArgument("User",winUser.getUserName());
             CommandResponse blockedExeListResponse=new CommandResponse();
             blockedExeListResponse = blockedExeListCmd.execute();
-            if(blockedExeListResponse.getStatus()!=1) return;
+            if(blockedExeListResponse.getStatus() != (int)ResponseStatus.COMMAND_SUCCESS) return;
 
             string allowList = blockedExeListResponse.getArgumentForIndex("BlockedExeList");
 
@@ -191,7 +191,7 @@ namespace TelroTor
                 blockExeCommand.setArgument("BlackList",blackList);
 
                 blockAppCommandResponse=blockExeCommand.execute();
-                if(blockAppCommandResponse.getStatus()==1) {
+                if(blockAppCommandResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS) {
                     winUser.setAppBlockerStatus(true);
                 }
             }
@@ -202,7 +202,7 @@ namespace TelroTor
                 allowExeCommand.setArgument("AllowList","Clear");
 
                 blockAppCommandResponse=allowExeCommand.execute();
-                if(blockAppCommandResponse.getStatus()==1) {
+                if(blockAppCommandResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS) {
                     winUser.setAppBlockerStatus(false);
                 }
             }

@@ -15,7 +15,7 @@ namespace TelroTor
 
         public int getArgumentCount()
         {
-            return mArgList.Count<KeyValuePair<string, string>>();
+            return mArgList.Count;
         }
 
         public string getArgumentForIndex(string index)

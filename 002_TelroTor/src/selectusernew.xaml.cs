@@ -294,8 +294,8 @@ namespace TelroTor
                         ImageBrush ibgImageBrush = new ImageBrush();
                         ibgImageBrush.ImageSource = new BitmapImage(new Uri(userInfo));
                         ibgEllipseImage.Fill = ibgImageBrush;
-                        EllipseGeometry ibgEllipseGemotry = new EllipseGeometry(new System.Windows.Point(13, 13), 13, 13);
-                        ibgEllipseImage.Clip = ibgEllipseGemotry;
+                        EllipseGeometry ibgEllipseGeometry = new EllipseGeometry(new System.Windows.Point(13, 13), 13, 13);
+                        ibgEllipseImage.Clip = ibgEllipseGeometry;
                         ibgEllipseImage.Margin = new Thickness(-95, 3, 0, 0);
                         ibgImage = true;
 
@@ -328,8 +328,8 @@ namespace TelroTor
                                 tempHexS = "0" + tempHexS;
                             bgHexString += tempHexS;
                             ibgTextImage.Background = (SolidColorBrush)new BrushConverter().ConvertFrom(bgHexString);
-                            EllipseGeometry ibgEllipseGemotry = new EllipseGeometry(new System.Windows.Point(13, 13), 13, 13);
-                            ibgTextImage.Clip = ibgEllipseGemotry;
+                            EllipseGeometry ibgEllipseGeometry = new EllipseGeometry(new System.Windows.Point(13, 13), 13, 13);
+                            ibgTextImage.Clip = ibgEllipseGeometry;
                             ibgEllipseImage.Visibility = Visibility.Hidden;
                             ibgEllipseImage.IsEnabled = false;
                         }
