@@ -3,7 +3,7 @@ using System.Text;
 
 namespace TelroTor
 {
-    class SetversionCommand : Command
+    class SetVersionCommand : Command
     {
         public override int
         getCommandBuffer(ref StringBuilder buffer)
