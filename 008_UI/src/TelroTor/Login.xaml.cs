@@ -261,7 +261,7 @@ namespace TelroTor
             if (commandLinecheck.Length >=2 && commandLinecheck.ElementAt(1).Equals("-u")) {
                 var getUninstallCommand = new GetUninstallAuthStatusCommand();
                 var response = getUninstallCommand.execute();
-                if (response.getStatus() == 1)
+                if (response.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
                 {
                     if (response.getArgumentForIndex("Status") == "PASSED")
                     {
@@ -326,8 +326,8 @@ namespace TelroTor
 
                 if (values.Contains("DeviceRegistrationStatus"))
                 {
-                    String EvralorVal = key32.GetValue("DeviceRegistrationStatus").ToString();
-                    if (EvralorVal.Equals("true")) settingsExists = true;
+                    String registrationStatus = key32.GetValue("DeviceRegistrationStatus").ToString();
+                    if (registrationStatus.Equals("true")) settingsExists = true;
 		    else settingsExists = false;
                 }
                 else
@@ -341,8 +341,8 @@ namespace TelroTor
                 		string[] values = key.GetValueNames();
 	                	if (values.Contains("DeviceRegistrationStatus"))
                 		{
-                    		String EvralorVal = key.GetValue("DeviceRegistrationStatus").ToString();
-                    		if (EvralorVal.Equals("true"))
+                    		String registrationStatus = key.GetValue("DeviceRegistrationStatus").ToString();
+                    		if (registrationStatus.Equals("true"))
                         	settingsExists = true;
 			else settingsExists = false;
                 		}
@@ -613,7 +613,7 @@ namespace TelroTor
                     LoginButton.IsEnabled = true;
                     return;
                 }
-                if (cResponse.getStatus() == 1)
+                if (cResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
                 {
                     // Init succeeded, so the next click skips init.
                     initializeStatus = true;
@@ -864,7 +864,7 @@ namespace TelroTor
                     LoginButton.IsEnabled = true;
                     return;
                 }
-                if (cResponse.getStatus() == 1)
+                if (cResponse.getStatus() == (int)ResponseStatus.COMMAND_SUCCESS)
                 {
                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " auth response not null" + Environment.NewLine);
                     // "-login" and no arguments both take the full path with Windows users and
@@ -923,8 +923,8 @@ namespace TelroTor
                         {
                             if (key.GetValue("DeviceRegistrationStatus") != null)
                             {
-                                String EvralorVal = key.GetValue("DeviceRegistrationStatus").ToString();
-                                if (EvralorVal == "true")
+                                String registrationStatus = key.GetValue("DeviceRegistrationStatus").ToString();
+                                if (registrationStatus == "true")
                                     registeredStatus = true;
                                 else
                                     registeredStatus = false;

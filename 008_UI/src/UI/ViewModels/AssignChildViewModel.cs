@@ -42,7 +42,7 @@ namespace UI.ViewModels
         /// Re-read from the store on every access so the list follows store changes, sorted by
         /// name.
         /// </summary>
-        public IEnumerable<Child> ChildProfiles => settingsStore.ChildProfiles.OrderBy(chilld =>chilld.Name);
+        public IEnumerable<Child> ChildProfiles => settingsStore.ChildProfiles.OrderBy(child =>child.Name);
 
         public Child SelectedChild
         {

@@ -44,7 +44,7 @@ namespace UI.ViewModels
         public ICommand NavigateParentModeTimeSelection { get; }
         public ICommand NavigateParentModeEnabled { get; }
         public ICommand NavigateDisableFilter { get; }
-        public ICommand NavigateAboutMoibicip { get; }
+        public ICommand NavigateAboutValtedor { get; }
         public ICommand NavigateCheckForUpdates { get; }
         public ICommand NavigateLogin { get; }
         public ValtedorSettingsStore ValtedorSettingsStore { get; }
@@ -70,7 +70,7 @@ namespace UI.ViewModels
             NavigateParentModeTimeSelection = new NavigateCommand<ParentModeTimeSelectionViewModel>(parentModeTimeSelectionNavigationService);
             NavigateParentModeEnabled = new NavigateCommand<ParentModeEnabledViewModel>(parentModeEnabledNavigationService);
             NavigateDisableFilter = new NavigateCommand<DisableFilterViewModel>(disableFilterNavigationService);
-            NavigateAboutMoibicip = new NavigateCommand<AboutValtedorViewModel>(aboutValtedorNavigationService);
+            NavigateAboutValtedor = new NavigateCommand<AboutValtedorViewModel>(aboutValtedorNavigationService);
             NavigateCheckForUpdates = new NavigateCommand<UpdateCheckViewModel>(updatesCheckNavigationService);
             NavigateLogin = new NavigateCommand<LoginViewModel>(loginNavigationService);
         }

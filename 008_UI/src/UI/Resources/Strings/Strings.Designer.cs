@@ -593,9 +593,9 @@ namespace UI.Resources.Strings {
             }
         }
         
-        public static string MonitoringDiabled_Warning {
+        public static string MonitoringDisabled_Warning {
             get {
-                return ResourceManager.GetString("MonitoringDiabled_Warning", resourceCulture);
+                return ResourceManager.GetString("MonitoringDisabled_Warning", resourceCulture);
             }
         }
         
