@@ -140,14 +140,14 @@ namespace SynoTec
             // The window is never shown. The tray icon is the whole UI.
             this.Visibility = Visibility.Hidden;
             startNotifier();
-            Thread checkMutipleInst = new Thread(() =>
+            Thread checkMultipleInst = new Thread(() =>
             {
                 CheckMultipleInstanceFunction(currentProc_DomainName + @"\" + currentProc_UserName);
             });
             // As a background thread, the pipe server blocking in WaitForConnection does not keep
             // the process alive at exit.
-            checkMutipleInst.IsBackground = true;
-            checkMutipleInst.Start();
+            checkMultipleInst.IsBackground = true;
+            checkMultipleInst.Start();
         }
 
         private void worker_DoWork(object sender, DoWorkEventArgs e)
