@@ -937,7 +937,7 @@ namespace TelroTor
                     {
                         info = "Bug Fixes";
                     }
-                    NavigationService.Navigate(new NewUpdateAvailable((List<WinUser>)null, link, type, info, version));
+                    NavigationService.Navigate(new NewUpdateAvailable(null, link, type, info, version));
                 }
             }
         }

@@ -275,7 +275,7 @@ namespace TelroTor
 
                     // The value must be exactly "true", case-sensitive. Any other text, or a
                     // missing value, means not registered.
-                    String keyvalue1 = (String)Rkey.GetValue("DeviceRegistrationStatus").ToString();
+                    String keyvalue1 = Rkey.GetValue("DeviceRegistrationStatus").ToString();
 
                     if (keyvalue1.Equals("true"))
                         deviceRegistered = true;
@@ -296,7 +296,7 @@ namespace TelroTor
                     if (strArr.Contains("DeviceRegistrationStatus"))
                     {
 
-                        String keyvalue1 = (String)Rkey.GetValue("DeviceRegistrationStatus").ToString();
+                        String keyvalue1 = Rkey.GetValue("DeviceRegistrationStatus").ToString();
 
                         if (keyvalue1.Equals("true"))
                             deviceRegistered = true;
@@ -370,7 +370,7 @@ namespace TelroTor
 
                                 if (strArr.Contains(y))
                                 {
-                                    String keyvalue1 = (String)Rkey1.GetValue(y).ToString();
+                                    String keyvalue1 = Rkey1.GetValue(y).ToString();
                                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + keyvalue1.ToString() + Environment.NewLine);
 
                                     if (keyvalue1.Equals("0") || keyvalue1.Equals(""))
@@ -407,7 +407,7 @@ namespace TelroTor
 
                                     if (strArr.Contains(y))
                                     {
-                                        String keyvalue1 = (String)Rkey1.GetValue(y).ToString();
+                                        String keyvalue1 = Rkey1.GetValue(y).ToString();
                                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + keyvalue1.ToString() + Environment.NewLine);
 
                                         if (keyvalue1.Equals("0") || keyvalue1.Equals(""))
