@@ -36,7 +36,7 @@ namespace Valtedor
                 HttpClient client = new HttpClient();
                 Uri ur = new Uri(uri);
                 StringContent httpContent = new StringContent(xml, Encoding.UTF8, "application/xml");
-                Task<HttpResponseMessage> postTask = client.PostAsync(ur, (System.Net.Http.HttpContent)httpContent);
+                Task<HttpResponseMessage> postTask = client.PostAsync(ur, httpContent);
 
                 HttpResponseMessage response = new HttpResponseMessage();
 
