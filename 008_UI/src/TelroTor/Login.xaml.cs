@@ -386,10 +386,10 @@ namespace TelroTor
                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " auto login" + Environment.NewLine);
                     // login_click accepts a null sender and null args, so it can be called here
                     // without a real click.
-                    this.Dispatcher.Invoke(DispatcherPriority.Input, (Action)(() =>
+                    this.Dispatcher.Invoke(DispatcherPriority.Input, () =>
                     {
                         login_click(null, null);
-                    }));
+                    });
                 }
                 // "-i" shows the sign-up controls again, even where a registered device hid them
                 // above.

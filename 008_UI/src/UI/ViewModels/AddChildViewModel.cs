@@ -219,7 +219,7 @@ namespace UI.ViewModels
                         // The smaller ratio fits both sides inside 400 px and keeps the aspect
                         // ratio: 1600x800 gives 0.25 and 400x200. Images smaller than 400 px are
                         // scaled up.
-                        var resizeRatio = new List<float> { (float)maxSize / (float)originalSize.Width, (float)maxSize / (float)originalSize.Height }.Min();
+                        var resizeRatio = new List<float> { maxSize / (float)originalSize.Width, maxSize / (float)originalSize.Height }.Min();
                         var newSize = new Size((int)Math.Floor(originalSize.Width * resizeRatio), (int)Math.Floor(originalSize.Height * resizeRatio));
                         using (Image resizedImage = new Bitmap(imageFile, newSize))
                         {

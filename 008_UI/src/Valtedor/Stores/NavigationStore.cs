@@ -24,7 +24,7 @@ namespace Valtedor.Stores
         {
             // Checks every 30 seconds, so expiry fires up to 30 seconds after the five-minute
             // mark.
-            sessionTimer = new DispatcherTimer() { Interval = new TimeSpan(0, 0, (int)30) };
+            sessionTimer = new DispatcherTimer() { Interval = new TimeSpan(0, 0, 30) };
             sessionTimer.Tick += SessionTimer_Tick;
             sessionTimer.Start();
         }
