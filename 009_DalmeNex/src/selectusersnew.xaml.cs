@@ -990,7 +990,7 @@ namespace DalmeNex
                     if (File.Exists(imagePath))
                     {
                         image.Source = new BitmapImage(new Uri(imagePath));
-                        userImageBrush.Visual = (Visual)image;
+                        userImageBrush.Visual = image;
 
                     }
 
@@ -1041,7 +1041,7 @@ namespace DalmeNex
                         Grid imageGrid = new Grid();
                         imageGrid.Children.Add(image);
                         imageGrid.Children.Add(selectImage);
-                        userImageBrush.Visual = (Visual)imageGrid;
+                        userImageBrush.Visual = imageGrid;
 
                     }
 
@@ -1274,7 +1274,7 @@ namespace DalmeNex
                 imageGrid.Children.Add(image);
                 imageGrid.Children.Add(selectImage);
                 VisualBrush changeImageBrush = new VisualBrush();
-                changeImageBrush.Visual = (Visual)imageGrid;
+                changeImageBrush.Visual = imageGrid;
                 userEllipse.Fill = changeImageBrush;
 
                 userEllipse.Name = "Selected";
@@ -1293,7 +1293,7 @@ namespace DalmeNex
                     image.Source = new BitmapImage(new Uri(imagePath));
                 }
                 VisualBrush changeImageBrush = new VisualBrush();
-                changeImageBrush.Visual = (Visual)image;
+                changeImageBrush.Visual = image;
                 userEllipse.Fill = changeImageBrush;
                 userEllipse.Name = "UnSelected";
                 if (selectedUsers.ContainsKey(winUser.getUserName()))
@@ -1307,7 +1307,7 @@ namespace DalmeNex
         private void MapToValtedorButton_Click(object sender, RoutedEventArgs e)
         {
 
-            int count = ((Dictionary<String, WinUser>)selectedUsers).Count;
+            int count = selectedUsers.Count;
 
             // NavigationService is null unless the page is hosted in a navigation container such
             // as a Frame or NavigationWindow.
