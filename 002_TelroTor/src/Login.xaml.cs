@@ -976,7 +976,6 @@ namespace TelroTor
         private void login_click(object sender, RoutedEventArgs e)
         {
             lastActivityTime = DateTime.Now;
-            string applicationPath = AppDomain.CurrentDomain.BaseDirectory;
             LoginButton.Content = "Authenticating";
             dotLabel.Visibility = Visibility.Visible;
             startTimer();

@@ -103,8 +103,6 @@ namespace TelroTor
                 }
             }
             else {
-                string blockedList=allowList.Replace("/","\\");
-                
                 try {
                     AppTreeView.Items.Clear();
                     for(int i=0;i<exeList.Count;i++) {
