@@ -258,7 +258,6 @@ namespace HappinessQuestion {
             }
             else
             {
-                string userSID = System.Security.Principal.WindowsIdentity.GetCurrent().User.ToString();
                 string path = @"Galbera\ChildInfo\" + childUUID;
 
                 // The response is stored under HKCU\Software\Wow6432Node when that key exists,
