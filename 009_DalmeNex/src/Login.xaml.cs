@@ -475,7 +475,6 @@ namespace DalmeNex
             ChildListCommand childListCommand = new ChildListCommand();
             CommandResponse commandResponse = childListCommand.execute();
             string childListString = commandResponse.getArgumentForIndex("ChildList");
-            Dictionary<string, int> childNameList = new Dictionary<string, int>();
             string remaining = childListString;
             string entry, childName, childId;
             try
@@ -499,7 +498,6 @@ namespace DalmeNex
         private void login_click(object sender, RoutedEventArgs e)
         {
             File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " login_click" + Environment.NewLine);
-            String curDir = System.AppDomain.CurrentDomain.BaseDirectory;
             Login_failure_message_box.Content = "Authenticating...please wait...";
             Login_failure_message_box.Visibility = System.Windows.Visibility.Visible;
             if (UsernameBox.Text.Equals("") || passwordBox.Password.Equals(""))

@@ -329,8 +329,7 @@ namespace DalmeNex
                 temp = (count / 2) + 1;
             outerWrapPanel.Height = temp * 65 + 43;
 
-            var innerWrapPanelList = new List<WrapPanel>();
-            innerWrapPanelList = getInnerWrapPanel(orgList[uID].getUserList(), 0);
+            var innerWrapPanelList = getInnerWrapPanel(orgList[uID].getUserList(), 0);
             outerWrapPanel.Orientation = Orientation.Horizontal;
             WrapPanel checkWrapPanel = new WrapPanel();
             int i = 0;
@@ -426,7 +425,7 @@ namespace DalmeNex
                     {
                         // Creating the parent first guarantees orgList[ouPath] exists on the next
                         // line; the returned unit itself is not needed here.
-                        OrganisationUnit check = createOUInstance(ouPath);
+                        createOUInstance(ouPath);
                         orgList[ouPath].addSubOU(newOU);
                     }
                 }
@@ -453,8 +452,7 @@ namespace DalmeNex
                 if (!node.Key.Contains("OU="))
                 {
 
-                    TreeViewItem headnode = new TreeViewItem();
-                    headnode = getOrganisationTreeNodes(node.Value);
+                    TreeViewItem headnode = getOrganisationTreeNodes(node.Value);
                     ADTree.Items.Add(headnode);
                 }
             }
