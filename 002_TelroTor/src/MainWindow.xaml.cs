@@ -129,10 +129,10 @@ namespace TelroTor
         /// </summary>
         public string before(string input, string pos)
         {
-            int l = input.IndexOf(pos);
-            if (l == -1) return "";
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
 
-            return input.Substring(0, l);
+            return input.Substring(0, index);
         }
 
         /// <summary>
@@ -141,31 +141,31 @@ namespace TelroTor
         /// </summary>
         public string after(string input, string pos)
         {
-            int l = input.IndexOf(pos);
-            if (l == -1) return "";
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
 
-            return input.Substring(l + pos.Length);
+            return input.Substring(index + pos.Length);
         }
 
         private bool OnValidateCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            string a = certificate.Issuer.ToString();
-            string a1 = "";
-            if (a.Contains("O="))
+            string issuer = certificate.Issuer;
+            string organisation = "";
+            if (issuer.Contains("O="))
             {
-                a1 = after(a, "O=");
-                if (a1.Contains(","))
-                    a1 = before(a1, ",");
+                organisation = after(issuer, "O=");
+                if (organisation.Contains(","))
+                    organisation = before(organisation, ",");
             }
-            else if (a.Contains("CN="))
+            else if (issuer.Contains("CN="))
             {
-                a = after(a, "CN=");
-                if (a.Contains(","))
-                    a = before(a, ",");
+                issuer = after(issuer, "CN=");
+                if (issuer.Contains(","))
+                    issuer = before(issuer, ",");
             }
-            // The test is made on a. When the issuer has O=, a still holds the whole issuer
-            // string, and only a1 holds the organization.
-            if (a.Contains("Kaspersky"))
+            // The test is made on issuer. When the issuer has O=, issuer still holds the whole
+            // string, and only organisation holds the organization.
+            if (issuer.Contains("Kaspersky"))
             {
                 _mainFrame.Source = new Uri("AntivirusConflict.xaml", UriKind.Relative);
             }
@@ -275,9 +275,9 @@ namespace TelroTor
 
                     // The value must be exactly "true", case-sensitive. Any other text, or a
                     // missing value, means not registered.
-                    String keyvalue1 = Rkey.GetValue("DeviceRegistrationStatus").ToString();
+                    String registrationStatus = Rkey.GetValue("DeviceRegistrationStatus").ToString();
 
-                    if (keyvalue1.Equals("true"))
+                    if (registrationStatus.Equals("true"))
                         deviceRegistered = true;
                     else
                         deviceRegistered = false;
@@ -296,9 +296,9 @@ namespace TelroTor
                     if (strArr.Contains("DeviceRegistrationStatus"))
                     {
 
-                        String keyvalue1 = Rkey.GetValue("DeviceRegistrationStatus").ToString();
+                        String registrationStatus = Rkey.GetValue("DeviceRegistrationStatus").ToString();
 
-                        if (keyvalue1.Equals("true"))
+                        if (registrationStatus.Equals("true"))
                             deviceRegistered = true;
                         else
                             deviceRegistered = false;
@@ -361,19 +361,18 @@ namespace TelroTor
                             // sidList is a field and is filled again in each branch. Only one
                             // branch runs on each start, so no entries are doubled.
                             getUserSIDList(ref sidList);
-                            foreach (string e in sidList)
+                            foreach (string sid in sidList)
                             {
-                                string y = e;
-                                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + y.ToString() + Environment.NewLine);
+                                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + sid + Environment.NewLine);
 
                                 string[] strArr = Rkey1.GetValueNames();
 
-                                if (strArr.Contains(y))
+                                if (strArr.Contains(sid))
                                 {
-                                    String keyvalue1 = Rkey1.GetValue(y).ToString();
-                                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + keyvalue1.ToString() + Environment.NewLine);
+                                    String childId = Rkey1.GetValue(sid).ToString();
+                                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + childId + Environment.NewLine);
 
-                                    if (keyvalue1.Equals("0") || keyvalue1.Equals(""))
+                                    if (childId.Equals("0") || childId.Equals(""))
                                     {
                                         continue;
                                     }
@@ -387,7 +386,7 @@ namespace TelroTor
                                 }
                                 else
                                 {
-                                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " not exist " + y.ToString() + Environment.NewLine);
+                                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " not exist " + sid + Environment.NewLine);
                                 }
                             }
                         }
@@ -399,18 +398,17 @@ namespace TelroTor
                                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " usermap found" + Environment.NewLine);
 
                                 getUserSIDList(ref sidList);
-                                foreach (string e in sidList)
+                                foreach (string sid in sidList)
                                 {
-                                    string y = e;
-                                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + y.ToString() + Environment.NewLine);
+                                    File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + sid + Environment.NewLine);
                                     string[] strArr = Rkey1.GetValueNames();
 
-                                    if (strArr.Contains(y))
+                                    if (strArr.Contains(sid))
                                     {
-                                        String keyvalue1 = Rkey1.GetValue(y).ToString();
-                                        File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + keyvalue1.ToString() + Environment.NewLine);
+                                        String childId = Rkey1.GetValue(sid).ToString();
+                                        File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + childId + Environment.NewLine);
 
-                                        if (keyvalue1.Equals("0") || keyvalue1.Equals(""))
+                                        if (childId.Equals("0") || childId.Equals(""))
                                         {
                                             continue;
                                         }
@@ -424,7 +422,7 @@ namespace TelroTor
                                     }
                                     else
                                     {
-                                        File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " not exist " + y.ToString() + Environment.NewLine);
+                                        File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " not exist " + sid + Environment.NewLine);
                                     }
                                 }
                             }

@@ -96,9 +96,9 @@ namespace TelroTor
                     Bytebuffer.Add(buff[i]);
                 }
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read received " + Environment.NewLine + buffer + Environment.NewLine);
-                int l = (before(buffer, "\r\n")).Length;
-                Bytebuffer.RemoveRange(0, l + 2);
-                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read l value " + l.ToString() + Environment.NewLine);
+                int headerLength = before(buffer, "\r\n").Length;
+                Bytebuffer.RemoveRange(0, headerLength + 2);
+                File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read l value " + headerLength.ToString() + Environment.NewLine);
                 len = Convert.ToInt32(before(buffer, "\r\n"));
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read len " + len.ToString() + Environment.NewLine);
                 buffer = after(buffer, "\r\n");

@@ -38,10 +38,10 @@ namespace TelroTor
         /// </summary>
         public string before(string input, string pos)
         {
-            int e = input.IndexOf(pos);
-            if (e == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
-            return input.Substring(0, e);
+            return input.Substring(0, index);
         }
 
         /// <summary>
@@ -51,10 +51,10 @@ namespace TelroTor
         /// </summary>
         public string after(string input, string pos)
         {
-            int e = input.IndexOf(pos);
-            if (e == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
-            return input.Substring(e + pos.Length);
+            return input.Substring(index + pos.Length);
         }
 
         /// <summary>
