@@ -30,42 +30,37 @@ namespace Valtedor
                 }
                 else
                 {
-                    result = "Set server Url";
-                    return result;
+                    return "Set server Url";
                 }
                 HttpClient client = new HttpClient();
-                Uri ur = new Uri(uri);
+                Uri requestUri = new Uri(uri);
                 StringContent httpContent = new StringContent(xml, Encoding.UTF8, "application/xml");
-                Task<HttpResponseMessage> postTask = client.PostAsync(ur, httpContent);
-
-                HttpResponseMessage response = new HttpResponseMessage();
+                Task<HttpResponseMessage> postTask = client.PostAsync(requestUri, httpContent);
 
                 // GetResult blocks the calling thread until the post completes, so this async
                 // method never awaits anything; a failed connection surfaces as the
                 // HttpRequestException itself, which the catch below turns into text.
-                response = postTask.GetAwaiter().GetResult();
+                HttpResponseMessage response = postTask.GetAwaiter().GetResult();
 
                 if (response.IsSuccessStatusCode)
                 {
-                    Task<string> responseTask = response.Content.ReadAsStringAsync();
-
-                    result = responseTask.Result;
+                    result = response.Content.ReadAsStringAsync().Result;
                 }
                 else
                 {
                     // Failures come back as text, for example status 404 gives "404HTTPS - Client
                     // error", with no space after the code.
-                    int err = (int)response.StatusCode;
-                    if (err >= 400 && err < 500)
+                    int statusCode = (int)response.StatusCode;
+                    if (statusCode >= 400 && statusCode < 500)
                     {
-                        result = ((int)response.StatusCode).ToString() + "HTTPS - Client error";
+                        result = statusCode.ToString() + "HTTPS - Client error";
                     }
-                    else if (err >= 500 && err < 600)
+                    else if (statusCode >= 500 && statusCode < 600)
                     {
-                        result = ((int)response.StatusCode).ToString() + "HTTPS - Server error";
+                        result = statusCode.ToString() + "HTTPS - Server error";
                     }
                     else
-                        result = ((int)response.StatusCode).ToString() + "HTTPS - Error";
+                        result = statusCode.ToString() + "HTTPS - Error";
                 }
             }
             catch (HttpRequestException e)

@@ -78,24 +78,21 @@ namespace Valtedor
 
         public string createCheckSum(string token, string data)
         {
-            string str, str2;
+            string checkSumInput;
             if (data.Equals(" "))
-                str = token + clientKey;
+                checkSumInput = token + clientKey;
             else
-                str = token + clientKey + data;
-            str2 = doMd5Hash(str);
-            return str2;
+                checkSumInput = token + clientKey + data;
+            return doMd5Hash(checkSumInput);
         }
 
         public string doMd5Hash(string str)
         {
             var message = new UTF8Encoding().GetBytes(str);
 
-            var hashString = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            var hashValue = hashString.ComputeHash(message);
-            var strreturn = BitConverter.ToString(hashValue).Replace("-", string.Empty).ToLower();
-
-            return strreturn;
+            var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
+            var hashValue = md5.ComputeHash(message);
+            return BitConverter.ToString(hashValue).Replace("-", string.Empty).ToLower();
         }
     }
 }
