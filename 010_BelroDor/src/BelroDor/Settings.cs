@@ -49,7 +49,7 @@ namespace BelroDor {
         }
 
         public static string GetDashboardUrlForCurrentUser() {
-            return GetDashboardUrlForUser((WindowsIdentity.GetCurrent().User).ToString());
+            return GetDashboardUrlForUser(WindowsIdentity.GetCurrent().User.ToString());
         }
 
         /// <summary>
@@ -60,9 +60,9 @@ namespace BelroDor {
             if (string.IsNullOrWhiteSpace(userSID)) {
                 return null;
             }
-            using (RegistryKey UserMapSetting = OpenSettingKey("UserMap")) {
-                var childUUId = UserMapSetting?.GetValue(userSID)?.ToString();
-                using (RegistryKey childInfoSetting = OpenSettingKey("ChildInfo\\" + childUUId)) {
+            using (RegistryKey userMapSetting = OpenSettingKey("UserMap")) {
+                var childUuid = userMapSetting?.GetValue(userSID)?.ToString();
+                using (RegistryKey childInfoSetting = OpenSettingKey("ChildInfo\\" + childUuid)) {
                     return childInfoSetting?.GetValue("DashboardURL")?.ToString();
                 }
             }
