@@ -357,12 +357,10 @@ namespace TelroTor
                 pClient.ReadMode = PipeTransmissionMode.Byte;
                 addHash(ref buff);
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " hash added " + Environment.NewLine);
-                byte[] encryptedBuffer;
-                encryptedBuffer = encrypt(buff);
+                byte[] encryptedBuffer = encrypt(buff);
 
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Before pipe write encrypted text length " + encryptedBuffer.Length.ToString() + Environment.NewLine);
-                byte[] lenBytes = new byte[4];
-                lenBytes = BitConverter.GetBytes(encryptedBuffer.Length);
+                byte[] lenBytes = BitConverter.GetBytes(encryptedBuffer.Length);
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Before pipe write len bytes length " + lenBytes.Length.ToString() + Environment.NewLine);
                 byte[] escapeData = Encoding.ASCII.GetBytes("\r\n");
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Before pipe write escape bytes length " + escapeData.Length.ToString() + Environment.NewLine);
