@@ -273,29 +273,29 @@ namespace SynoTec
                 byte[] buffer = Encoding.Unicode.GetBytes(buff);
 
                 int len = buffer.Length;
-                byte[] corrected = new byte[len / 2];
+                byte[] payload = new byte[len / 2];
 
                 // Keep only the low byte of each little-endian UTF-16 code unit, so characters
                 // above U+00FF are truncated. For example, "Hi" as 48 00 69 00 becomes 48 69.
                 for (int i = 0, j = 0; i < len; i+=2, j++)
                 {
-                    corrected[j] = buffer[i];
+                    payload[j] = buffer[i];
                 }
 
 
                 // The prefix is 4 raw bytes in host byte order (little-endian on x86/x64), not
                 // decimal text.
-                byte[] len1 = BitConverter.GetBytes(corrected.Length);
+                byte[] lengthPrefix = BitConverter.GetBytes(payload.Length);
 
                 byte[] newLine = Encoding.ASCII.GetBytes("\r\n");
                 // The frame is the 4-byte length, then "\r\n", then the payload. "Hi" is sent as
                 // 02 00 00 00 0D 0A 48 69.
-                byte[] ret = new byte[len1.Length + newLine.Length + corrected.Length];
-                Buffer.BlockCopy(len1, 0, ret, 0, len1.Length);
-                Buffer.BlockCopy(newLine, 0, ret, len1.Length, newLine.Length);
-                Buffer.BlockCopy(corrected, 0, ret, len1.Length + newLine.Length, corrected.Length);
+                byte[] frame = new byte[lengthPrefix.Length + newLine.Length + payload.Length];
+                Buffer.BlockCopy(lengthPrefix, 0, frame, 0, lengthPrefix.Length);
+                Buffer.BlockCopy(newLine, 0, frame, lengthPrefix.Length, newLine.Length);
+                Buffer.BlockCopy(payload, 0, frame, lengthPrefix.Length + newLine.Length, payload.Length);
 
-                pClient.Write(ret, 0, ret.Length);
+                pClient.Write(frame, 0, frame.Length);
             }
             catch (IOException)
             {
