@@ -271,31 +271,30 @@ namespace SynoTec
                 int bufferSize = buffer.Length;
                 // Keeps the low byte of each UTF-16 unit: "abc" becomes 3 bytes; non-Latin-1
                 // characters are lost.
-                byte[] buffer1 = new byte[bufferSize / 2];
+                byte[] payload = new byte[bufferSize / 2];
 
                 int j = 0, i = 0;
                 while (j < bufferSize)
                 {
-                    buffer1[i] = buffer[j];
+                    payload[i] = buffer[j];
                     j = j + 2;
                     i++;
                 }
 
-                byte[] size = new byte[4];
                 // The length prefix is 4 raw little-endian bytes here, not decimal text as the
                 // read side parses.
-                size = BitConverter.GetBytes(buffer1.Length);
+                byte[] size = BitConverter.GetBytes(payload.Length);
                
                 byte[] delimiter = Encoding.ASCII.GetBytes("\r\n");
 
                 // Frame layout: 4-byte length, "\r\n", then payload, e.g. 3 + 6 = 9 bytes for
                 // "abc".
-                var buffer2 = new byte[size.Length + delimiter.Length + buffer1.Length];
-                Buffer.BlockCopy(size, 0, buffer2, 0, size.Length);
-                Buffer.BlockCopy(delimiter, 0, buffer2, size.Length, delimiter.Length);
-                Buffer.BlockCopy(buffer1, 0, buffer2, size.Length + delimiter.Length, buffer1.Length);
+                var frame = new byte[size.Length + delimiter.Length + payload.Length];
+                Buffer.BlockCopy(size, 0, frame, 0, size.Length);
+                Buffer.BlockCopy(delimiter, 0, frame, size.Length, delimiter.Length);
+                Buffer.BlockCopy(payload, 0, frame, size.Length + delimiter.Length, payload.Length);
 
-                pClient.Write(buffer2, 0, buffer2.Length);
+                pClient.Write(frame, 0, frame.Length);
             }
             catch (Exception ex)
             {
