@@ -117,7 +117,6 @@ namespace Valtedor
             getUnblockRequestSummaryReq = getUnblockRequestSummaryRequest();
 
             dataTransfer = new dataTransmission();
-            response = new response();
             // The response created just above is replaced by the one sendData returns, so its
             // fields come only from the server reply.
             response = dataTransfer.sendData("request_list/getUnblockRequestSummary", getUnblockRequestSummaryReq);
@@ -135,7 +134,6 @@ namespace Valtedor
             getUnblockRequestSettingsReq = getUnblockRequestSettingsRequest();
 
             dataTransfer = new dataTransmission();
-            response = new response();
             response = dataTransfer.sendData("request_list/getUnblockRequestSettings", getUnblockRequestSettingsReq);
 
             GetUnblockRequestSettingsResponse unblockReqRes = new GetUnblockRequestSettingsResponse();
@@ -155,7 +153,6 @@ namespace Valtedor
             updateUnblockRequestSettingsReq = updateUnblockRequestSettingsRequest();
 
             dataTransfer = new dataTransmission();
-            response = new response();
             response = dataTransfer.sendData("request_list/updateUnblockRequestSettings", updateUnblockRequestSettingsReq);
 
             StatusResponse unblockReqRes = new StatusResponse();
@@ -175,7 +172,6 @@ namespace Valtedor
             setRange(range);
             listAllUnblockReq = getlistAllUnblockRequests();
             dataTransfer = new dataTransmission();
-            response = new response();
             response = dataTransfer.sendData("request_list/listAllUnblockRequests", listAllUnblockReq);
 
             ListAllUnblockRequestsResponse unblockReqRes = new ListAllUnblockRequestsResponse();
@@ -193,7 +189,6 @@ namespace Valtedor
             setUnblockRequest(unblockRequest);
             updateUnblockReq = getUpdateUnblockRequest();
             dataTransfer = new dataTransmission();
-            response = new response();
             response = dataTransfer.sendData("request_list/updateUnblockRequest", updateUnblockReq);
 
             StatusResponse unblockReqRes = new StatusResponse();

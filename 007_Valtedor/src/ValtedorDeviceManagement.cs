@@ -139,7 +139,6 @@ namespace Valtedor
                 registerDeviceReq = getRegisterDeviceReq();
 
                 dataTransfer = new dataTransmission();
-                response = new response();
                 // The empty response created above is overwritten by the one returned here.
                 response = dataTransfer.sendData("device/registerDevice", registerDeviceReq);
 
@@ -161,7 +160,6 @@ namespace Valtedor
                 getMDMProfileForHashReq = getMDMProfileForHashRequest();
 
                 dataTransfer = new dataTransmission();
-                response = new response();
                 response = dataTransfer.sendData("device/getMDMProfileForHash", getMDMProfileForHashReq);
                 GetMDMProfileForHashResp d = new GetMDMProfileForHashResp();
                 d.status = response.status;
@@ -181,7 +179,6 @@ namespace Valtedor
                 getTokenForDeviceReq = getTokenForDeviceRequest();
 
                 dataTransfer = new dataTransmission();
-                response = new response();
                 response = dataTransfer.sendData("device/getTokenForDevice", getTokenForDeviceReq);
                 GetTokenForDeviceResp d = new GetTokenForDeviceResp();
                 d.status = response.status;
@@ -200,7 +197,6 @@ namespace Valtedor
                 getServerListReq = getServerListRequest();
                 
                 dataTransfer = new dataTransmission();
-                response = new response();
                 response = dataTransfer.sendData("device/getServerList", getServerListReq);
                 GetServerListResp d = new GetServerListResp();
                 d.status = response.status;
@@ -218,7 +214,6 @@ namespace Valtedor
                 lockDeviceToAppReq = lockDeviceToAppRequest();
 
                 dataTransfer = new dataTransmission();
-                response = new response();
                 response = dataTransfer.sendData("device/lockDeviceToApp", lockDeviceToAppReq);
                 StatusResponse d = new StatusResponse();
                 d.status = response.status;
@@ -231,7 +226,6 @@ namespace Valtedor
                 unlockDeviceFromAppReq = unlockDeviceFromAppRequest();
 
                 dataTransfer = new dataTransmission();
-                response = new response();
                 response = dataTransfer.sendData("device/unlockDeviceFromApp", unlockDeviceFromAppReq);
                 StatusResponse d = new StatusResponse();
                 d.status = response.status;

@@ -354,7 +354,6 @@ namespace Valtedor
                     listTopLevelCategoriesReq = getListTopLevelCategoriesReq();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     // The response created above is replaced by the one sendData returns.
                     response = dataTransfer.sendData("filterconfig/listTopLevelCategories", listTopLevelCategoriesReq);
                     ListCategoriesResponse listCategories = new ListCategoriesResponse();
@@ -370,7 +369,6 @@ namespace Valtedor
                     listSubCategoriesReq = getListSubCategoriesReq();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listSubCategories", listSubCategoriesReq);
                     
                     ListCategoriesResponse listCategories = new ListCategoriesResponse();
@@ -385,7 +383,6 @@ namespace Valtedor
                     listAllCategoriesReq = getListAllCategoriesReq();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listAllCategories", listAllCategoriesReq);
                     
                     ListCategoriesResponse listCategories = new ListCategoriesResponse();
@@ -400,7 +397,6 @@ namespace Valtedor
                     listFilterLevelsReq = getListFilterLevelsReq();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listFilterLevels", listFilterLevelsReq);
                     ListFilterLevelsResponse listFilterLevel = new ListFilterLevelsResponse();
                     listFilterLevel.status = response.status;
@@ -419,7 +415,6 @@ namespace Valtedor
                     listBlockedCategoriesForFilterLevelReq = getBlockedCategoriesForFilterLevelReq();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listBlockedCategoriesForFilterLevel", listBlockedCategoriesForFilterLevelReq);
                     
                     ListCategoriesResponse listCategories = new ListCategoriesResponse();
@@ -435,7 +430,6 @@ namespace Valtedor
                     listCategoryOverridesForProfileReq = getListCategoryOverridesForProfileReq();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listCategoryOverridesForProfile", listCategoryOverridesForProfileReq);
 
                     ListCategoryOverridesForProfileResponse listProfile = new ListCategoryOverridesForProfileResponse();
@@ -456,7 +450,6 @@ namespace Valtedor
                     setCategoryOverridesForProfileReq = setCategoryOverridesForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/setCategoryOverridesForProfile", setCategoryOverridesForProfileReq);
 
                     StatusResponse SetCategoryOverridesForProfile = new StatusResponse();
@@ -474,7 +467,6 @@ namespace Valtedor
                     setTimeZoneForProfileReq = setTimeZoneForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/setTimeZoneForProfile", setTimeZoneForProfileReq);
 
                     StatusResponse SetResponse = new StatusResponse();
@@ -489,7 +481,6 @@ namespace Valtedor
                     getTimeZoneForProfileReq = getTimeZoneForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/getTimeZoneForProfile", getTimeZoneForProfileReq);
 
                     GetTimeZoneForProfileResponse getResponse = new GetTimeZoneForProfileResponse();
@@ -507,7 +498,6 @@ namespace Valtedor
                     listTimeLimitsForProfileReq = listTimeLimitsForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listTimeLimitsForProfile", listTimeLimitsForProfileReq);
 
                     ListTimeLimitsForProfileResponse listResponse = new ListTimeLimitsForProfileResponse();
@@ -525,7 +515,6 @@ namespace Valtedor
                     addTimeLimitsForProfileReq = addTimeLimitsForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/addTimeLimitsForProfile", addTimeLimitsForProfileReq);
 
                     StatusResponse Response = new StatusResponse();
@@ -542,7 +531,6 @@ namespace Valtedor
                     removeTimeLimitsForProfileReq = removeTimeLimitsForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/removeTimeLimitsForProfile", removeTimeLimitsForProfileReq);
 
                     StatusResponse Response = new StatusResponse();
@@ -562,7 +550,6 @@ namespace Valtedor
                     listUrlOverridesForProfileReq = listUrlOverridesForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listUrlOverridesForProfile", listUrlOverridesForProfileReq);
                     ListUrlOverridesForProfileResponse Response = new ListUrlOverridesForProfileResponse();
                     Response.status = response.status;
@@ -579,7 +566,6 @@ namespace Valtedor
                     addUrlOverrideForProfileReq = addUrlOverrideForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/addUrlOverrideForProfile", addUrlOverrideForProfileReq);
                     AddUrlOverrideForProfileResponse Response = new AddUrlOverrideForProfileResponse();
                     Response.status = response.status;
@@ -598,7 +584,6 @@ namespace Valtedor
                     removeUrlOverridesForProfileReq = removeUrlOverridesForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/removeUrlOverridesForProfile", removeUrlOverridesForProfileReq);
                     StatusResponse Response = new StatusResponse();
                     Response.status = new responseStatus();
@@ -613,7 +598,6 @@ namespace Valtedor
                     getWhitelistOnlyModeForProfileReq = getWhitelistOnlyModeForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/getWhitelistOnlyModeForProfile", getWhitelistOnlyModeForProfileReq);
 
                     GetWhitelistOnlyModeForProfileResponse Response = new GetWhitelistOnlyModeForProfileResponse();
@@ -632,7 +616,6 @@ namespace Valtedor
                     setWhitelistOnlyModeForProfileReq = setWhitelistOnlyModeForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/setWhitelistOnlyModeForProfile", setWhitelistOnlyModeForProfileReq);
                     StatusResponse Response = new StatusResponse();
                     Response.status = new responseStatus();
@@ -647,7 +630,6 @@ namespace Valtedor
                     listPhraseOverridesForProfileReq = listPhraseOverridesForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/listPhraseOverridesForProfile", listPhraseOverridesForProfileReq);
                     ListPhraseOverridesForProfileResponse Response = new ListPhraseOverridesForProfileResponse();
                     Response.status = new responseStatus();
@@ -677,7 +659,6 @@ namespace Valtedor
                     addPhraseOverrideForProfileReq = addPhraseOverrideForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/addPhraseOverrideForProfile", addPhraseOverrideForProfileReq);
 
                     AddPhraseOverrideForProfileResponse Response = new AddPhraseOverrideForProfileResponse();
@@ -697,7 +678,6 @@ namespace Valtedor
                     removePhraseOverridesForProfileReq = removePhraseOverridesForProfileRequest();
 
                     dataTransfer = new dataTransmission();
-                    response = new response();
                     response = dataTransfer.sendData("filterconfig/removePhraseOverridesForProfile", removePhraseOverridesForProfileReq);
                     StatusResponse Response = new StatusResponse();
                     Response.status = new responseStatus();

@@ -166,7 +166,6 @@ namespace Valtedor
             setRange(range);
             listAllReportsReq = listAllReportsRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("reports/listAllReports", listAllReportsReq);
             ListAllReportsResp objResponse = new ListAllReportsResp();
             objResponse.reports = response.reports;
@@ -180,7 +179,6 @@ namespace Valtedor
             setReportFilters(reportFilters);
             getUsageGraphReq = getUsageGraphRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("reports/getUsageGraph", getUsageGraphReq);
             GetUsageGraphResp objResponse = new GetUsageGraphResp();
             objResponse.graph = response.graph;
@@ -194,7 +192,6 @@ namespace Valtedor
             setReportFilters(reportFilters);
             downloadableReportReq = requestDownloadableReportRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("reports/requestDownloadableReport", downloadableReportReq);
             ValtedorWebApiResponse.StatusResponse objResponse = new StatusResponse();
             objResponse.status = response.status;
@@ -206,7 +203,6 @@ namespace Valtedor
             setSession();
             downloadableReportRequest = getDownloadableReportRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("reports/getDownloadableReport", downloadableReportRequest);
             DownloadableReportResp objResponse = new DownloadableReportResp();
             objResponse.status = response.status;
@@ -245,7 +241,6 @@ namespace Valtedor
             setSession();
             getEmailReportConfigReq = getEmailReportConfigRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("reports/getEmailReportConfig", getEmailReportConfigReq);
             GetEmailReportConfigResp objResponse = new GetEmailReportConfigResp();
             objResponse.status = response.status;

@@ -56,7 +56,6 @@ namespace Valtedor
             setSession();
             listAllOrdersReq = listAllOrdersRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/listAllOrders", listAllOrdersReq);
             ListAllOrdersResponse orderslist = new ListAllOrdersResponse();
             orderslist.status= new ValtedorWebApiResponse.responseStatus();
@@ -82,7 +81,6 @@ namespace Valtedor
             setOrder(order);
             createOrderReq = createOrderRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/createOrder", createOrderReq);
             ValtedorWebApiResponse.StatusResponse orderslist = new ValtedorWebApiResponse.StatusResponse();
             orderslist.status = new ValtedorWebApiResponse.responseStatus();
@@ -105,7 +103,6 @@ namespace Valtedor
             setOrder(order);
             cancelOrderReq = cancelOrderRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/cancelOrder", cancelOrderReq);
             ValtedorWebApiResponse.StatusResponse orderslist = new ValtedorWebApiResponse.StatusResponse();
             orderslist.status = new ValtedorWebApiResponse.responseStatus();
@@ -125,7 +122,6 @@ namespace Valtedor
             setSession();
             listDeviceTypesReq = listDeviceTypesRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/listDeviceTypes", listDeviceTypesReq);
             ListDeviceTypesResponse deviceList = new ListDeviceTypesResponse();
             deviceList.status = new ValtedorWebApiResponse.responseStatus();
@@ -146,7 +142,6 @@ namespace Valtedor
             setSession();
             listSubscriptionTypesReq = listSubscriptionTypesRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/listSubscriptionTypes", listSubscriptionTypesReq);
             ListSubscriptionTypesResponse subscriptionTypesList = new ListSubscriptionTypesResponse();
             subscriptionTypesList.status = new ValtedorWebApiResponse.responseStatus();
@@ -171,7 +166,6 @@ namespace Valtedor
             setOrders(orders);
             updateCreditCardForOrderReq = updateCreditCardForOrderRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/updateCreditCardForOrder", updateCreditCardForOrderReq);
             ValtedorWebApiResponse.StatusResponse statusResponse = new StatusResponse();
             statusResponse.status = response.status;
@@ -193,7 +187,6 @@ namespace Valtedor
             setOrder(order);
             getAmountForOrderReq = getAmountForOrderRequest();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("subscription/getAmountForOrder", getAmountForOrderReq);
             GetAmountForOrderResponse amountResponse = new GetAmountForOrderResponse();
             amountResponse.status = response.status;

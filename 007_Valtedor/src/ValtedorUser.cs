@@ -153,7 +153,6 @@ namespace Valtedor
             setDevice(device);
             createUserReq = getCreateUserReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/createUser", createUserReq);
             if (response.status.code != null)
             {
@@ -175,7 +174,6 @@ namespace Valtedor
             setSession();
             requestAccountCaptchaReq = getRequestAccountCaptchaReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/requestAccountCaptcha", requestAccountCaptchaReq);
             AccountCaptchaResponse accCapRes = new AccountCaptchaResponse();
             accCapRes.captcha=response.captcha;
@@ -187,7 +185,6 @@ namespace Valtedor
             setProfile(profile);
             createProfileReq = getCreateProfileReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/createProfile", createProfileReq);
             CreateProfileResponse createProfRes = new CreateProfileResponse();
             createProfRes.status = response.status;
@@ -200,7 +197,6 @@ namespace Valtedor
             setProfile(profile);
             updateProfileReq = getUpdateProfileReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/updateProfile", updateProfileReq);
             ValtedorWebApiResponse.StatusResponse statusresp = new ValtedorWebApiResponse.StatusResponse();
             statusresp.status = response.status;
@@ -212,7 +208,6 @@ namespace Valtedor
             setProfile(profile);
             deleteProfileReq = getDeleteProfileReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/deleteProfile", deleteProfileReq);
             ValtedorWebApiResponse.StatusResponse statusresp = new ValtedorWebApiResponse.StatusResponse();
             statusresp.status = response.status;
@@ -224,7 +219,6 @@ namespace Valtedor
             setSession();
             listAllProfilesReq = getListAllProfilesReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/listAllProfiles", listAllProfilesReq);
             ListAllProfilesResponse allProfilesResp = new ListAllProfilesResponse();
             allProfilesResp.profileslist = response.profiles;
@@ -237,7 +231,6 @@ namespace Valtedor
             setAccount(account);
             receiveNewsLetterReq = getReceiveNewsLetterReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/receiveNewsLetter", receiveNewsLetterReq);
             ValtedorWebApiResponse.StatusResponse statusresp = new ValtedorWebApiResponse.StatusResponse();
             statusresp.status = response.status;
@@ -250,7 +243,6 @@ namespace Valtedor
             setUser(user);
             resetPasswordReq = getResetPasswordReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/resetPasswordRequest", resetPasswordReq);
             ValtedorWebApiResponse.StatusResponse passResetResp = new ValtedorWebApiResponse.StatusResponse();
             passResetResp.status = new ValtedorWebApiResponse.responseStatus();
@@ -263,7 +255,6 @@ namespace Valtedor
             setSession();
             getAccInfoReq = getAccountInfoReq();
             dataTransfer = new dataTransmission();
-            response = new ValtedorWebApiResponse.response();
             response = dataTransfer.sendData("user/getAccountInfo", getAccInfoReq);
             GetAccountInfoResp reportSummary = new GetAccountInfoResp();
             reportSummary.status = response.status;
