@@ -66,8 +66,7 @@ namespace TelroTor
 
             GetBlockedExeListCommand blockedExeListCmd = new GetBlockedExeListCommand();
             blockedExeListCmd.setArgument("User",winUser.getUserName());
-            CommandResponse blockedExeListResponse=new CommandResponse();
-            blockedExeListResponse = blockedExeListCmd.execute();
+            CommandResponse blockedExeListResponse = blockedExeListCmd.execute();
             if(blockedExeListResponse.getStatus() != (int)ResponseStatus.COMMAND_SUCCESS) return;
 
             string allowList = blockedExeListResponse.getArgumentForIndex("BlockedExeList");

@@ -487,8 +487,7 @@ namespace DalmeNex
             headnode.Selected += Organisation_Selected;
             headnode.Header = getTreeViewItemHeader(ou);
             headnode.Uid = ou.getOuPath();
-            List<OrganisationUnit> subList = new List<OrganisationUnit>();
-            subList = ou.getSubOUList();
+            List<OrganisationUnit> subList = ou.getSubOUList();
             if (subList != null)
             {
                 foreach (OrganisationUnit sub in subList)
@@ -609,8 +608,7 @@ namespace DalmeNex
                     temp = (count / 2) + 1;
                 outerWrapPanel.Height = temp * 65 + 43;
 
-                var innerWrapPanelList = new List<WrapPanel>();
-                innerWrapPanelList = getInnerWrapPanel(orgList[tvitem.Uid].getUserList(), 0);
+                var innerWrapPanelList = getInnerWrapPanel(orgList[tvitem.Uid].getUserList(), 0);
                 outerWrapPanel.Orientation = Orientation.Horizontal;
                 WrapPanel checkWrapPanel = new WrapPanel();
                 int i = 0;
