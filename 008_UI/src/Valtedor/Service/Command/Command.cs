@@ -30,7 +30,7 @@ namespace Valtedor.Service.Command
             }
             catch (Exception e)
             {
-                Logger.LogError(e.Message,e, "ExecuteAsync", "E:\\Windows\\Valtedor\\BuildRepo\\SharedProject\\Service\\Command\\Command.cs");
+                Logger.LogError(e.Message, e);
 
                 return new ErrorResult<TResult>(e);
             }
