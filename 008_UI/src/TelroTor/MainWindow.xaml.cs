@@ -35,7 +35,7 @@ namespace TelroTor
         #region   Variable declarations
 
         private Boolean updateFlag = false;
-        private Boolean flag = false;
+        private Boolean aboutFlag = false;
         private Boolean uninstallFlag = false;
         private static List<String> exeList = new List<String>();
         private List<String> sidList = new List<String>();
@@ -324,7 +324,7 @@ namespace TelroTor
                 if (((allArgs).ElementAt(1)).Contains("AboutValtedor"))
                 {
                     _mainFrame.Source = new Uri("AboutPage.xaml", UriKind.Relative);
-                    flag = true;
+                    aboutFlag = true;
                 }
 
                 if (((allArgs).ElementAt(1)).Contains("Update:") || ((allArgs).ElementAt(1)).Contains("ValtedorUptodate:"))
@@ -469,13 +469,13 @@ namespace TelroTor
 
 
             Process currentProc = Process.GetCurrentProcess();
-            string temp1 = " ";
+            string otherUserName = " ";
             String currentProc_UserName = " ";
-            IntPtr buffer1;
-            IntPtr strLen;
-            if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, currentProc.SessionId, WTS_UserName, out buffer1, out strLen))
+            IntPtr userNamePtr;
+            IntPtr bytesReturned;
+            if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, currentProc.SessionId, WTS_UserName, out userNamePtr, out bytesReturned))
             {
-                currentProc_UserName = Marshal.PtrToStringUni(buffer1);
+                currentProc_UserName = Marshal.PtrToStringUni(userNamePtr);
             }
             Process[] theProcs = Process.GetProcesses();
             foreach (Process proc in theProcs)
@@ -499,12 +499,12 @@ namespace TelroTor
                             proc.Kill();
                         else
                         {
-                            IntPtr buffer;
-                            IntPtr tempLen;
+                            IntPtr otherUserNamePtr;
+                            IntPtr otherBytesReturned;
                             Boolean userFlag = false;
-                            if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, proc.SessionId, WTS_UserName, out buffer, out tempLen))
+                            if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, proc.SessionId, WTS_UserName, out otherUserNamePtr, out otherBytesReturned))
                             {
-                                temp1 = Marshal.PtrToStringUni(buffer);
+                                otherUserName = Marshal.PtrToStringUni(otherUserNamePtr);
                                 userFlag = true;
                             }
 
@@ -512,7 +512,7 @@ namespace TelroTor
                             // belonging to this user.
                             if (userFlag == true)
                             {
-                                if (temp1.Equals(currentProc_UserName) == false)
+                                if (otherUserName.Equals(currentProc_UserName) == false)
                                 {
                                     continue;
                                 }
@@ -520,35 +520,35 @@ namespace TelroTor
                             // About, update and uninstall requests go to the running instance over
                             // the pipe. For About this process ends right after sending. For the
                             // others it waits for one reply line before closing.
-                            if (((flag == true) || (updateFlag == true)) || (uninstallFlag == true))
+                            if (((aboutFlag == true) || (updateFlag == true)) || (uninstallFlag == true))
                             {
                                 // The pipe name is built from the session user name, so each
                                 // user's instance listens on its own pipe.
-                                string pipename = currentProc_UserName + "_ValtedorPipe";
-                                NamedPipeClientStream pipestr = new NamedPipeClientStream(pipename);
+                                string pipeName = currentProc_UserName + "_ValtedorPipe";
+                                NamedPipeClientStream pipeClient = new NamedPipeClientStream(pipeName);
                                 // When no listener answers, that process is no running instance to
                                 // hand over to.
                                 try
                                 {
-                                    pipestr.Connect(5000);
+                                    pipeClient.Connect(5000);
                                 }
                                 catch (TimeoutException)
                                 {
                                     continue;
                                 }
-                                System.IO.StreamWriter sw = new System.IO.StreamWriter(pipestr);
+                                System.IO.StreamWriter sw = new System.IO.StreamWriter(pipeClient);
                                     sw.WriteLine((allArgs).ElementAt(1));
                                 sw.Flush();
-                                if (flag == true)
+                                if (aboutFlag == true)
                                 {
                                     currentProc.Kill();
                                 }
                                 else
                                 {
-                                    System.IO.StreamReader sr = new System.IO.StreamReader(pipestr);
+                                    System.IO.StreamReader sr = new System.IO.StreamReader(pipeClient);
                                     string temp = sr.ReadLine();
                                 }
-                                pipestr.Close();
+                                pipeClient.Close();
                             }
                             else
                             {
