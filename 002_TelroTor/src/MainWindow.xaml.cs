@@ -27,7 +27,7 @@ namespace TelroTor
     public partial class MainWindow : Window
     {
         bool updateFlag = false;
-        bool flag = false;
+        bool pageFlag = false;
         static List<string> exeList = new List<string>();
         bool uninstallFlag = false;
         internal static System.IntPtr WTS_CURRENT_SERVER_HANDLE = IntPtr.Zero;
@@ -324,13 +324,13 @@ namespace TelroTor
                 if (args.ElementAt(1).Contains("AboutGalbera"))
                 {
                     _mainFrame.Source = new Uri("AboutPage.xaml", UriKind.Relative);
-                    flag = true;
+                    pageFlag = true;
                 }
 
                 if (args.ElementAt(1).Contains("Dashboard"))
                 {
                     _mainFrame.Source = new Uri("Dashboard.xaml", UriKind.Relative);
-                    flag = true;
+                    pageFlag = true;
                 }
                 if (args.ElementAt(1).Contains("Update:") || args.ElementAt(1).Contains("GalberaUptodate:"))
                 {
@@ -547,7 +547,7 @@ namespace TelroTor
                     {
                         // With an about, dashboard, update or uninstall argument, the command is
                         // passed to the running instance instead of opening a second window.
-                        if (flag || updateFlag || uninstallFlag)
+                        if (pageFlag || updateFlag || uninstallFlag)
                         {
                             string PipeName = currentProc_UserName + "_GalberaPipe";
                             var PipeClient = new NamedPipeClientStream(PipeName);
@@ -568,7 +568,7 @@ namespace TelroTor
 
                             // For about and dashboard requests the running instance changes its
                             // own page, so this process ends right after sending.
-                            if (flag == true)
+                            if (pageFlag == true)
                             {
                                 currentProcess.Kill();                                
                             }
