@@ -134,7 +134,6 @@ namespace SynoTec
 
             }
             /* End of multipleInstance check code*/
-            String sysData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             // The window is never shown. The tray icon is the whole UI.
