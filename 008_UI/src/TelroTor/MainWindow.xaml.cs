@@ -321,18 +321,18 @@ namespace TelroTor
             if (allArgs.Length >= 2)
             {
                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss")+ " args > 2 " + Environment.NewLine);
-                if (((allArgs).ElementAt(1)).Contains("AboutValtedor"))
+                if (allArgs.ElementAt(1).Contains("AboutValtedor"))
                 {
                     _mainFrame.Source = new Uri("AboutPage.xaml", UriKind.Relative);
                     aboutFlag = true;
                 }
 
-                if (((allArgs).ElementAt(1)).Contains("Update:") || ((allArgs).ElementAt(1)).Contains("ValtedorUptodate:"))
+                if (allArgs.ElementAt(1).Contains("Update:") || allArgs.ElementAt(1).Contains("ValtedorUptodate:"))
                 {
                     updateFlag = true;
                 }
              
-                if (((allArgs).ElementAt(1)).Equals("-u"))
+                if (allArgs.ElementAt(1).Equals("-u"))
                 {
                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss")+ " -u" + Environment.NewLine);
                     bool isFilterEnabled = true;
@@ -441,7 +441,7 @@ namespace TelroTor
             {
                 if (allArgs.Length >= 2)
                 {
-                    if (((allArgs).ElementAt(1)).Equals("-u") == false)
+                    if (allArgs.ElementAt(1).Equals("-u") == false)
                     {
                         checkConflict = true;
                     }
@@ -537,7 +537,7 @@ namespace TelroTor
                                     continue;
                                 }
                                 System.IO.StreamWriter sw = new System.IO.StreamWriter(pipeClient);
-                                    sw.WriteLine((allArgs).ElementAt(1));
+                                    sw.WriteLine(allArgs.ElementAt(1));
                                 sw.Flush();
                                 if (aboutFlag == true)
                                 {
@@ -595,7 +595,7 @@ namespace TelroTor
             {
                 // An "-i" run starts SynoTec.exe from the application folder before
                 // exiting.
-                if (((allArgs).ElementAt(1)).Equals("-i"))
+                if (allArgs.ElementAt(1).Equals("-i"))
                 {
                     String SynoTecPath = AppDomain.CurrentDomain.BaseDirectory + @"SynoTec.exe";
                     ProcessStartInfo processInfo = new ProcessStartInfo();
@@ -606,7 +606,7 @@ namespace TelroTor
                     Application.Current.Shutdown(0);
                 }
                 // Closing during an "-u" run exits with code -1; every other run exits with 0.
-                if (((allArgs).ElementAt(1)).Equals("-u"))
+                if (allArgs.ElementAt(1).Equals("-u"))
                 {
                     Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
                     Application.Current.Shutdown(-1);
@@ -632,7 +632,7 @@ namespace TelroTor
             {
                 // Same rules as the right-button handler: "-i" starts the notifier, "-u" exits
                 // with -1, all else with 0.
-                if (((allArgs).ElementAt(1)).Equals("-i"))
+                if (allArgs.ElementAt(1).Equals("-i"))
                 {
                     String SynoTecPath = AppDomain.CurrentDomain.BaseDirectory + @"SynoTec.exe";
                     ProcessStartInfo processInfo = new ProcessStartInfo();
@@ -642,7 +642,7 @@ namespace TelroTor
                     Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
                     Application.Current.Shutdown(0);
                 }
-                if (((allArgs).ElementAt(1)).Equals("-u"))
+                if (allArgs.ElementAt(1).Equals("-u"))
                 {
                     Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
                     Application.Current.Shutdown(-1);
