@@ -54,9 +54,9 @@ namespace DalmeNex
         /// </summary>
         public String before(String input, String pos)
         {
-            int e = input.IndexOf(pos);
-            if (e == -1) return "";
-            else return input.Substring(0, e);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            else return input.Substring(0, index);
         }
 
         /// <summary>
@@ -65,9 +65,9 @@ namespace DalmeNex
         /// </summary>
         public String after(String input, String pos)
         {
-            int e = input.IndexOf(pos);
-            if (e == -1) return "";
-            else return input.Substring(e + pos.Length);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            else return input.Substring(index + pos.Length);
         }
         /// <summary>
         /// Splits on a doubled backslash, drops every single backslash inside the pieces, and
@@ -76,10 +76,10 @@ namespace DalmeNex
         /// </summary>
         public void checkForBackslash(ref String input)
         {
-            String[] temp = input.Split(new String[] { "\\\\" }, StringSplitOptions.None);
-            for (int i = 0; i < temp.Length; i++)
-                temp[i] = temp[i].Replace("\\", string.Empty);
-            input = string.Join("\\", temp);
+            String[] pieces = input.Split(new String[] { "\\\\" }, StringSplitOptions.None);
+            for (int i = 0; i < pieces.Length; i++)
+                pieces[i] = pieces[i].Replace("\\", string.Empty);
+            input = string.Join("\\", pieces);
 
         }
         public void getStackPanelHeader(String ouname, String uID, ref StackPanel sp)
@@ -239,13 +239,13 @@ namespace DalmeNex
 
             }
             // Same sizing as Organisation_Selected: ceil(count / 2) rows of 65 pixels plus 43.
-            int temp;
+            int rows;
             if (count % 2 == 0)
-                temp = count / 2;
+                rows = count / 2;
             else
-                temp = (count / 2) + 1;
+                rows = (count / 2) + 1;
 
-            outerWrapPanel.Height = temp * 65 + 43;
+            outerWrapPanel.Height = rows * 65 + 43;
             List<WrapPanel> innerWrapPanelList = new List<WrapPanel>();
             // selectAllStatus[uID] was set true above, so every card here is drawn selected.
             if (selectAllStatus[uID])
@@ -322,12 +322,12 @@ namespace DalmeNex
                 return;
             }
             // Same sizing as Organisation_Selected: ceil(count / 2) rows of 65 pixels plus 43.
-            int temp;
+            int rows;
             if (count % 2 == 0)
-                temp = count / 2;
+                rows = count / 2;
             else
-                temp = (count / 2) + 1;
-            outerWrapPanel.Height = temp * 65 + 43;
+                rows = (count / 2) + 1;
+            outerWrapPanel.Height = rows * 65 + 43;
 
             var innerWrapPanelList = getInnerWrapPanel(orgList[uID].getUserList(), 0);
             outerWrapPanel.Orientation = Orientation.Horizontal;
@@ -601,12 +601,12 @@ namespace DalmeNex
                 }
                 // Two cards per row, each row 65 pixels, plus 43 for the header. Example: 5 users
                 // give 3 rows and a height of 238.
-                int temp;
+                int rows;
                 if (count % 2 == 0)
-                    temp = count / 2;
+                    rows = count / 2;
                 else
-                    temp = (count / 2) + 1;
-                outerWrapPanel.Height = temp * 65 + 43;
+                    rows = (count / 2) + 1;
+                outerWrapPanel.Height = rows * 65 + 43;
 
                 var innerWrapPanelList = getInnerWrapPanel(orgList[tvitem.Uid].getUserList(), 0);
                 outerWrapPanel.Orientation = Orientation.Horizontal;
@@ -739,12 +739,9 @@ namespace DalmeNex
                                     }
                                     else if (prop.Equals("distinguishedName"))
                                     {
-                                        string cat = "";
+                                        string unitPath = "";
                                         if (propValue.Contains("OU="))
                                         {
-                                            String dc = String.Empty;
-                                            dc = propValue.Substring(propValue.IndexOf("OU="));
-                                            dc = before(dc, ",DC=");
                                             propValue = after(propValue, "OU=");
                                             if (propValue.Contains(","))
                                             {
@@ -760,29 +757,29 @@ namespace DalmeNex
                                                 // DC parts are dropped.
                                                 while (true)
                                                 {
-                                                    cat = before(propValue, ",") + cat;
+                                                    unitPath = before(propValue, ",") + unitPath;
                                                     if (propValue.Contains("OU="))
                                                     {
                                                         propValue = after(propValue, "OU=");
-                                                        cat = ",OU=" + cat;
+                                                        unitPath = ",OU=" + unitPath;
                                                     }
                                                     else
                                                         break;
                                                 }
-                                                if (cat.Contains('\\'))
-                                                    checkForBackslash(ref cat);
+                                                if (unitPath.Contains('\\'))
+                                                    checkForBackslash(ref unitPath);
 
-                                                OrganisationUnit check = createOUInstance(cat);
-                                                if (check != null)
+                                                OrganisationUnit unit = createOUInstance(unitPath);
+                                                if (unit != null)
                                                 {
-                                                    check.addUser(winUser);
+                                                    unit.addUser(winUser);
                                                 }
                                                 else
                                                 {
-                                                    orgList[cat].addUser(winUser);
+                                                    orgList[unitPath].addUser(winUser);
                                                 }
 
-                                                winUser.setOrganisationUnit(cat);
+                                                winUser.setOrganisationUnit(unitPath);
 
                                             }
 
