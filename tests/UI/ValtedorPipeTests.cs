@@ -13,7 +13,7 @@ using ParentMode = UI.Models.ParentMode;
 
 namespace Suite.Tests.UI
 {
-    /// <summary>The UI's jobs through IPCService and its command classes against the stand-in on valtedor_pipe.</summary>
+    /// <summary>What the UI does through IPCService and its command classes against the stand-in on valtedor_pipe.</summary>
     [Collection("filter service")]
     public class ValtedorPipeTests
     {

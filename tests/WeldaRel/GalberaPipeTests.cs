@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Suite.Tests.WeldaRel
 {
-    /// <summary>The jobs of the 002 screens through Service.Instance.SendCommand, as the screens run them.</summary>
+    /// <summary>What the 002 screens do through Service.Instance.SendCommand, as the screens run it.</summary>
     [Collection("filter service")]
     public class GalberaPipeTests
     {
