@@ -16,7 +16,7 @@ using Microsoft.Win32;
 namespace TelroTor
 {
     /// <summary>
-    /// Interaction logic for devicesetup.xaml
+    /// Interaction logic for DeviceSetup.xaml
     /// </summary>
     public partial class DeviceSetup : Page
     {
