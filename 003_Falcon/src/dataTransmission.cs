@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using FalconWebApiResponse;
@@ -15,14 +14,12 @@ namespace Falcon
     {
         private Network conn;
         public string responseString;
-        private ValtedorUtility valtedorUtility;
         public mwsResponse sendData(string apiName, string apiRequest)
         {
             Task<string> returnValue;
             mwsResponse returnResponse;
             try
             {
-                valtedorUtility = ValtedorUtility.getInstance;
                 if ((apiName != null) && (apiRequest != null))
                 {
                     conn = new Network();
