@@ -62,7 +62,7 @@ namespace SynoTec
 
             Process currentProc = Process.GetCurrentProcess();
 
-            String tempUserName = " ";
+            String otherUserName = " ";
             IntPtr userNamePtr;
             IntPtr pBytesReturned;
 
@@ -74,7 +74,7 @@ namespace SynoTec
                 currentProc_UserName = Marshal.PtrToStringUni(userNamePtr);
             }
 
-            String tempDomain = " ";
+            String otherDomain = " ";
 
             if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, currentProc.SessionId, WTSDomainName, out userNamePtr, out pBytesReturned))
             {
@@ -89,26 +89,26 @@ namespace SynoTec
                     {
                         continue;
                     }
-                    bool isConverted = false;
+                    bool userNameRead = false;
 
                     if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, otherProc.SessionId, WTS_UserName, out userNamePtr, out pBytesReturned))
                     {
-                        tempUserName = Marshal.PtrToStringUni(userNamePtr);
-                        isConverted = true;
+                        otherUserName = Marshal.PtrToStringUni(userNamePtr);
+                        userNameRead = true;
                     }
-                    if (isConverted)
+                    if (userNameRead)
                     {
-                        if (!tempUserName.Equals(currentProc_UserName))
+                        if (!otherUserName.Equals(currentProc_UserName))
                         {
                             continue;
                         }
 
                         if (WTSQuerySessionInformationW(WTS_CURRENT_SERVER_HANDLE, otherProc.SessionId, WTSDomainName, out userNamePtr, out pBytesReturned))
                         {
-                            tempDomain = Marshal.PtrToStringUni(userNamePtr);
+                            otherDomain = Marshal.PtrToStringUni(userNamePtr);
                         }
 
-                        if (tempDomain.Equals(currentProc_DomainName))
+                        if (otherDomain.Equals(currentProc_DomainName))
                         {
                             // It is clear that this process is running under the same account
                             String serverPipeName = currentProc_DomainName + "\\" + currentProc_UserName + "_TalvoDorPipe";
