@@ -295,11 +295,11 @@ namespace TelroTor
 
             FocusManager.SetFocusedElement(this, UsernameBox);
 
-            ImageSource imgl;
+            ImageSource logoImage;
             try
             {
                 string sourceName = AppDomain.CurrentDomain.BaseDirectory + "Images\\logo1.png";
-                imgl = new BitmapImage(new Uri(sourceName));
+                logoImage = new BitmapImage(new Uri(sourceName));
             }
             catch (Exception e)
             {
@@ -311,7 +311,7 @@ namespace TelroTor
                 return;
             }
 
-            valtedorLogo.Source = imgl;
+            valtedorLogo.Source = logoImage;
             createAccountLabel.Visibility = Visibility.Visible;
             Signupbutton.Visibility = Visibility.Visible;
             haveValtedorAccountLabel.Visibility = Visibility.Visible;
@@ -702,12 +702,12 @@ namespace TelroTor
             ChildListCommand childListCommand = new ChildListCommand();
             CommandResponse response = childListCommand.execute();
             String responseString = response.getArgumentForIndex("ChildList");
-            Dictionary<String, String> UserSidMapList = new Dictionary<String, String>();
+            Dictionary<String, String> userSidMap = new Dictionary<String, String>();
             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " childlist string " + Environment.NewLine + responseString + Environment.NewLine);
             String responseChild = responseString;
 
-            String temp1;
-            String temp2, uSid, Ftype;
+            String entry;
+            String userSid, mappedChildId, filterCode;
             try
             {
 
@@ -716,43 +716,43 @@ namespace TelroTor
                 // after() returns "" once no ';' is left, which ends the loop.
                 for(;responseChild.Length!=0&&!responseChild.Equals("EMPTY"); responseChild = after(responseChild,";"))
                 {
-                    ChildInfo c1 = new ChildInfo();
+                    ChildInfo child = new ChildInfo();
                     // A last entry without a trailing ';' gives "" here, so its name is empty and
                     // it is skipped. Only ';'-terminated entries are read.
-                    temp1 = before(responseChild, ";");
-                    c1.setUUID(before(temp1, ","));
-                    temp1 = after(temp1, ",");
-                    c1.setName(before(temp1, ","));
-                    temp1 = after(temp1, ",");
-                    c1.setAge(before(temp1, ","));
-                    temp1 = after(temp1, ",");
-                    Ftype = before(temp1, ",");
-                    temp1 = after(temp1, ",");
+                    entry = before(responseChild, ";");
+                    child.setUUID(before(entry, ","));
+                    entry = after(entry, ",");
+                    child.setName(before(entry, ","));
+                    entry = after(entry, ",");
+                    child.setAge(before(entry, ","));
+                    entry = after(entry, ",");
+                    filterCode = before(entry, ",");
+                    entry = after(entry, ",");
                     // The thumbnail takes the rest of the entry, so it may itself contain commas.
                     // For example "u1,Ann,9,5,img" gives UUID u1, name Ann, age 9, filter "5"
                     // (Strict), thumbnail img.
-                    c1.setThumbnail(temp1);
+                    child.setThumbnail(entry);
                     
-                    if (c1.getName().Length != 0)
+                    if (child.getName().Length != 0)
                     {
                         // Codes 4 to 8 are mapped. Any other code, including an empty one, stays
                         // "Custom".
                         string filterLevel = "Custom";
-                        if (Ftype.Equals("4"))
+                        if (filterCode.Equals("4"))
                             filterLevel = "Monitor";
-                        else if (Ftype.Equals("5"))
+                        else if (filterCode.Equals("5"))
                             filterLevel = "Strict";
-                        else if (Ftype.Equals("6"))
+                        else if (filterCode.Equals("6"))
                             filterLevel = "Moderate";
-                        else if (Ftype.Equals("7"))
+                        else if (filterCode.Equals("7"))
                             filterLevel = "Mature";
-                        else if (Ftype.Equals("8"))
+                        else if (filterCode.Equals("8"))
                             filterLevel = "Custom";
-                        c1.setFilterLevel(filterLevel);
+                        child.setFilterLevel(filterLevel);
                         // A repeated UUID makes Add throw. The catch below then stops parsing, but
                         // children already added stay in the list.
-                        childList.Add(c1.getUUID(), c1);
-                        File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist adding id & name " + c1.getUUID() + " " + c1.getName() + Environment.NewLine);
+                        childList.Add(child.getUUID(), child);
+                        File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist adding id & name " + child.getUUID() + " " + child.getName() + Environment.NewLine);
                     }
                     else
                         File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist childname empty " + Environment.NewLine);
@@ -783,13 +783,13 @@ namespace TelroTor
                 // ignored.
                 while (responseString.Length != 0 && responseString.Contains(";"))
                 {
-                    temp1 = before(responseString, ";");
-                    temp2 = before(temp1, ",");
-                    uSid = after(temp1, ",");
+                    entry = before(responseString, ";");
+                    userSid = before(entry, ",");
+                    mappedChildId = after(entry, ",");
                     // The first field is matched against the Windows SID below, and the second is
                     // used as the child id. A repeated first field makes Add throw. This loop has
                     // no catch, so the exception reaches the caller.
-                    UserSidMapList.Add(temp2, uSid);
+                    userSidMap.Add(userSid, mappedChildId);
                     responseString = after(responseString, ";");
                 }
             }
@@ -807,8 +807,8 @@ namespace TelroTor
                     {
                         String childId = "0";
                         // A user whose SID is not in the map gets child id "0".
-                        if (UserSidMapList.ContainsKey(winUserList.ElementAt(i).getUserSid()))
-                            childId = UserSidMapList[winUserList.ElementAt(i).getUserSid()];
+                        if (userSidMap.ContainsKey(winUserList.ElementAt(i).getUserSid()))
+                            childId = userSidMap[winUserList.ElementAt(i).getUserSid()];
                         else
                             childId = "0";
 
@@ -1126,8 +1126,8 @@ namespace TelroTor
 
                 foreach (ManagementObject wmi_HD in searcher.Get())
                 {
-                    var s = wmi_HD.ToString();
-                    if (s.Contains("PHYSICALDRIVE0"))
+                    var mediaPath = wmi_HD.ToString();
+                    if (mediaPath.Contains("PHYSICALDRIVE0"))
                     {
                         if (wmi_HD["SerialNumber"] != null) return wmi_HD["SerialNumber"].ToString();
                     }
@@ -1345,8 +1345,8 @@ namespace TelroTor
                     param += ",\"user_map\":{";
                     for (var i = 0; i < parameter.UserMap.Count; i++)
                     {
-                        var p = parameter.UserMap.ElementAt(i);
-                        param += "\"" + p.Key + "\":\"" + p.Value + "\"";
+                        var entry = parameter.UserMap.ElementAt(i);
+                        param += "\"" + entry.Key + "\":\"" + entry.Value + "\"";
                         // A comma goes after every pair except the last, so two pairs give
                         // "k1":"v1","k2":"v2".
                         if (i != parameter.UserMap.Count - 1)
