@@ -167,44 +167,44 @@ namespace TelroTor
             String childListString    = response.getArgumentForIndex("ChildList");
             Dictionary<String, String> userToElranexMap = new Dictionary<String, String>();
 
-            String tmp=childListString;
-            String tmpBefore, tmpAfter, tmpAfter2, tmpAfter3;
+            String remaining=childListString;
+            String entry, filterCode, mapKey, mappedChildId;
             ChildInfo childInfo;
-            String FilterLevel;
+            String filterLevel;
             try
             {
                 // "EMPTY" from the service means no children. Parsing ends when after() finds no
                 // further ';' and returns "".
-                while (tmp.Length != 0 && !tmp.Equals("EMPTY"))
+                while (remaining.Length != 0 && !remaining.Equals("EMPTY"))
                 {
                     childInfo = new ChildInfo();
-                    tmpBefore = before(tmp, ";");                       //ElranexUUID
-                    childInfo.setUUID(before(tmpBefore, ","));
-                    tmpBefore = after(tmpBefore, ",");
-                    childInfo.setName(before(tmpBefore, ","));          //Name
-                    tmpBefore = after(tmpBefore, ",");
-                    childInfo.setAge(before(tmpBefore, ","));           //Age
-                    tmpBefore = after(tmpBefore, ",");
-                    tmpAfter = before(tmpBefore, ",");
-                    tmpBefore = after(tmpBefore, ",");
-                    childInfo.setThumbnail(tmpBefore);                  //Thumbnail img
+                    entry = before(remaining, ";");                       //ElranexUUID
+                    childInfo.setUUID(before(entry, ","));
+                    entry = after(entry, ",");
+                    childInfo.setName(before(entry, ","));          //Name
+                    entry = after(entry, ",");
+                    childInfo.setAge(before(entry, ","));           //Age
+                    entry = after(entry, ",");
+                    filterCode = before(entry, ",");
+                    entry = after(entry, ",");
+                    childInfo.setThumbnail(entry);                  //Thumbnail img
                     // Records with an empty name are logged and skipped.
                     if (childInfo.getName().Length != 0)
                     {
                         // Codes 4 to 7 map to named levels. Any other code, including 8, stays
                         // "Custom".
-                        FilterLevel = "Custom";
-                        if (tmpAfter.Equals("4"))
-                            FilterLevel = "Monitor";
-                        else if (tmpAfter.Equals("5"))
-                            FilterLevel = "Strict";
-                        else if (tmpAfter.Equals("6"))
-                            FilterLevel = "Moderate";
-                        else if (tmpAfter.Equals("7"))
-                            FilterLevel = "Mature";
-                        else if (tmpAfter.Equals("8"))
-                            FilterLevel = "Custom";
-                        childInfo.setFilterLevel(FilterLevel);
+                        filterLevel = "Custom";
+                        if (filterCode.Equals("4"))
+                            filterLevel = "Monitor";
+                        else if (filterCode.Equals("5"))
+                            filterLevel = "Strict";
+                        else if (filterCode.Equals("6"))
+                            filterLevel = "Moderate";
+                        else if (filterCode.Equals("7"))
+                            filterLevel = "Mature";
+                        else if (filterCode.Equals("8"))
+                            filterLevel = "Custom";
+                        childInfo.setFilterLevel(filterLevel);
                         // A repeated UUID makes Add throw. The catch below then logs it and ends
                         // parsing, and the children added before it stay in the list.
                         this.childList.Add(childInfo.getUUID(), childInfo);
@@ -212,7 +212,7 @@ namespace TelroTor
                     }
                     else
                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist childname empty " + Environment.NewLine);
-                    tmp = after(tmp, ";");
+                    remaining = after(remaining, ";");
                 }
             }
             catch (Exception ex)
@@ -227,11 +227,11 @@ namespace TelroTor
 
             childListString             = response.getArgumentForIndex("UserMap");
 
-            // A value of 1 here means the service reported filtering disabled, not enabled.
-            Int32 isFilterEnabled = 0;
+            // 1 when the service reports filtering disabled.
+            Int32 isFilterDisabled = 0;
             if (childListString.Equals("Disabled"))
             {
-                isFilterEnabled = 1;
+                isFilterDisabled = 1;
             }
             else
             {
@@ -239,10 +239,10 @@ namespace TelroTor
                 // on this page catches that.
                 while (childListString.Length != 0)
                 {
-                    tmpBefore = before(childListString, ";");
-                    tmpAfter2 = before(tmpBefore, ",");
-                    tmpAfter3 = after(tmpBefore, ",");
-                    userToElranexMap.Add(tmpAfter2, tmpAfter3);
+                    entry = before(childListString, ";");
+                    mapKey = before(entry, ",");
+                    mappedChildId = after(entry, ",");
+                    userToElranexMap.Add(mapKey, mappedChildId);
                     childListString = after(childListString, ";");
                 }
             }
@@ -254,7 +254,7 @@ namespace TelroTor
             // lookups succeed.
             for (Int32 i = 0; i < winUserList.Count; i++)
             {
-                if (isFilterEnabled == 1)
+                if (isFilterDisabled == 1)
                 {
                     winUserList[i].setChildId("0");
                     winUserList[i].setChildUser(" DISABLE WEB FILTERING");
