@@ -340,19 +340,19 @@ namespace TelroTor
                 {
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " -u" + Environment.NewLine);
 
-                    bool enableflag = true;
+                    bool isFilterEnabled = true;
 
                     if (deviceRegistered == false)
                     {
                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " no settings" + Environment.NewLine);
 
-                        enableflag = false;
+                        isFilterEnabled = false;
                     }
                     else
                     {
                         // Filtering counts as enabled only when some local user's SID maps to a
                         // child id other than "0" or empty.
-                        enableflag = false;
+                        isFilterEnabled = false;
                         RegistryKey Rkey1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Galbera\UserMap");
                         if (Rkey1 != null)
                         {
@@ -380,7 +380,7 @@ namespace TelroTor
                                     {
                                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " filter enabled" + Environment.NewLine);
 
-                                        enableflag = true;
+                                        isFilterEnabled = true;
                                         break;
                                     }
                                 }
@@ -414,7 +414,7 @@ namespace TelroTor
                                         }
                                         else
                                         {
-                                            enableflag = true;
+                                            isFilterEnabled = true;
                                             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " filter enabled" + Environment.NewLine);
 
                                             break;
@@ -430,7 +430,7 @@ namespace TelroTor
                     }
                     // When no user is filtered, the uninstall run executes the two commands and
                     // exits with code 0 right away, so no window stays open.
-                    if (enableflag == false)
+                    if (isFilterEnabled == false)
                     {
                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " filter not enabled" + Environment.NewLine);
 
