@@ -116,28 +116,28 @@ namespace TelroTor
                     // Turns "bg_color(255,128,0)" into "#FFFF8000". Each channel must be 0 to 255.
                     // An empty part makes Convert.ToInt32 throw, and a value over 255 gives three
                     // hex digits that no longer form a colour.
-                    String tempString1 = after(childImagePath, "bg_color");
-                    tempString1 = after(tempString1, "(");
-                    tempString1 = before(tempString1, ")");
-                    String hex1 = "#FF";
-                    Int32 r1 = Convert.ToInt32(before(tempString1, ","));
-                    tempString1 = after(tempString1, ",");
-                    Int32 g1 = Convert.ToInt32(before(tempString1, ","));
-                    tempString1 = after(tempString1, ",");
-                    Int32 b1 = Convert.ToInt32(tempString1);
-                    String temp1 = r1.ToString("X");
+                    String rgbText = after(childImagePath, "bg_color");
+                    rgbText = after(rgbText, "(");
+                    rgbText = before(rgbText, ")");
+                    String hexColor = "#FF";
+                    Int32 red = Convert.ToInt32(before(rgbText, ","));
+                    rgbText = after(rgbText, ",");
+                    Int32 green = Convert.ToInt32(before(rgbText, ","));
+                    rgbText = after(rgbText, ",");
+                    Int32 blue = Convert.ToInt32(rgbText);
+                    String channelHex = red.ToString("X");
                     // Pads single-digit hex such as "0" to "00" so each channel keeps two digits
                     // and the channels do not shift.
-                    if (temp1.Length == 1) temp1 = "0" + temp1;
-                    hex1 += temp1;
-                    temp1 = g1.ToString("X");
-                    if (temp1.Length == 1) temp1 = "0" + temp1;
-                    hex1 += temp1;
-                    temp1 = b1.ToString("X");
-                    if (temp1.Length == 1) temp1 = "0" + temp1;
-                    hex1 += temp1;
-                    userImageSmall.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom(hex1);
-                    childFirstLetter.Background = (SolidColorBrush)new BrushConverter().ConvertFrom(hex1);
+                    if (channelHex.Length == 1) channelHex = "0" + channelHex;
+                    hexColor += channelHex;
+                    channelHex = green.ToString("X");
+                    if (channelHex.Length == 1) channelHex = "0" + channelHex;
+                    hexColor += channelHex;
+                    channelHex = blue.ToString("X");
+                    if (channelHex.Length == 1) channelHex = "0" + channelHex;
+                    hexColor += channelHex;
+                    userImageSmall.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom(hexColor);
+                    childFirstLetter.Background = (SolidColorBrush)new BrushConverter().ConvertFrom(hexColor);
                     EllipseGeometry ellipseSmall = new EllipseGeometry(new Point(13, 13), 13, 13);
                     childFirstLetter.Clip = ellipseSmall;
                     userImageSmall.Visibility = System.Windows.Visibility.Hidden;
@@ -158,25 +158,25 @@ namespace TelroTor
                     childFirstLetter.Visibility = System.Windows.Visibility.Visible;
                     if (childImagePath.Contains("text_color"))
                     {
-                        String tempString1 = after(childImagePath, "text_color");
-                        tempString1 = after(tempString1, "(");
-                        tempString1 = before(tempString1, ")");
-                        String hex1 = "#FF";
-                        Int32 r1 = Convert.ToInt32(before(tempString1, ","));
-                        tempString1 = after(tempString1, ",");
-                        Int32 g1 = Convert.ToInt32(before(tempString1, ","));
-                        tempString1 = after(tempString1, ",");
-                        Int32 b1 = Convert.ToInt32(tempString1);
-                        String temp1 = r1.ToString("X");
-                        if (temp1.Length == 1) temp1 = "0" + temp1;
-                        hex1 += temp1;
-                        temp1 = g1.ToString("X");
-                        if (temp1.Length == 1) temp1 = "0" + temp1;
-                        hex1 += temp1;
-                        temp1 = b1.ToString("X");
-                        if (temp1.Length == 1) temp1 = "0" + temp1;
-                        hex1 += temp1;
-                        childFirstLetter.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom(hex1);
+                        String rgbText = after(childImagePath, "text_color");
+                        rgbText = after(rgbText, "(");
+                        rgbText = before(rgbText, ")");
+                        String hexColor = "#FF";
+                        Int32 red = Convert.ToInt32(before(rgbText, ","));
+                        rgbText = after(rgbText, ",");
+                        Int32 green = Convert.ToInt32(before(rgbText, ","));
+                        rgbText = after(rgbText, ",");
+                        Int32 blue = Convert.ToInt32(rgbText);
+                        String channelHex = red.ToString("X");
+                        if (channelHex.Length == 1) channelHex = "0" + channelHex;
+                        hexColor += channelHex;
+                        channelHex = green.ToString("X");
+                        if (channelHex.Length == 1) channelHex = "0" + channelHex;
+                        hexColor += channelHex;
+                        channelHex = blue.ToString("X");
+                        if (channelHex.Length == 1) channelHex = "0" + channelHex;
+                        hexColor += channelHex;
+                        childFirstLetter.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom(hexColor);
                     }
                 }
             }
