@@ -35,27 +35,23 @@ namespace TelroTor
             InitializeComponent();
 
             string str = AppDomain.CurrentDomain.BaseDirectory + "Images\\morefromalaiaicon.png";
-            ImageSource imgsrc = new BitmapImage(new Uri(str));
-            moreFromValtedorInactiveImage.Source = imgsrc;
+            moreFromValtedorInactiveImage.Source = new BitmapImage(new Uri(str));
 
             str = AppDomain.CurrentDomain.BaseDirectory + "Images\\morefromalaiaiconhover.png";
-            ImageSource imgsrc1 = new BitmapImage(new Uri(str));
-            moreFromValtedorActiveImage.Source = imgsrc1;
+            moreFromValtedorActiveImage.Source = new BitmapImage(new Uri(str));
 
             moreFromValtedorActiveImage.Visibility = Visibility.Hidden;
 
             str = AppDomain.CurrentDomain.BaseDirectory + "Images\\checkforupdatesicon.png";
-            ImageSource imgsrc2 = new BitmapImage(new Uri(str));
-            checkForUpdatesInactiveImage.Source = imgsrc2;
+            checkForUpdatesInactiveImage.Source = new BitmapImage(new Uri(str));
 
             str = AppDomain.CurrentDomain.BaseDirectory + "Images\\checkforupdatesiconhover.png";
-            ImageSource imgsrc3 = new BitmapImage(new Uri(str));
-            checkForUpdatesActiveImage.Source = imgsrc3;
+            checkForUpdatesActiveImage.Source = new BitmapImage(new Uri(str));
             checkForUpdatesActiveImage.Visibility = Visibility.Hidden;
 
-            int totuserinipcliimgwidth = 0;
+            int totalUserImageWidth = 0;
 
-            String desktop = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\User Account Pictures\\";
+            String accountPicturesFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Microsoft\\User Account Pictures\\";
 
             int count = 0;
             int tempCount = winUserList.Count; ;
@@ -138,7 +134,7 @@ namespace TelroTor
 
             foreach (WinUser winUser in winUserList)
             {
-                String imagePath = desktop + winUser.getUserName() + ".bmp";
+                String imagePath = accountPicturesFolder + winUser.getUserName() + ".bmp";
                 ImageBrush myImageBrush = new ImageBrush();
                 if (File.Exists(imagePath))
                 {
@@ -175,7 +171,7 @@ namespace TelroTor
                 else
                     ep.Margin = new Thickness(30, 0, 0, 0);
 
-                totuserinipcliimgwidth = totuserinipcliimgwidth + 130;
+                totalUserImageWidth = totalUserImageWidth + 130;
 
                 if (winUser.getChildId() != "0")
                 {
@@ -196,8 +192,7 @@ namespace TelroTor
                 tt.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.Normal);
                 tt.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF191919");
                 tt.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
-                Thickness tempThick = new Thickness(1);
-                tt.BorderThickness = tempThick;
+                tt.BorderThickness = new Thickness(1);
                 tt.HasDropShadow = true;
                 tt.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDBDBDB");
                 tt.Content = winUser.getUserName();
@@ -420,8 +415,7 @@ namespace TelroTor
                 ct.SetValue(System.Windows.Controls.ToolTip.FontWeightProperty, FontWeights.Regular);
                 ct.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF353535");
                 ct.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
-                Thickness tempThick2 = new Thickness(1);
-                ct.BorderThickness = tempThick2;
+                ct.BorderThickness = new Thickness(1);
                 ct.HasDropShadow = true;
                 ct.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDBDBDB");
                 ct.Content = winUser.getChildUser();
@@ -495,9 +489,9 @@ namespace TelroTor
                 count++;
                 controlCount++;
             }
-            if (totuserinipcliimgwidth >= 500)
+            if (totalUserImageWidth >= 500)
             {
-                UserImagePanel.Width = totuserinipcliimgwidth;
+                UserImagePanel.Width = totalUserImageWidth;
             }
 
             if (winUserList.Count <= 4)
