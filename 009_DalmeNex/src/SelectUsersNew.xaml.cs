@@ -1072,8 +1072,7 @@ namespace DalmeNex
                     userNameTip.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF5E5F6F");
                     userNameTip.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
-                    Thickness tooltipMargin = new Thickness(1);
-                    userNameTip.BorderThickness = tooltipMargin;
+                    userNameTip.BorderThickness = new Thickness(1);
                     userNameTip.BorderBrush = (Brush)new BrushConverter().ConvertFrom("#FFDBDBDB");
                     userNameTip.Content = winUser.getUserName();
                     userNameTip.VerticalOffset = 0;
@@ -1110,8 +1109,7 @@ namespace DalmeNex
                     emailToolTip.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF5E5F6F");
                     emailToolTip.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
-                    Thickness tooltipMargin1 = new Thickness(1);
-                    emailToolTip.BorderThickness = tooltipMargin1;
+                    emailToolTip.BorderThickness = new Thickness(1);
                     emailToolTip.BorderBrush = (Brush)new BrushConverter().ConvertFrom("#FFDBDBDB");
                     emailToolTip.Content = winUser.getEmailId();
                     emailToolTip.VerticalOffset = 0;
@@ -1196,8 +1194,7 @@ namespace DalmeNex
                         childUserToolTip.Foreground = (Brush)new BrushConverter().ConvertFrom("#FF00AE8D");
                         childUserToolTip.Background = (Brush)new BrushConverter().ConvertFrom("#FFFAFAFA");
 
-                        Thickness tooltipMargin2 = new Thickness(1);
-                        childUserToolTip.BorderThickness = tooltipMargin2;
+                        childUserToolTip.BorderThickness = new Thickness(1);
                         childUserToolTip.BorderBrush = (Brush)new BrushConverter().ConvertFrom("#FFDBDBDB");
                         childUserToolTip.Content = winUser.getChildUser();
                         childUserToolTip.VerticalOffset = 0;

@@ -204,8 +204,7 @@ namespace TelroTor
             tt.SetValue(Control.FontWeightProperty, FontWeights.Normal);
             tt.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF222222");
             tt.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
-            Thickness t = new Thickness(1);
-            tt.BorderThickness = t;
+            tt.BorderThickness = new Thickness(1);
             tt.HasDropShadow = true;
             tt.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDBDBDB");
             tt.Content = childProfileLabel.Content.ToString();
