@@ -12,8 +12,7 @@ namespace TelroTor {
         public AboutPage() {
             InitializeComponent();
             String aboutImagePath = AppDomain.CurrentDomain.BaseDirectory + @"Images\aboutalaia.png";
-            ImageSource aboutImageSrc = new BitmapImage(new Uri(aboutImagePath));
-            AboutImage.Source = aboutImageSrc;
+            AboutImage.Source = new BitmapImage(new Uri(aboutImagePath));
         }
     }
 }

@@ -220,8 +220,7 @@ namespace TelroTor
             toolTip.SetValue(Control.FontWeightProperty, FontWeights.Normal);
             toolTip.Foreground = new BrushConverter().ConvertFrom("#FF222222") as SolidColorBrush;
             toolTip.Background = new BrushConverter().ConvertFrom("#FFFAFAFA") as SolidColorBrush;
-            Thickness tBorder = new Thickness(1);
-            toolTip.BorderThickness = tBorder;
+            toolTip.BorderThickness = new Thickness(1);
             toolTip.HasDropShadow = true;
             toolTip.BorderBrush = new BrushConverter().ConvertFrom("#FFDBDBDB") as SolidColorBrush;
             toolTip.Content = childProfileLabel.Content.ToString();

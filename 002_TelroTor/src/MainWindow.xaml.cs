@@ -607,12 +607,10 @@ namespace TelroTor
                 new Thread(_worker) { IsBackground = true }.Start();
             }
             string minimg = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-4.png";
-            ImageSource minimgsource = new BitmapImage(new Uri(minimg));
-            minimizeImage.Source = minimgsource;
+            minimizeImage.Source = new BitmapImage(new Uri(minimg));
 
             string closeimg = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-7.png";
-            ImageSource closeimgsource = new BitmapImage(new Uri(closeimg));
-            closeImage.Source = closeimgsource;
+            closeImage.Source = new BitmapImage(new Uri(closeimg));
 
         }
 

@@ -69,8 +69,7 @@ namespace TelroTor
             backImage.Fill              = brush;
 
             imgPath                     = AppDomain.CurrentDomain.BaseDirectory + "Images" + "\\" + "ic_webfilter.png";
-            BitmapImage powerImage      = new BitmapImage(new Uri(imgPath));
-            web_filter_image.Source     = powerImage;
+            web_filter_image.Source = new BitmapImage(new Uri(imgPath));
             
              selectedUserLabel.Content     = winUser.getUserName();
              selectedUserType.Content      = winUser.getUserType();

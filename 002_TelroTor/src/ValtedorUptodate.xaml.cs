@@ -33,12 +33,10 @@ namespace TelroTor
             // Paths are built from the application base directory, so the image files must sit in
             // an Images folder beside the executable.
             String uptoDateImg = AppDomain.CurrentDomain.BaseDirectory + "Images\\newupdatelogo.png";
-            ImageSource imagesource = new BitmapImage(new Uri(uptoDateImg)); // image source
-            uptodateImage.Source = imagesource;
+            uptodateImage.Source = new BitmapImage(new Uri(uptoDateImg));
 
             String backBtnUri = AppDomain.CurrentDomain.BaseDirectory + "Images\\backImage.png";
-            Object resource = new ImageBrush { ImageSource = new BitmapImage(new Uri(backBtnUri)) };
-            backImage.Fill = resource as ImageBrush;
+            backImage.Fill = new ImageBrush { ImageSource = new BitmapImage(new Uri(backBtnUri)) };
         }
 
         private void back_left_button_click(object sender, System.Windows.Input.MouseButtonEventArgs e)
