@@ -110,12 +110,10 @@ namespace DalmeNex
 
 
             string minimizeImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\valtedor-4.png";
-            ImageSource minimizeimagesource = new BitmapImage(new Uri(minimizeImagePath));
-            minimizeImage.Source = minimizeimagesource;
+            minimizeImage.Source = new BitmapImage(new Uri(minimizeImagePath));
 
             string closeImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\valtedor-7.png";
-            ImageSource closeimagesource = new BitmapImage(new Uri(closeImagePath));
-            closeImage.Source = closeimagesource;
+            closeImage.Source = new BitmapImage(new Uri(closeImagePath));
                                                                              
             string localmachinename = Environment.MachineName;
             // A local account's identity is named after the machine, so finding the machine name

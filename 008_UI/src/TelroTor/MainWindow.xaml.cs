@@ -577,11 +577,9 @@ namespace TelroTor
           
             // Images load from the executable's folder, not from the working directory.
             string valtedorMinimizeImagePath = AppDomain.CurrentDomain.BaseDirectory + @"Images\valtedor-4.png";
-            BitmapImage minimizeImageSource = new BitmapImage(new Uri(valtedorMinimizeImagePath));
-            minimizeImage.Source = minimizeImageSource;
+            minimizeImage.Source = new BitmapImage(new Uri(valtedorMinimizeImagePath));
             string valtedorCloseImagePath = AppDomain.CurrentDomain.BaseDirectory + @"Images\valtedor-7.png";
-            BitmapImage closeImageSource = new BitmapImage(new Uri(valtedorCloseImagePath));
-            closeImage.Source = closeImageSource;
+            closeImage.Source = new BitmapImage(new Uri(valtedorCloseImagePath));
         }
 
         #region  Close/Minimize
