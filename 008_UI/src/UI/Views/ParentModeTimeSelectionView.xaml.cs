@@ -56,9 +56,9 @@ namespace UI.Views
         {
             // Only RadioButton children are counted, so the StackPanel holding the text boxes does
             // not shift the indices.
-            var r = RadioButtonGroup.Children.OfType<RadioButton>().ToList();
+            var radioButtons = RadioButtonGroup.Children.OfType<RadioButton>().ToList();
             // The index is -1 when no button is checked yet.
-            var index = r.IndexOf(r.FirstOrDefault(rb => rb.IsChecked == true));
+            var index = radioButtons.IndexOf(radioButtons.FirstOrDefault(rb => rb.IsChecked == true));
 
             //Disable or enable the text boxes
             if (HoursTextBox != null)
