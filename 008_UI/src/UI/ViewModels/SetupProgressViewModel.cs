@@ -43,9 +43,9 @@ namespace UI.ViewModels
                 // screen showing.
                 if (result is IErrorResult errorResult)
                 {
-                    // Code 613 gets its own device-limit screen. Every other error shows its
+                    // The device-limit code gets its own screen. Every other error shows its
                     // message on the failure screen.
-                    if (errorResult.Exception is ApiException apiException && apiException.Code == 613)
+                    if (errorResult.Exception is ApiException apiException && apiException.Code == Valtedor.Constants.API_CODE_DEVICE_LIMIT_REACHED)
                     {
                         _deviceLimitReachedNavigationService.Navigate();
                     }

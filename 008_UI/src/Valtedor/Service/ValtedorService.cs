@@ -242,18 +242,18 @@ namespace Valtedor.Service
         {
             return await Task.Run<SuccessResult>(() => {
                 var assemblyLocationUpOne = Path.GetFullPath(Path.Combine(Assembly.GetExecutingAssembly().Location, @"..\.."));
-                var peregrineServicePath = Path.Combine(assemblyLocationUpOne, @"Service Files\IOCP.exe");
-                var falconServicePath = Path.Combine(assemblyLocationUpOne, @"Falcon", @"Service Files\IOCP.exe");
+                var peregrineServicePath = Path.Combine(assemblyLocationUpOne, Constants.SERVICE_RELATIVE_PATH);
+                var falconServicePath = Path.Combine(assemblyLocationUpOne, Constants.FALCON_DIR_NAME, Constants.SERVICE_RELATIVE_PATH);
 
                 Logger.LogInfo("Peregrine Svc Path:" + peregrineServicePath);
                 Logger.LogInfo("Falcon Svc Path:" + falconServicePath);
 
                 //Stop manager service
-                WindowsServiceUtils.StopService("Valtedor_Manager");
+                WindowsServiceUtils.StopService(Constants.MANAGER_SERVICE_NAME);
                 //Kill notifier
                 foreach (var process in Process.GetProcesses())
                 {
-                    if (process.ProcessName == "SynoTec")
+                    if (process.ProcessName == Constants.NOTIFIER_PROCESS_NAME)
                         process.Kill();
                 }
                 //Uninstall peregrine service
@@ -269,11 +269,11 @@ namespace Valtedor.Service
                 installFalconSvcProcess.Close();
                 Logger.LogInfo("Falcon service installed successfully");
                 //Start manager service
-                WindowsServiceUtils.StartService("Valtedor_Manager");
+                WindowsServiceUtils.StartService(Constants.MANAGER_SERVICE_NAME);
                 //Launch notifier
-                System.Diagnostics.Process.Start(Path.Combine(assemblyLocationUpOne, @"Falcon", @"User Interface Files\SynoTec.exe"));
+                System.Diagnostics.Process.Start(Path.Combine(assemblyLocationUpOne, Constants.FALCON_DIR_NAME, Constants.NOTIFIER_RELATIVE_PATH));
                 //Relaunch app with login parameters
-                System.Diagnostics.Process.Start(Path.Combine(assemblyLocationUpOne, @"Falcon", @"User Interface Files\TelroTor.exe"), "-login -u\"" + email?.Replace("\"", "\\\"") + "\" -p" + AESCrypto.Encrypt(password));
+                System.Diagnostics.Process.Start(Path.Combine(assemblyLocationUpOne, Constants.FALCON_DIR_NAME, Constants.CLIENT_RELATIVE_PATH), "-login -u\"" + email?.Replace("\"", "\\\"") + "\" -p" + AESCrypto.Encrypt(password));
                 //Kill peregrine application
                 Application.Current.Dispatcher.Invoke(() => { Application.Current.Shutdown(); });
                 return new SuccessResult();

@@ -185,9 +185,9 @@ namespace Valtedor.Utils
             if (!Native.Methods.AdvApi.LookupAccountName(null, accountName, Sid, ref cbSid, referencedDomainName, ref cchReferencedDomainName, out sidUse))
             {
                 err = Marshal.GetLastWin32Error();
-                // 122 and 1004 are the error codes treated as a too-small buffer; any other error
-                // skips the second call and returns null.
-                if (err == 122 || err == 1004)//error no. and -122 insufficient buffer size
+                // These two errors are treated as a too-small buffer; any other error skips the
+                // second call and returns null.
+                if (err == Native.Constants.ERROR_INSUFFICIENT_BUFFER || err == Native.Constants.ERROR_INVALID_FLAGS)
                 {
                     Sid = new byte[cbSid];
                     referencedDomainName.EnsureCapacity((int)cchReferencedDomainName);
