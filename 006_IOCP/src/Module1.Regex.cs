@@ -86,7 +86,7 @@ internal partial class Module1
         return true;
     }
 
-    internal static unsafe void vyw(std.tr1.ast* builder, short classMask)
+    internal static unsafe void AddCharClass(std.tr1.ast* builder, short classMask)
     {
         std.tr1.ate* ptr = (std.tr1.ate*)*(int*)((nint)(void*)builder + 4);
         vzn(builder, ptr, classMask, *(int*)((nint)(void*)builder + 16));
@@ -112,14 +112,14 @@ internal partial class Module1
         return _End;
     }
 
-    internal static unsafe void vze(std.tr1.asu* _Ptr)
+    internal static unsafe void DestroyNode(std.tr1.asu* _Ptr)
     {
         DeleteNode(_Ptr, 0u);
     }
 
     /// <summary>
     /// Destroys the node. Bit 1 of flags also frees its memory, after which the returned pointer
-    /// must not be used. vze passes 0 and so only destroys.
+    /// must not be used. DestroyNode passes 0 and so only destroys.
     /// </summary>
     internal static unsafe void* DeleteNode(std.tr1.asu* node, uint flags)
     {
@@ -136,7 +136,7 @@ internal partial class Module1
         return uyt((std.ajb*)iterator);
     }
 
-    internal static unsafe std.tr1.asf* vzi(std.tr1.asf* comparer, std.tr1.asl* _Tr)
+    internal static unsafe std.tr1.asf* InitComparer(std.tr1.asf* comparer, std.tr1.asl* _Tr)
     {
         *(int*)comparer = (int)(nint)_Tr;
         return comparer;
@@ -190,7 +190,7 @@ internal partial class Module1
             {
                 vrv(parser, std.tr1.regex_constants.error_type.error_ctype);
             }
-            vyw((std.tr1.ast*)((nint)(void*)parser + 24), value);
+            AddCharClass((std.tr1.ast*)((nint)(void*)parser + 24), value);
         }
         else if (terminator == std.tr1._Meta_type._Meta_equal)
         {
@@ -270,7 +270,7 @@ internal partial class Module1
         vzv(builder, _First, _Last, size, ptr);
     }
 
-    internal static unsafe std.tr1.atf* vzy(std.tr1.atf* node, uint _Len)
+    internal static unsafe std.tr1.atf* InitBufferNode(std.tr1.atf* node, uint _Len)
     {
         *(int*)node = (int)_Len;
         vyg((std.tr1.atb*)((nint)(void*)node + 4));
@@ -334,7 +334,7 @@ internal partial class Module1
     internal static unsafe sbyte* wan(sbyte* _First, sbyte* _Last, sbyte* _Dest, std.dx* _Al)
     {
         std._Scalar_ptr_iterator_tag __Scalar_ptr_iterator_tag = van(_First, _Dest);
-        return wax(_First, _Last, _Dest, _Al, waw(_First), __Scalar_ptr_iterator_tag);
+        return wax(_First, _Last, _Dest, _Al, ValueTypeTag(_First), __Scalar_ptr_iterator_tag);
     }
 
     internal static unsafe sbyte* wap(sbyte* _Src)
@@ -343,26 +343,26 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe void waq(sbyte* _First, sbyte* _Mid, sbyte* _Last, std.random_access_iterator_tag tag)
+    internal static unsafe void RotateRandomAccess(sbyte* _First, sbyte* _Mid, sbyte* _Last, std.random_access_iterator_tag tag)
     {
-        Rotate(_First, _Mid, _Last, wba(_First), waw(_First));
+        Rotate(_First, _Mid, _Last, DistanceTypeTag(_First), ValueTypeTag(_First));
     }
 
     /// <summary>
-    /// Returns a null pointer whose type only selects an overload. The value is never read. wba,
-    /// way and adwg serve the same purpose.
+    /// Returns a null pointer whose type only selects an overload. The value is never read.
+    /// DistanceTypeTag, NonscalarPointerTag and ScalarPointerTag serve the same purpose.
     /// </summary>
-    internal static unsafe sbyte* waw(sbyte* first)
+    internal static unsafe sbyte* ValueTypeTag(sbyte* first)
     {
         return (sbyte*)0;
     }
 
-    internal static unsafe std._Nonscalar_ptr_iterator_tag way(std.ea* allocator, sbyte** pointer)
+    internal static unsafe std._Nonscalar_ptr_iterator_tag NonscalarPointerTag(std.ea* allocator, sbyte** pointer)
     {
         return default(std._Nonscalar_ptr_iterator_tag);
     }
 
-    internal static unsafe int* wba(sbyte* first)
+    internal static unsafe int* DistanceTypeTag(sbyte* first)
     {
         return (int*)0;
     }
@@ -405,7 +405,7 @@ internal partial class Module1
                 var ptr4 = ptr3;
                 while (true)
                 {
-                    wbi(ptr2, ptr4);
+                    Swap(ptr2, ptr4);
                     ptr2 = ptr4;
                     // Steps forward by the shift, or wraps. For length 6, shift 2 and ptr4 at
                     // offset 5, the next offset is 2 - (6 - 5) = 1.
@@ -446,7 +446,7 @@ internal partial class Module1
         wbo(_Alval, _Pdest, wbn(_Src));
     }
 
-    internal static unsafe void wbi(sbyte* _Left, sbyte* _Right)
+    internal static unsafe void Swap(sbyte* _Left, sbyte* _Right)
     {
         sqn(_Left, _Right);
     }
@@ -469,7 +469,7 @@ internal partial class Module1
 
     internal static unsafe sbyte* wbq(sbyte* _First, sbyte* _Last, sbyte* _Dest, std.dx* _Al)
     {
-        std._Scalar_ptr_iterator_tag __Scalar_ptr_iterator_tag = adwg(_First, _Dest);
+        std._Scalar_ptr_iterator_tag __Scalar_ptr_iterator_tag = ScalarPointerTag(_First, _Dest);
         return wbt(_First, _Last, _Dest, _Al, __Scalar_ptr_iterator_tag);
     }
 
@@ -479,7 +479,7 @@ internal partial class Module1
         return wbu(_First, _Last, _Dest, _Al, __Scalar_ptr_iterator_tag);
     }
 
-    internal static unsafe std._Scalar_ptr_iterator_tag adwg(sbyte* first, sbyte* dest)
+    internal static unsafe std._Scalar_ptr_iterator_tag ScalarPointerTag(sbyte* first, sbyte* dest)
     {
         return default(std._Scalar_ptr_iterator_tag);
     }
