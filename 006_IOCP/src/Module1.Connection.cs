@@ -8,7 +8,7 @@ internal partial class Module1
         *(bool*)((nint)(void*)endPoint + 85) = value;
     }
 
-    internal static unsafe void wfb(ClientDataHandler* handler)
+    internal static unsafe void DestroyClientDataHandler(ClientDataHandler* handler)
     {
         wex((DataHandler*)handler);
     }
@@ -50,7 +50,7 @@ internal partial class Module1
         return 1;
     }
 
-    internal static unsafe char* wfi(std.cz* text)
+    internal static unsafe char* StringData(std.cz* text)
     {
         return sgb(text);
     }
@@ -65,7 +65,7 @@ internal partial class Module1
         return *(int*)((nint)(void*)response + 0);
     }
 
-    internal static unsafe int wfq(CommandResponse* response)
+    internal static unsafe int GetCommandResponseCount(CommandResponse* response)
     {
         return (int)srd((std.kk*)((nint)(void*)response + 4));
     }
@@ -415,7 +415,7 @@ internal partial class Module1
     /// <summary>
     /// A null content pointer is the empty state.
     /// </summary>
-    internal static unsafe boost.any* urj(boost.any* any)
+    internal static unsafe boost.any* InitEmptyAny(boost.any* any)
     {
         *(int*)((nint)(void*)any + 0) = 0;
         return any;
@@ -424,7 +424,7 @@ internal partial class Module1
     /// <summary>
     /// Moves the content pointer and empties the source, so only one any ever owns the placeholder.
     /// </summary>
-    internal static unsafe boost.any* advz(boost.any* any, boost.any* other)
+    internal static unsafe boost.any* MoveAny(boost.any* any, boost.any* other)
     {
         *(int*)((nint)(void*)any + 0) = *(int*)((nint)(void*)other);
         *(int*)((nint)(void*)other + 0) = 0;
@@ -455,10 +455,10 @@ internal partial class Module1
     /// <summary>
     /// Tears down the four members at offsets 0, 20, 40 and 60, which are 20 bytes apart.
     /// </summary>
-    internal static unsafe void wnl(DataSet* dataSet)
+    internal static unsafe void DestroyDataSet(DataSet* dataSet)
     {
         snq((std.kk*)dataSet);
-        wor((std.akh*)((nint)(void*)dataSet + 20));
+        ClearList((std.akh*)((nint)(void*)dataSet + 20));
         wow((std.aki*)((nint)(void*)dataSet + 40));
         wpb((std.akj*)((nint)(void*)dataSet + 60));
     }
@@ -503,7 +503,7 @@ internal partial class Module1
         uws((std.amb*)set);
     }
 
-    internal static unsafe int woe(DataSet* dataSet)
+    internal static unsafe int GetDataSetCount(DataSet* dataSet)
     {
         return (int)srd((std.kk*)dataSet);
     }
@@ -526,7 +526,7 @@ internal partial class Module1
     /// then the three pointers are reset to the value at offset 8 and the count at offset 12 to
     /// zero. wow and wpb repeat the same steps for their list types.
     /// </summary>
-    internal static unsafe void wor(std.akh* list)
+    internal static unsafe void ClearList(std.akh* list)
     {
         wqd(list, list, 0);
         wpz(list, *(int*)wqc(list));
