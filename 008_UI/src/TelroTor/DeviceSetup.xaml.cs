@@ -98,13 +98,13 @@ namespace TelroTor
                     childInfoObj.setThumbnail(index);
                     if (childInfoObj.getName().Length != 0)
                     {
-                        string fName = "Custom";
-                        if (filterLevel.Equals("4")) fName = "Monitor";
-                        else if (filterLevel.Equals("5")) fName = "Strict";
-                        else if (filterLevel.Equals("6")) fName = "Moderate";
-                        else if (filterLevel.Equals("7")) fName = "Mature";
-                        else if (filterLevel.Equals("8")) fName = "Custom";
-                        childInfoObj.setFilterLevel(fName);
+                        string filterName = "Custom";
+                        if (filterLevel.Equals("4")) filterName = "Monitor";
+                        else if (filterLevel.Equals("5")) filterName = "Strict";
+                        else if (filterLevel.Equals("6")) filterName = "Moderate";
+                        else if (filterLevel.Equals("7")) filterName = "Mature";
+                        else if (filterLevel.Equals("8")) filterName = "Custom";
+                        childInfoObj.setFilterLevel(filterName);
                         childList.Add(childInfoObj.getUUID(), childInfoObj);
                         File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist adding id & name " + childInfoObj.getUUID() + " " + childInfoObj.getName() + Environment.NewLine);
                     }
@@ -131,14 +131,14 @@ namespace TelroTor
             {
                 while (tempStr.Length != 0 && tempStr.Contains(";"))
                 {
-                    string index = before(tempStr, ";");
-                    string childIdStr = before(index, ",");
-                    string sidStr = after(index, ",");
-                    userMap.Add(childIdStr, sidStr);
+                    string pair = before(tempStr, ";");
+                    string userSid = before(pair, ",");
+                    string mappedChildId = after(pair, ",");
+                    userMap.Add(userSid, mappedChildId);
                     tempStr = after(tempStr, ";");
                 }
             }
-            int index1 = 0;
+            int userIndex = 0;
             for (int i = 0; i < winUserList.Count; i++)
             {
                 if (webDisabled == 1)
@@ -150,13 +150,13 @@ namespace TelroTor
                 {
                     try
                     {
-                        string tempChildIdStr = "0";
-                        if (userMap.ContainsKey(winUserList[i].getUserSid())) tempChildIdStr = userMap[winUserList[i].getUserSid()];
-                        else tempChildIdStr = "0";
-                        winUserList[i].setChildId(tempChildIdStr);
-                        if (tempChildIdStr.Equals("0"))
+                        string childId = "0";
+                        if (userMap.ContainsKey(winUserList[i].getUserSid())) childId = userMap[winUserList[i].getUserSid()];
+                        else childId = "0";
+                        winUserList[i].setChildId(childId);
+                        if (childId.Equals("0"))
                             winUserList[i].setChildUser(" DISABLE WEB FILTERING");
-                        else winUserList[i].setChildUser(childList[tempChildIdStr].getName());
+                        else winUserList[i].setChildUser(childList[childId].getName());
                     }
                     catch (KeyNotFoundException)
                     {
@@ -164,9 +164,9 @@ namespace TelroTor
                         winUserList[i].setChildUser(" DISABLE WEB FILTERING");
                     }
                 }
-                winUserList[i].setIndex(index1);
+                winUserList[i].setIndex(userIndex);
                 winUserList[i].setAppBlockerStatus(false);
-                index1++;
+                userIndex++;
             }
             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " winuserlist updated" + Environment.NewLine);
         }
