@@ -84,38 +84,38 @@ namespace TelroTor
                 // remaining string.
                 while (childlistresponse.Length > 0 && childlistresponse.Equals("EMPTY") == false)
                 {
-                    ChildInfo tempChildInfo = new ChildInfo();
-                    string temp = before(childlistresponse, ";");
-                    tempChildInfo.setUUID(before(temp, "::"));
-                    temp = after(temp, "::");
-                    tempChildInfo.setName(before(temp, "::"));
-                    temp = after(temp, "::");
-                    tempChildInfo.setAge(before(temp, "::"));
-                    temp = after(temp, "::");
-                    string tfilteringLevel = before(temp, "::");
-                    temp = after(temp, "::");
-                    tempChildInfo.setThumbnail(temp);
+                    ChildInfo childInfo = new ChildInfo();
+                    string record = before(childlistresponse, ";");
+                    childInfo.setUUID(before(record, "::"));
+                    record = after(record, "::");
+                    childInfo.setName(before(record, "::"));
+                    record = after(record, "::");
+                    childInfo.setAge(before(record, "::"));
+                    record = after(record, "::");
+                    string filterCode = before(record, "::");
+                    record = after(record, "::");
+                    childInfo.setThumbnail(record);
                     // Records with an empty name are logged and not added.
-                    if (tempChildInfo.getName().Length > 0)
+                    if (childInfo.getName().Length > 0)
                     {
                         // Codes 4 to 7 map to named levels; 8 and any other code fall back to
                         // Custom.
                         string filterLevel = "Custom";
-                        if (tfilteringLevel.Equals("4"))
+                        if (filterCode.Equals("4"))
                             filterLevel = "Monitor";
-                        else if (tfilteringLevel.Equals("5"))
+                        else if (filterCode.Equals("5"))
                             filterLevel = "Strict";
-                        else if (tfilteringLevel.Equals("6"))
+                        else if (filterCode.Equals("6"))
                             filterLevel = "Moderate";
-                        else if (tfilteringLevel.Equals("7"))
+                        else if (filterCode.Equals("7"))
                             filterLevel = "Mature";
-                        else if (tfilteringLevel.Equals("8"))
+                        else if (filterCode.Equals("8"))
                             filterLevel = "Custom";
-                        tempChildInfo.setFilterLevel(filterLevel);
+                        childInfo.setFilterLevel(filterLevel);
                         // A UUID already in the dictionary makes Add throw, and the catch below
                         // abandons the remaining records; children added before it stay.
-                        childList.Add(tempChildInfo.getUUID(), tempChildInfo);
-                        File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist adding id & name " +tempChildInfo.getUUID() + " " + tempChildInfo.getName()  + Environment.NewLine);
+                        childList.Add(childInfo.getUUID(), childInfo);
+                        File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist adding id & name " +childInfo.getUUID() + " " + childInfo.getName()  + Environment.NewLine);
                     }
                     else
                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response childlist childname empty " + Environment.NewLine);
@@ -148,9 +148,9 @@ namespace TelroTor
                 // method does not catch it.
                 while (childlistresponse.Length > 0 && childlistresponse.Contains(";"))
                 {
-                    string temp = before(childlistresponse, ";");
-                    string userSid = before(temp, ",");
-                    string uuid = after(temp, ",");
+                    string pair = before(childlistresponse, ";");
+                    string userSid = before(pair, ",");
+                    string uuid = after(pair, ",");
                     userChildMap.Add(userSid, uuid);
                     childlistresponse = after(childlistresponse, ";");
                 }
