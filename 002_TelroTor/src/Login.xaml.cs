@@ -637,29 +637,29 @@ namespace TelroTor
                 while ((liststr.Length != 0 && !liststr.Equals("EMPTY")))
                 {
                     ChildInfo child = new ChildInfo();
-                    string test = before(liststr, ";");
-                    child.setUUID(before(test, "::"));
-                    test = after(test, "::");
-                    child.setName(before(test, "::"));
-                    test = after(test, "::");
-                    child.setAge(before(test, "::"));
-                    test = after(test, "::");
-                    string mode = before(test, "::");
-                    test = after(test, "::");
-                    child.setThumbnail(test);
+                    string record = before(liststr, ";");
+                    child.setUUID(before(record, "::"));
+                    record = after(record, "::");
+                    child.setName(before(record, "::"));
+                    record = after(record, "::");
+                    child.setAge(before(record, "::"));
+                    record = after(record, "::");
+                    string filterCode = before(record, "::");
+                    record = after(record, "::");
+                    child.setThumbnail(record);
                     // Records with an empty name are skipped. This also covers trailing garbage,
                     // since before() returns "" when ";" is missing.
                     if (child.getName().Length != 0)
                     {
-                        string filter1 = "Custom";
-                        // Modes 4 to 8 map to named filter levels. Any other mode falls back to
+                        string filterLevel = "Custom";
+                        // Codes 4 to 8 map to named filter levels. Any other code falls back to
                         // "Custom".
-                        if (mode.Equals("4")) filter1 = "Monitor";
-                        else if (mode.Equals("5")) filter1 = "Strict";
-                        else if (mode.Equals("6")) filter1 = "Moderate";
-                        else if (mode.Equals("7")) filter1 = "Mature";
-                        else if (mode.Equals("8")) filter1 = "Custom";
-                        child.setFilterLevel(filter1);
+                        if (filterCode.Equals("4")) filterLevel = "Monitor";
+                        else if (filterCode.Equals("5")) filterLevel = "Strict";
+                        else if (filterCode.Equals("6")) filterLevel = "Moderate";
+                        else if (filterCode.Equals("7")) filterLevel = "Mature";
+                        else if (filterCode.Equals("8")) filterLevel = "Custom";
+                        child.setFilterLevel(filterLevel);
                         // A duplicate UUID throws here, and the catch ends parsing of the
                         // remaining records.
                         childList.Add(child.getUUID(), child);
