@@ -276,14 +276,14 @@ namespace DalmeNex
             ValtedorWebApiRequest.device configInitDevice = new ValtedorWebApiRequest.device();
             configInitDevice.signature1 = GetMacAddress().ToLower();
              File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Sig1=" + configInitDevice.signature1.ToString() + Environment.NewLine);
-             String x=getHDDSerial();
+             String hddSerial=getHDDSerial();
              while(true){
-                 if (x.Length > 0 && x.ElementAt(0) == ' ')
-                     x = after(x, " ");
+                 if (hddSerial.Length > 0 && hddSerial.ElementAt(0) == ' ')
+                     hddSerial = after(hddSerial, " ");
                  else
                      break;
              }
-             configInitDevice.signature2 = x;
+             configInitDevice.signature2 = hddSerial;
              File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Sig2=" + configInitDevice.signature2.ToString() + Environment.NewLine);
             
             lResponse = valtedorAuthtn.doLogin(configInitUser, configInitDevice);
@@ -355,10 +355,10 @@ namespace DalmeNex
                         {
                             for (int i = 0; i < profileInfoList.Count(); i++)
                             {
-                                String tempString = profileInfoList.ElementAt(i).id;
-                                int tempId = Convert.ToInt32(tempString);
-                                File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Child Id " + tempString + " Name " + profileInfoList.ElementAt(i).name.ToString() + Environment.NewLine);
-                                childList.Add(tempId, profileInfoList.ElementAt(i).name.ToString());
+                                String profileId = profileInfoList.ElementAt(i).id;
+                                int childId = Convert.ToInt32(profileId);
+                                File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Child Id " + profileId + " Name " + profileInfoList.ElementAt(i).name.ToString() + Environment.NewLine);
+                                childList.Add(childId, profileInfoList.ElementAt(i).name.ToString());
                             }
                         }
                         Login_failure_message_box.Content = "Checking AD integration...";
