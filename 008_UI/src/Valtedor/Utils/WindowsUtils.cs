@@ -49,8 +49,8 @@ namespace Valtedor.Utils
             List<WindowsAccount> windowsAccounts = new List<WindowsAccount>();
             try
             {
-                var bufPtr = new IntPtr();
-                int userCount = 0;
+                IntPtr bufPtr;
+                int userCount;
                 NetUserService.USER_INFO_1[] winUsers;
                 // With a preferred length of -1 the API allocates the whole buffer itself, so one
                 // call returns every normal account.
@@ -117,11 +117,11 @@ namespace Valtedor.Utils
 
                     if (userEntry.Name.Length > 0)
                     {
-                        NTAccount f = new NTAccount(userEntry.Name.ToString());
-                        SecurityIdentifier s = (SecurityIdentifier)f.Translate(typeof(SecurityIdentifier));
+                        NTAccount account = new NTAccount(userEntry.Name);
+                        SecurityIdentifier sid = (SecurityIdentifier)account.Translate(typeof(SecurityIdentifier));
                         // The fallback cannot read privileges, so every account in it is typed
                         // Administrator.
-                        windowsAccounts.Add(new WindowsAccount(s.ToString(), userEntry.Name.ToString(), WindowsAccount.WindowsAccountType.Administrator, null));
+                        windowsAccounts.Add(new WindowsAccount(sid.ToString(), userEntry.Name, WindowsAccount.WindowsAccountType.Administrator, null));
                     }
                 }
             }
@@ -130,17 +130,12 @@ namespace Valtedor.Utils
 
         public static string GetLoggedInUserName()
         {
-            // uint.MaxValue cast to int is -1, which WTS takes as the calling process's own
-            // session.
-            uint currentSessionID = uint.MaxValue;
-
-
             string activeUser = "SYSTEM";
 
             IntPtr pBuffer;
             int iBuffer;
 
-            if (Native.Methods.WTSApi.WTSQuerySessionInformation(IntPtr.Zero, (int)currentSessionID, Native.Enum.WTS_INFO_CLASS.WTSUserName, out pBuffer, out iBuffer))
+            if (Native.Methods.WTSApi.WTSQuerySessionInformation(IntPtr.Zero, Native.Constants.WTS_CURRENT_SESSION, Native.Enum.WTS_INFO_CLASS.WTSUserName, out pBuffer, out iBuffer))
             {
                 // A length of 1 or less is taken to mean no name beyond its terminator, so the
                 // default stays.
@@ -150,7 +145,7 @@ namespace Valtedor.Utils
                     WTSApi.WTSFreeMemory(pBuffer);
 
                     //get domain of user
-                    if (Native.Methods.WTSApi.WTSQuerySessionInformation(IntPtr.Zero, (int)currentSessionID, Native.Enum.WTS_INFO_CLASS.WTSDomainName, out pBuffer, out iBuffer))
+                    if (Native.Methods.WTSApi.WTSQuerySessionInformation(IntPtr.Zero, Native.Constants.WTS_CURRENT_SESSION, Native.Enum.WTS_INFO_CLASS.WTSDomainName, out pBuffer, out iBuffer))
                     {
                         if (iBuffer > 1)
                         {
