@@ -608,16 +608,15 @@ namespace TelroTor
         /// </summary>
         public CommandResponse SendCommand(Command cmd)
         {
-            StringBuilder tmp = new StringBuilder();
-            int ret = 0;
-            CommandResponse ret_val = new CommandResponse();
-            ret = cmd.getCommandBuffer(ref tmp);
-            string tmp1 = tmp.ToString();
-            if ((tmp.Length != 0) && (mPipe.write(ret, ref tmp1)))
+            StringBuilder buffer = new StringBuilder();
+            CommandResponse response = new CommandResponse();
+            int size = cmd.getCommandBuffer(ref buffer);
+            string message = buffer.ToString();
+            if ((buffer.Length != 0) && (mPipe.write(size, ref message)))
             {
-                int idx = tmp1.IndexOf(';');
-                string cmdContext = tmp1.Substring(0, idx);
-                ret_val = GetResponse(cmdContext);
+                int idx = message.IndexOf(';');
+                string cmdContext = message.Substring(0, idx);
+                response = GetResponse(cmdContext);
 
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " get response returned " + Environment.NewLine);
 
@@ -625,12 +624,12 @@ namespace TelroTor
             else
             {
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") +" service pipe write failed"+ Environment.NewLine);
-                ret_val.responseStatus = ResponseStatus.COMMAND_FAILED;
+                response.responseStatus = ResponseStatus.COMMAND_FAILED;
 
-                ret_val.setArgument("Status", "Connection Error.! Try Again.!");
+                response.setArgument("Status", "Connection Error.! Try Again.!");
             }
 
-            return ret_val;    
+            return response;
         }
     }
 }
