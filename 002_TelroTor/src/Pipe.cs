@@ -84,7 +84,7 @@ namespace TelroTor
             Byte[] buff = new Byte[4096];
             int len = 0;
             string buffer = "";
-            List<byte> Bytebuffer = new List<byte>();
+            List<byte> cipherBytes = new List<byte>();
             try
             {
                 int cbBuff = buff.Length;
@@ -93,27 +93,27 @@ namespace TelroTor
                 for (int i = 0; i < cbRead; i++)
                 {
                     buffer = buffer + (char)buff[i];
-                    Bytebuffer.Add(buff[i]);
+                    cipherBytes.Add(buff[i]);
                 }
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read received " + Environment.NewLine + buffer + Environment.NewLine);
                 int headerLength = before(buffer, "\r\n").Length;
-                Bytebuffer.RemoveRange(0, headerLength + 2);
+                cipherBytes.RemoveRange(0, headerLength + 2);
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read l value " + headerLength.ToString() + Environment.NewLine);
                 len = Convert.ToInt32(before(buffer, "\r\n"));
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read len " + len.ToString() + Environment.NewLine);
                 buffer = after(buffer, "\r\n");
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read received without length " + Environment.NewLine + buffer + cbRead.ToString() + Environment.NewLine);                
-                bool ReadEnd = false;
+                bool readEnd = false;
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read received length & len " + (buffer.Length) + len + Environment.NewLine);
                 if ((buffer.Length) >= len)
                 {
-                    ReadEnd = true;
+                    readEnd = true;
                     inputBuffer = buffer;
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read end in buffer " + inputBuffer + Environment.NewLine);
                 }
                 length = buffer.Length;
                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read current length " + length.ToString() + Environment.NewLine);
-                while (ReadEnd == false)
+                while (readEnd == false)
                 {
                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " Pipe read not readend " + Environment.NewLine);
                     cbRead = pClient.Read(buff, 0, cbBuff);
@@ -124,7 +124,7 @@ namespace TelroTor
                     for (int i = 0; i < cbRead; i++)
                     {
                         buffer = buffer + (char)buff[i];
-                        Bytebuffer.Add(buff[i]);
+                        cipherBytes.Add(buff[i]);
                     }
 
                     length += cbRead;
@@ -149,7 +149,7 @@ namespace TelroTor
             catch (Exception ex)
             { File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " pipe read ex " + ex.Message + Environment.NewLine); return false; }
             
-            inputBuffer = decrypt(Bytebuffer.ToArray());
+            inputBuffer = decrypt(cipherBytes.ToArray());
             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " decrypted text " + Environment.NewLine + inputBuffer + Environment.NewLine);
             if (inputBuffer == null)
                 return false;
