@@ -255,8 +255,8 @@ namespace TelroTor
             {
                 // If the logo cannot be loaded, the app exits with code -1 instead of showing a
                 // page without it.
-                string PhysicalImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-logo.png";
-                imgsrc = new BitmapImage(new Uri(PhysicalImagePath));
+                string logoPath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-logo.png";
+                imgsrc = new BitmapImage(new Uri(logoPath));
             }
             catch(Exception)
             {
@@ -370,8 +370,8 @@ namespace TelroTor
             checkoutworker.DoWork += new DoWorkEventHandler(checkoutworker_DoWork);
             checkoutworker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(checkoutworker_RunWorkerCompleted);
 
-            string PhysicalImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-logo.png";
-            ImageSource imgsrc = new BitmapImage(new Uri(PhysicalImagePath));
+            string logoPath = AppDomain.CurrentDomain.BaseDirectory + "Images\\galbera-logo.png";
+            ImageSource imgsrc = new BitmapImage(new Uri(logoPath));
             valtedorLogo.Source = imgsrc;
             Login_failure_message_box.Content = error;
             LoginButton.Content = "LOGIN";

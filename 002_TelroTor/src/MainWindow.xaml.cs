@@ -262,20 +262,20 @@ namespace TelroTor
 
             // The 32-bit registry view is tried first. The native path is read only when the
             // Wow6432Node key is absent, not when its value is missing.
-            RegistryKey Rkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Galbera\DeviceInfo");
+            RegistryKey deviceInfoKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Galbera\DeviceInfo");
             bool deviceRegistered = false;
 
 
-            if (Rkey != null)
+            if (deviceInfoKey != null)
             {
-                string[] strArr = Rkey.GetValueNames();
+                string[] strArr = deviceInfoKey.GetValueNames();
 
                 if (strArr.Contains("DeviceRegistrationStatus"))
                 {
 
                     // The value must be exactly "true", case-sensitive. Any other text, or a
                     // missing value, means not registered.
-                    String registrationStatus = Rkey.GetValue("DeviceRegistrationStatus").ToString();
+                    String registrationStatus = deviceInfoKey.GetValue("DeviceRegistrationStatus").ToString();
 
                     if (registrationStatus.Equals("true"))
                         deviceRegistered = true;
@@ -287,16 +287,16 @@ namespace TelroTor
             }
             else
             {
-                Rkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Galbera\DeviceInfo");
+                deviceInfoKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Galbera\DeviceInfo");
 
-                if (Rkey != null)
+                if (deviceInfoKey != null)
                 {
-                    string[] strArr = Rkey.GetValueNames();
+                    string[] strArr = deviceInfoKey.GetValueNames();
 
                     if (strArr.Contains("DeviceRegistrationStatus"))
                     {
 
-                        String registrationStatus = Rkey.GetValue("DeviceRegistrationStatus").ToString();
+                        String registrationStatus = deviceInfoKey.GetValue("DeviceRegistrationStatus").ToString();
 
                         if (registrationStatus.Equals("true"))
                             deviceRegistered = true;
@@ -353,8 +353,8 @@ namespace TelroTor
                         // Filtering counts as enabled only when some local user's SID maps to a
                         // child id other than "0" or empty.
                         isFilterEnabled = false;
-                        RegistryKey Rkey1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Galbera\UserMap");
-                        if (Rkey1 != null)
+                        RegistryKey userMapKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Galbera\UserMap");
+                        if (userMapKey != null)
                         {
                             File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " usermap in wow6432" + Environment.NewLine);
 
@@ -365,11 +365,11 @@ namespace TelroTor
                             {
                                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + sid + Environment.NewLine);
 
-                                string[] strArr = Rkey1.GetValueNames();
+                                string[] strArr = userMapKey.GetValueNames();
 
                                 if (strArr.Contains(sid))
                                 {
-                                    String childId = Rkey1.GetValue(sid).ToString();
+                                    String childId = userMapKey.GetValue(sid).ToString();
                                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + childId + Environment.NewLine);
 
                                     if (childId.Equals("0") || childId.Equals(""))
@@ -392,8 +392,8 @@ namespace TelroTor
                         }
                         else
                         {
-                            Rkey1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Galbera\UserMap");
-                            if (Rkey1 != null)
+                            userMapKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Galbera\UserMap");
+                            if (userMapKey != null)
                             {
                                 File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " usermap found" + Environment.NewLine);
 
@@ -401,11 +401,11 @@ namespace TelroTor
                                 foreach (string sid in sidList)
                                 {
                                     File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + sid + Environment.NewLine);
-                                    string[] strArr = Rkey1.GetValueNames();
+                                    string[] strArr = userMapKey.GetValueNames();
 
                                     if (strArr.Contains(sid))
                                     {
-                                        String childId = Rkey1.GetValue(sid).ToString();
+                                        String childId = userMapKey.GetValue(sid).ToString();
                                         File.AppendAllText("WeldaRelLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + childId + Environment.NewLine);
 
                                         if (childId.Equals("0") || childId.Equals(""))
@@ -549,20 +549,20 @@ namespace TelroTor
                         // passed to the running instance instead of opening a second window.
                         if (pageFlag || updateFlag || uninstallFlag)
                         {
-                            string PipeName = currentProc_UserName + "_GalberaPipe";
-                            var PipeClient = new NamedPipeClientStream(PipeName);
+                            string pipeName = currentProc_UserName + "_GalberaPipe";
+                            var pipeClient = new NamedPipeClientStream(pipeName);
 
                             // Wait for connection to the pipe. When no listener answers, that process
                             // is no running instance to hand over to.
                             try
                             {
-                                PipeClient.Connect(5000);
+                                pipeClient.Connect(5000);
                             }
                             catch (TimeoutException)
                             {
                                 continue;
                             }
-                            var sw = new StreamWriter(PipeClient);
+                            var sw = new StreamWriter(pipeClient);
                             sw.WriteLine(args.ElementAt(1));
                             sw.Flush();
 
@@ -576,11 +576,11 @@ namespace TelroTor
                             {
                                 // For update and uninstall, wait for the server's reply line so
                                 // this process goes on only after the server has answered.
-                                var sr = new StreamReader(PipeClient);
+                                var sr = new StreamReader(pipeClient);
                                 // Wait for the response from pipe server
                                 sr.ReadLine();
                             }
-                            PipeClient.Close();
+                            pipeClient.Close();
                         }
                         else
                         {
@@ -731,24 +731,24 @@ namespace TelroTor
         /// </summary>
         public void WorkThreadFunction(String userName)
         {
-            string PipeName = userName + "_GalberaPipe";
-            var PipeServer =
-                new NamedPipeServerStream(PipeName, PipeDirection.InOut);
+            string pipeName = userName + "_GalberaPipe";
+            var pipeServer =
+                new NamedPipeServerStream(pipeName, PipeDirection.InOut);
 
             System.Diagnostics.Debug.WriteLine("Waiting for client connection...");
             // This call blocks the worker thread until a client connects. It runs off the UI
             // thread, so page changes go through the Dispatcher.
-            PipeServer.WaitForConnection();
+            pipeServer.WaitForConnection();
 
             {
                 try
                 {
-                    var sr = new StreamReader(PipeServer);
-                    var sw = new StreamWriter(PipeServer);
+                    var sr = new StreamReader(pipeServer);
+                    var sw = new StreamWriter(pipeServer);
 
                     while (true)
                     {
-                        if (PipeServer.IsConnected)
+                        if (pipeServer.IsConnected)
                         {
                             // Read client's request from StreamReader
                             var line = sr.ReadLine();
@@ -769,7 +769,7 @@ namespace TelroTor
                                 WinApi.SetForegroundWindow(proc);
                                 // Disconnect frees the pipe for the next client. The loop then
                                 // reaches the else branch and waits for a new connection.
-                                PipeServer.Disconnect();
+                                pipeServer.Disconnect();
                             }
 
                             if (line.Contains("Dashboard"))
@@ -786,7 +786,7 @@ namespace TelroTor
                                 IntPtr proc = EnumReportApp.Handle;
                                 WinApi.ShowWindow(proc, 1);
                                 WinApi.SetForegroundWindow(proc);
-                                PipeServer.Disconnect();
+                                pipeServer.Disconnect();
                             }
 
                             // Contains matches "-u" anywhere in the line, so any command text
@@ -796,9 +796,9 @@ namespace TelroTor
                                 // This reply releases a client blocked in ReadLine. The process
                                 // then ends itself so the updater or uninstaller can go on.
                                 sw.WriteLine("PipeServer going to be closed");
-                                PipeServer.Disconnect();
-                                PipeServer.Dispose();
-                                PipeServer.Close();
+                                pipeServer.Disconnect();
+                                pipeServer.Dispose();
+                                pipeServer.Close();
 
                                 Process currentprocess = Process.GetCurrentProcess();
                                 currentprocess.Kill();
@@ -807,7 +807,7 @@ namespace TelroTor
                         else
                         {
                             // Wait for connection
-                            PipeServer.WaitForConnection();
+                            pipeServer.WaitForConnection();
 
                         }
                     }
@@ -817,7 +817,7 @@ namespace TelroTor
                 {
                 }
             }
-            PipeServer.Close();
+            pipeServer.Close();
         }
 
     }

@@ -177,7 +177,7 @@ namespace TelroTor
             string passphrase = "HASH_PASSPHRASE_PLACEHOLDER";
             int fsindex = buff.IndexOf(';');
             string frontString = buff.Substring(0, fsindex);
-            string BackString = buff.Substring(fsindex);
+            string backString = buff.Substring(fsindex);
             StringBuilder tbuff = new StringBuilder();
             tbuff.Append(passphrase);
             tbuff.Append(frontString);
@@ -188,7 +188,7 @@ namespace TelroTor
             tbuff.Append(frontString);
             tbuff.Append(";");
             tbuff.Append(index);
-            tbuff.Append(BackString);
+            tbuff.Append(backString);
             buff = tbuff.ToString();
         }
         static byte[] EncryptStringToBytes(string plainText, byte[] Key, byte[] IV)
