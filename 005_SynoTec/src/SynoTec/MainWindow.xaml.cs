@@ -338,8 +338,8 @@ namespace SynoTec
                 try
                 {
                     ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(OnValidateCertificate);
-                    string URLAuth = "https://www.google.com";
-                    HttpWebRequest req = (HttpWebRequest)WebRequest.Create(URLAuth);
+                    string url = "https://www.google.com";
+                    HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                     req.Method = "GET";
                     HttpWebResponse webresponse = (HttpWebResponse)req.GetResponse();
                 }
