@@ -42,8 +42,8 @@ namespace TelroTor
                 WebClient wc = new WebClient();
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
                 wc.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(ProgressChanged);
-                int Lastindex = downloadUrl.LastIndexOf('/');
-                exeName = downloadUrl.Substring(Lastindex + 1);
+                int lastIndex = downloadUrl.LastIndexOf('/');
+                exeName = downloadUrl.Substring(lastIndex + 1);
 
                 wc.DownloadFileAsync(new Uri(downloadUrl), exeName);
             }

@@ -87,12 +87,12 @@ namespace TelroTor
                 }
             }
 
-            String THIS_LOCATION_2 = AppDomain.CurrentDomain.BaseDirectory + "Images\\tick.png";
-            tickimage.Source = new BitmapImage(new Uri(THIS_LOCATION_2));
+            String tickImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\tick.png";
+            tickimage.Source = new BitmapImage(new Uri(tickImagePath));
 
-            String THIS_EXE_FOLDER_PROFILE_IMAGE = AppDomain.CurrentDomain.BaseDirectory + "Images\\profile-image.png";
+            String profileImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\profile-image.png";
             ImageBrush ibProfile = new System.Windows.Media.ImageBrush();
-            ibProfile.ImageSource = new BitmapImage(new Uri(THIS_EXE_FOLDER_PROFILE_IMAGE));
+            ibProfile.ImageSource = new BitmapImage(new Uri(profileImagePath));
             ellipse1.Fill = ibProfile;
 
             ImageBrush iSmall = new System.Windows.Media.ImageBrush();

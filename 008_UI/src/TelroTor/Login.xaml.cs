@@ -63,20 +63,20 @@ namespace TelroTor
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_UserAccount");
                 ManagementObjectCollection UserQueryCollection = searcher.Get();
 
-                string DomainName = "";
+                string domainName = "";
                 int entriesread;
                 int totalentries;
-                int ResumeHandle = 0;
-                IntPtr UsListPtr;
+                int resumeHandle = 0;
+                IntPtr userListPtr;
                 // Level 1 enumeration supplies each account's privilege level, which WMI does not
                 // give. -1 asks for all entries in one buffer.
-                NetworkAPI.NetUserEnum(null, 1,0 , out UsListPtr, -1, out entriesread, out totalentries, out ResumeHandle);
+                NetworkAPI.NetUserEnum(null, 1,0 , out userListPtr, -1, out entriesread, out totalentries, out resumeHandle);
                 NetworkAPI.USER_INFO_1[] us4 = new NetworkAPI.USER_INFO_1[entriesread];
 
                 if (entriesread > 0)
                 {
                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() entries " + entriesread.ToString()+ Environment.NewLine);
-                    IntPtr iter1 = UsListPtr;
+                    IntPtr iter1 = userListPtr;
                     for (int i = 0; i < entriesread; i++)
                     {
                         us4[i] = (NetworkAPI.USER_INFO_1)Marshal.PtrToStructure(iter1, typeof(NetworkAPI.USER_INFO_1));
@@ -85,7 +85,7 @@ namespace TelroTor
                         // another, each one struct-size long.
                         iter1 = IntPtr.Add(iter1, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
                     }
-                    NetworkAPI.NetApiBufferFree(UsListPtr);
+                    NetworkAPI.NetApiBufferFree(userListPtr);
                 }
                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() entries done" + Environment.NewLine);
                 foreach (ManagementObject UserEntry in UserQueryCollection)
@@ -142,7 +142,7 @@ namespace TelroTor
 
                     }
                     else if (UserEntry["Name"].ToString() == "Administrator")
-                        DomainName = UserEntry["Domain"].ToString();
+                        domainName = UserEntry["Domain"].ToString();
 
                 }
 
@@ -1056,8 +1056,8 @@ namespace TelroTor
                     
                     // "ValtedorUptodate:3.1::" gives version "3.1". With no "::", before() returns
                     // "" and an empty version is passed.
-                    String UpdateVersion = before(temp, "::");
-                    this.NavigationService.Navigate(new ValtedorUptodate(null, null, UpdateVersion, true, lastActivityTime));
+                    String updateVersion = before(temp, "::");
+                    this.NavigationService.Navigate(new ValtedorUptodate(null, null, updateVersion, true, lastActivityTime));
                 }
 
 
@@ -1101,14 +1101,14 @@ namespace TelroTor
                         }
                     }
                     temp = after(temp, "::");
-                    String CbckUrl = before(temp, "::");
+                    String callbackUrl = before(temp, "::");
                     // An empty callback field is replaced by "Bug Fixes".
-                    if (CbckUrl.Equals(""))
+                    if (callbackUrl.Equals(""))
                     {
-                        CbckUrl = "Bug Fixes";
+                        callbackUrl = "Bug Fixes";
                     }
 
-                    this.NavigationService.Navigate(new NewUpdateAvailable(null, url, releaseNotes, CbckUrl, currentVersion));
+                    this.NavigationService.Navigate(new NewUpdateAvailable(null, url, releaseNotes, callbackUrl, currentVersion));
                 }
 
 

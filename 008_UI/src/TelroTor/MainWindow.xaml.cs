@@ -263,8 +263,8 @@ namespace TelroTor
             // only when the file does not exist yet.
             if (!File.Exists(filename))
             {
-                string Txt = DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " TelroTor Starts" + Environment.NewLine;
-                File.WriteAllText(filename,Txt);
+                string createText = DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " TelroTor Starts" + Environment.NewLine;
+                File.WriteAllText(filename,createText);
             }
 
           
@@ -346,18 +346,18 @@ namespace TelroTor
                         isFilterEnabled = false;
                         // The 32-bit registry view is checked first; the native-path UserMap is
                         // only read when the Wow6432Node key is missing.
-                        RegistryKey Users_key = Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Valtedor\\UserMap");
-                        if (Users_key != null)
+                        RegistryKey userMapKey = Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Valtedor\\UserMap");
+                        if (userMapKey != null)
                         {
                             File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss")+ " usermap in wow6432" + Environment.NewLine);
                             getUserSIDList(ref sidList);
                             foreach (var item in sidList)
                             {
                                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + item.ToString() + Environment.NewLine);
-                                var valueNames = Users_key.GetValueNames();
+                                var valueNames = userMapKey.GetValueNames();
                                 if ((valueNames).Contains(item))
                                 {
-                                    var value = Users_key.GetValue(item).ToString();
+                                    var value = userMapKey.GetValue(item).ToString();
                                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + value.ToString() + Environment.NewLine);
                                     // A SID mapped to "0" or to an empty value counts as
                                     // unfiltered; any other value means at least one user is still
@@ -381,18 +381,18 @@ namespace TelroTor
                         }
                         else
                         {
-                            Users_key = Registry.LocalMachine.OpenSubKey("Software\\Valtedor\\UserMap");
-                            if (Users_key != null)
+                            userMapKey = Registry.LocalMachine.OpenSubKey("Software\\Valtedor\\UserMap");
+                            if (userMapKey != null)
                             {
                                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " usermap found" + Environment.NewLine);
                                 getUserSIDList(ref sidList);
                                 foreach (var item in sidList)
                                 {
                                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " entry " + item.ToString() + Environment.NewLine);
-                                    var valueNames = Users_key.GetValueNames();
+                                    var valueNames = userMapKey.GetValueNames();
                                     if ((valueNames).Contains(item))
                                     {
-                                        var value = Users_key.GetValue(item).ToString();
+                                        var value = userMapKey.GetValue(item).ToString();
                                         File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " child id" + value.ToString() + Environment.NewLine);
                                         if (value.Equals("0") || value.Equals(""))
                                         {
@@ -595,9 +595,9 @@ namespace TelroTor
                 // exiting.
                 if (allArgs.ElementAt(1).Equals("-i"))
                 {
-                    String SynoTecPath = AppDomain.CurrentDomain.BaseDirectory + @"SynoTec.exe";
+                    String synoTecPath = AppDomain.CurrentDomain.BaseDirectory + @"SynoTec.exe";
                     ProcessStartInfo processInfo = new ProcessStartInfo();
-                    processInfo.FileName = SynoTecPath;
+                    processInfo.FileName = synoTecPath;
                     processInfo.UseShellExecute = false;
                     Process.Start(processInfo);
                     Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
@@ -632,9 +632,9 @@ namespace TelroTor
                 // with -1, all else with 0.
                 if (allArgs.ElementAt(1).Equals("-i"))
                 {
-                    String SynoTecPath = AppDomain.CurrentDomain.BaseDirectory + @"SynoTec.exe";
+                    String synoTecPath = AppDomain.CurrentDomain.BaseDirectory + @"SynoTec.exe";
                     ProcessStartInfo processInfo = new ProcessStartInfo();
-                    processInfo.FileName = SynoTecPath;
+                    processInfo.FileName = synoTecPath;
                     processInfo.UseShellExecute = false;
                     Process.Start(processInfo);
                     Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
