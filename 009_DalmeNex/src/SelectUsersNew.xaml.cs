@@ -465,8 +465,8 @@ namespace DalmeNex
             OUListStackPanel.Children.Add(ADTree);
             OUListStackPanel.HorizontalAlignment = HorizontalAlignment.Left;
             OUListScroll.Content = OUListStackPanel;
-            string NotifyImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_info.png";
-            Notify.Source = new BitmapImage(new Uri(NotifyImagePath));
+            string notifyImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_info.png";
+            Notify.Source = new BitmapImage(new Uri(notifyImagePath));
             NotifyText.Text = "Select any organization" + Environment.NewLine + "to list the users";
             NotifyText.TextAlignment = TextAlignment.Center;
             NotifyText.TextWrapping = TextWrapping.WrapWithOverflow;
@@ -649,7 +649,7 @@ namespace DalmeNex
         /// </summary>
         private void NotifyNoUsers()
         {
-            String NotifyImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_info.png";
+            String notifyImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\icn_info.png";
             UsersListScroll.Content = null;
             Grid NotifyStackPanel = new Grid();
 
@@ -659,7 +659,7 @@ namespace DalmeNex
             NotifyStackPanel.VerticalAlignment = System.Windows.VerticalAlignment.Center;
 
             Image image = new Image();
-            image.Source = new BitmapImage(new Uri(NotifyImagePath));
+            image.Source = new BitmapImage(new Uri(notifyImagePath));
             image.Height = 65;
             image.Width = 65;
             image.HorizontalAlignment = HorizontalAlignment.Center;
@@ -1147,9 +1147,9 @@ namespace DalmeNex
 
                     usersSP.Orientation = Orientation.Vertical;
 
-                    String CircleImage = AppDomain.CurrentDomain.BaseDirectory + "Images\\active.ico";
+                    String circleImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\active.ico";
                     ImageBrush fill = new ImageBrush();
-                    fill.ImageSource = new BitmapImage(new Uri(CircleImage));
+                    fill.ImageSource = new BitmapImage(new Uri(circleImagePath));
                     var circle = new Ellipse();
 
                     // Set the Ellipse's width and height so we can see it.
