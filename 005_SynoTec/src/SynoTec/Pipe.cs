@@ -136,20 +136,20 @@ namespace SynoTec
             try
             {
                 int bytes;
-                byte[] rbuff1 = new byte[1024];
-                int rsize1 = rbuff1.Length;
+                byte[] rbuff = new byte[1024];
+                int rbuffSize = rbuff.Length;
 
                 string tmp_rec = "";
-                bytes = pClient.Read(rbuff1, 0, rsize1);
+                bytes = pClient.Read(rbuff, 0, rbuffSize);
                 for (int a = 0; a < bytes; a++)
                 {
-                    tmp_rec += ((char)rbuff1[a]).ToString();
-                    buff_read.Add(rbuff1[a]);
+                    tmp_rec += ((char)rbuff[a]).ToString();
+                    buff_read.Add(rbuff[a]);
                 }
                 // Drop the header digits plus the two-byte "\r\n" so buff_read holds only payload
                 // bytes.
-                int numBytes_size = before(tmp_rec, "\r\n").Length;
-                buff_read.RemoveRange(0, numBytes_size + 2);
+                int headerLength = before(tmp_rec, "\r\n").Length;
+                buff_read.RemoveRange(0, headerLength + 2);
                 // The header is decimal text before the first "\r\n". Without a "\r\n" this parses
                 // "" and throws, so the method returns false.
                 rsize = Convert.ToInt32(before(tmp_rec, "\r\n"));
@@ -166,14 +166,14 @@ namespace SynoTec
 
                 while (!stopRead)
                 {
-                    bytes = pClient.Read(rbuff1, 0, rsize1);
+                    bytes = pClient.Read(rbuff, 0, rbuffSize);
                     // No bytes means the other end has closed before the declared size arrived.
                     if (bytes == 0)
                         return false;
                     for (int a = 0; a < bytes; a++)
                     {
-                        tmp_rec += ((char)rbuff1[a]).ToString();
-                        buff_read.Add(rbuff1[a]);
+                        tmp_rec += ((char)rbuff[a]).ToString();
+                        buff_read.Add(rbuff[a]);
                     }
                     length += bytes;
                     inputBuffer = tmp_rec;
