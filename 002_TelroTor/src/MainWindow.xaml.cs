@@ -72,7 +72,6 @@ namespace TelroTor
         /// </summary>
         public static void getInstalledSoftwares()
         {
-            string displayName = null;
             exeList.Clear();
             string registryKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
             using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(registryKey))
@@ -87,12 +86,9 @@ namespace TelroTor
                         {
                             if (subkey.GetValue("DisplayName") != null)
                             {
-                                // displayName is reset to null after each use, so each pass adds
-                                // one name only.
-                                displayName = displayName + subkey.GetValue("DisplayName");
+                                string displayName = subkey.GetValue("DisplayName").ToString();
                                 if(!displayName.Contains("DefaultTab"))
                                     exeList.Add(displayName);
-                                displayName = null;
                             }
                         }
                         catch (Exception e) { }
@@ -111,10 +107,9 @@ namespace TelroTor
                         {
                             if (subkey.GetValue("DisplayName") != null)
                             {
-                                displayName = displayName + subkey.GetValue("DisplayName");
+                                string displayName = subkey.GetValue("DisplayName").ToString();
                                 if (!displayName.Contains("DefaultTab"))
                                     exeList.Add(displayName);
-                                displayName = null;
                             }
                         }
                         catch (Exception e) { }

@@ -79,7 +79,6 @@ namespace TelroTor
         /// </summary>
         public static void getInstalledSoftwares()
         {
-            string str = null;
             exeList.Clear();
             String uninstallRegKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
             using (Microsoft.Win32.RegistryKey rk = Registry.LocalMachine.OpenSubKey(uninstallRegKey))
@@ -93,12 +92,9 @@ namespace TelroTor
                         {
                             if (sk.GetValue("DisplayName") != null) //if DisplayName value exists
                             {
-                                // str is reset to null after each entry, so it holds only the
-                                // current DisplayName.
-                                str += sk.GetValue("DisplayName")?.ToString();
-                                if (!str.Contains("DefaultTab"))
-                                    exeList.Add(str);
-                                str = null;
+                                string displayName = sk.GetValue("DisplayName").ToString();
+                                if (!displayName.Contains("DefaultTab"))
+                                    exeList.Add(displayName);
                             }
                         }
                         catch (Exception ex)
@@ -117,10 +113,9 @@ namespace TelroTor
                         {
                             if (sk.GetValue("DisplayName") != null) //if DisplayName value exists
                             {
-                                str += sk.GetValue("DisplayName")?.ToString();
-                                if (!str.Contains("DefaultTab"))
-                                    exeList.Add(str);
-                                str = null;
+                                string displayName = sk.GetValue("DisplayName").ToString();
+                                if (!displayName.Contains("DefaultTab"))
+                                    exeList.Add(displayName);
                             }
                         }
                         catch (Exception ex)
