@@ -901,43 +901,43 @@ namespace TelroTor
                 string temp = after(stArgs.ElementAt(1), "Update:");
                 if (!temp.Equals(""))
                 {
-                    string version = before(temp, "::");
+                    string currentVersion = before(temp, "::");
                     temp = after(temp, "::");
-                    string type = before(temp, "::");
+                    string newVersion = before(temp, "::");
                     temp = after(temp, "::");
-                    string link = before(temp, "::");
-                    bool status = Environment.Is64BitOperatingSystem;
+                    string downloadUrl = before(temp, "::");
+                    bool is64Bit = Environment.Is64BitOperatingSystem;
                     // Links are comma separated. The first one containing "x64" or "x86", matched
                     // to the OS bitness, is chosen. If none matches, the whole comma-joined string
                     // is passed on.
-                    string[] links = link.Split(',');
-                    foreach (string single in links)
+                    string[] links = downloadUrl.Split(',');
+                    foreach (string candidate in links)
                     {
-                        if (status)
+                        if (is64Bit)
                         {
-                            if (single.Contains("x64"))
+                            if (candidate.Contains("x64"))
                             {
-                                link = single;
+                                downloadUrl = candidate;
                                 break;
                             }
                         }
                         else
                         {
-                            if (single.Contains("x86"))
+                            if (candidate.Contains("x86"))
                             {
-                                link = single;
+                                downloadUrl = candidate;
                                 break;
                             }
                         }
                     }
                     temp = after(temp, "::");
-                    string info = before(temp, "::");
+                    string versionInfo = before(temp, "::");
                     // An empty info field defaults to "Bug Fixes".
-                    if (info.Equals(""))
+                    if (versionInfo.Equals(""))
                     {
-                        info = "Bug Fixes";
+                        versionInfo = "Bug Fixes";
                     }
-                    NavigationService.Navigate(new NewUpdateAvailable(null, link, type, info, version));
+                    NavigationService.Navigate(new NewUpdateAvailable(null, downloadUrl, newVersion, versionInfo, currentVersion));
                 }
             }
         }

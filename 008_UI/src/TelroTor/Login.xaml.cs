@@ -1072,43 +1072,43 @@ namespace TelroTor
                 {
                     String currentVersion = before(temp, "::");
                     temp = after(temp, "::");
-                    String releaseNotes = before(temp, "::");
+                    String newVersion = before(temp, "::");
                     temp = after(temp, "::");
                     String url = before(temp, "::");
                     bool is64bit = Environment.Is64BitOperatingSystem;
                     // The first URL containing "x64" on a 64-bit OS, or "x86" otherwise, is used.
                     // If none matches, url keeps the whole comma-separated list.
                     String[] urlArray = url.Split(',');
-                    foreach (var url1 in urlArray)
+                    foreach (var candidate in urlArray)
                     {
                         if (is64bit)
                         {
-                            if (url1.Contains("x64"))
+                            if (candidate.Contains("x64"))
                             {
                                 
-                                url = url1;
+                                url = candidate;
                                 break;
                             }
                         }
                         else
                         {
-                            if (url1.Contains("x86"))
+                            if (candidate.Contains("x86"))
                             {
                                 
-                                url = url1;
+                                url = candidate;
                                 break;
                             }
                         }
                     }
                     temp = after(temp, "::");
-                    String callbackUrl = before(temp, "::");
-                    // An empty callback field is replaced by "Bug Fixes".
-                    if (callbackUrl.Equals(""))
+                    String versionInfo = before(temp, "::");
+                    // An empty version info is replaced by "Bug Fixes".
+                    if (versionInfo.Equals(""))
                     {
-                        callbackUrl = "Bug Fixes";
+                        versionInfo = "Bug Fixes";
                     }
 
-                    this.NavigationService.Navigate(new NewUpdateAvailable(null, url, releaseNotes, callbackUrl, currentVersion));
+                    this.NavigationService.Navigate(new NewUpdateAvailable(null, url, newVersion, versionInfo, currentVersion));
                 }
 
 
