@@ -64,15 +64,13 @@ namespace TelroTor
 
         private void Completed(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
-                try
+                if (e.Error != null)
                 {
-                    string error=e.Error.ToString();
-                    bool error1=false;
                     label1.Content = "Error in downloading updates.Try Again.!";
                     label1.HorizontalContentAlignment = HorizontalAlignment.Center;
                     label2.Visibility = Visibility.Hidden;
                 }
-                catch (Exception ee)
+                else
                 {
                     // An installer whose signature does not verify was replaced or altered on its way.
                     if (!exeName.Equals("") && !WinApi.IsSignatureTrusted(exeName))

@@ -59,14 +59,13 @@ namespace TelroTor
 
         private void Completed(object sender, AsyncCompletedEventArgs e)
         {
-            try
+            if (e.Error != null)
             {
-                string errorCode = e.Error.ToString();
                 label1.Content = "Error in downloading updates.Try Again.!";
                 label1.HorizontalContentAlignment = HorizontalAlignment.Center;
                 label2.Visibility = Visibility.Hidden;
             }
-            catch (Exception)
+            else
             {
                 // An installer whose signature does not verify was replaced or altered on its way.
                 if (!exeName.Equals("") && !WinApi.IsSignatureTrusted(exeName))
