@@ -27,12 +27,12 @@ namespace TelroTor
             String backImagePath = AppDomain.CurrentDomain.BaseDirectory + @"Images\ic_back.png";
             backImageBrush.ImageSource = new BitmapImage(new Uri(backImagePath));
             currentVersion.Content = "Current Verion "+curVersion;
-            checkBox1.IsChecked = true;
+            startDownloadCheckBox.IsChecked = true;
         }
 
         private string exeName="";
 
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void startDownloadCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -50,7 +50,7 @@ namespace TelroTor
             }
             catch (Exception ex)
             {
-                label1.Content="Error downloading updates..Try later.!";
+                statusLabel.Content="Error downloading updates..Try later.!";
             }
         }
 
@@ -66,19 +66,19 @@ namespace TelroTor
         {
                 if (e.Error != null)
                 {
-                    label1.Content = "Error in downloading updates.Try Again.!";
-                    label1.HorizontalContentAlignment = HorizontalAlignment.Center;
-                    label2.Visibility = Visibility.Hidden;
+                    statusLabel.Content = "Error in downloading updates.Try Again.!";
+                    statusLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
+                    waitLabel.Visibility = Visibility.Hidden;
                 }
                 else
                 {
                     // An installer whose signature does not verify was replaced or altered on its way.
                     if (!exeName.Equals("") && !WinApi.IsSignatureTrusted(exeName))
                     {
-                        label1.Content = "Error in downloading updates.Try Again.!";
+                        statusLabel.Content = "Error in downloading updates.Try Again.!";
                         return;
                     }
-                    label1.Content="Download Complete...installing";
+                    statusLabel.Content="Download Complete...installing";
                     try
                     {
                         if(!exeName.Equals(""))

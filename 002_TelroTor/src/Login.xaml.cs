@@ -882,7 +882,7 @@ namespace TelroTor
         /// page is loaded. The first argument has the form "GalberaUptodate:version::..." or
         /// "Update:version::type::links::info".
         /// </summary>
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void updateArgumentsCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             string[] stArgs = Environment.GetCommandLineArgs();
             if (stArgs.ElementAt(1).Contains("GalberaUptodate:"))
@@ -1073,8 +1073,8 @@ namespace TelroTor
         }
 
         /// <summary>
-        /// Update arguments are handled through checkBox1_Checked so that NavigationService is
-        /// available. It is not available in the constructor.
+        /// Update arguments are handled through updateArgumentsCheckBox_Checked so that
+        /// NavigationService is available. It is not available in the constructor.
         /// </summary>
         private void login_loaded(object sender, RoutedEventArgs e)
         {
@@ -1083,7 +1083,7 @@ namespace TelroTor
             {
                 if (stArgs.ElementAt(1).Contains("Update:") || stArgs.ElementAt(1).Contains("GalberaUptodate:"))
                 {
-                    checkBox1.IsChecked = true;
+                    updateArgumentsCheckBox.IsChecked = true;
                 }
             }
         }

@@ -90,7 +90,7 @@ namespace TelroTor
 
 
 
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void downloadCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             lastActivityTime = DateTime.Now;
             // Unlike install, this passes a null user list to the download page. The checkbox is

@@ -78,8 +78,8 @@ namespace TelroTor
              selectedUserImage.Fill      = brush2;
 
              // A child id of "-1" shows the loading state with the slider at 50. Each branch sets
-             // checkBox1 checked, and because the Checked handler is wired in XAML this starts
-             // checkBox1_Checked while the page is still being built.
+             // loadChildListCheckBox checked, and because the Checked handler is wired in XAML
+             // this starts loadChildListCheckBox_Checked while the page is still being built.
              if (winUser.getChildId().Equals("-1"))
              {
                  webFilterStatus.Content = "loading...please wait";
@@ -87,7 +87,7 @@ namespace TelroTor
                  webSlider.Value             = 50;                                
                  SetupValtedorFilter.webSliderState = 0;
                  webSlider.IsEnabled         = false;
-                 checkBox1.IsChecked         = true;
+                 loadChildListCheckBox.IsChecked         = true;
              }
              else if (winUser.getChildUser().Equals("") || winUser.getChildId().Equals("0"))
              {
@@ -96,7 +96,7 @@ namespace TelroTor
                  webSlider.Value             = 0;
                  SetupValtedorFilter.webSliderState = 0;
                  webSlider.IsEnabled         = false;
-                 checkBox1.IsChecked         = true;
+                 loadChildListCheckBox.IsChecked         = true;
              }
              else
              {
@@ -105,7 +105,7 @@ namespace TelroTor
                  webSlider.Value             = 100;
                  SetupValtedorFilter.webSliderState = 100;
                  webSlider.IsEnabled         = false;
-                 checkBox1.IsChecked         = true;
+                 loadChildListCheckBox.IsChecked         = true;
              }
         }
         private void back_left_button_click(object sender, MouseButtonEventArgs e)
@@ -146,12 +146,12 @@ namespace TelroTor
         /// WinUser in winUserList and this page's status. It runs only when childList is empty.
         /// Otherwise it unchecks the box and returns, so reopening the page does not query again.
         /// </summary>
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void loadChildListCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             if (this.childList.Count > 0)
             {
                 // Clearing the box lets a later IsChecked = true raise Checked again.
-                checkBox1.IsChecked = false;
+                loadChildListCheckBox.IsChecked = false;
                 return;
             }
             ChildListCommand childListCommand;
@@ -302,7 +302,7 @@ namespace TelroTor
                 index++;
             }            
             // Clearing the box allows a later check to start loading again.
-            checkBox1.IsChecked = false;
+            loadChildListCheckBox.IsChecked = false;
         }
     }
 }

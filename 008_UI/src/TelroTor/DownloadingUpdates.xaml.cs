@@ -32,10 +32,10 @@ namespace TelroTor
             string backImageName = System.AppDomain.CurrentDomain.BaseDirectory + "Images\\ic_back.png";
             back.ImageSource = new BitmapImage(new Uri(backImageName));
             currentVersion.Content = "current verion " + curVersion;
-            checkBox1.IsChecked = true;
+            startDownloadCheckBox.IsChecked = true;
         }
 
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void startDownloadCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -49,7 +49,7 @@ namespace TelroTor
             }
             catch (Exception)
             {
-                label1.Content = "Error downloading updates..Try later.!";
+                statusLabel.Content = "Error downloading updates..Try later.!";
             }
         }
         private void ProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
@@ -61,19 +61,19 @@ namespace TelroTor
         {
             if (e.Error != null)
             {
-                label1.Content = "Error in downloading updates.Try Again.!";
-                label1.HorizontalContentAlignment = HorizontalAlignment.Center;
-                label2.Visibility = Visibility.Hidden;
+                statusLabel.Content = "Error in downloading updates.Try Again.!";
+                statusLabel.HorizontalContentAlignment = HorizontalAlignment.Center;
+                waitLabel.Visibility = Visibility.Hidden;
             }
             else
             {
                 // An installer whose signature does not verify was replaced or altered on its way.
                 if (!exeName.Equals("") && !WinApi.IsSignatureTrusted(exeName))
                 {
-                    label1.Content = "Error in downloading updates.Try Again.!";
+                    statusLabel.Content = "Error in downloading updates.Try Again.!";
                     return;
                 }
-                label1.Content = "Download Complete...installing";
+                statusLabel.Content = "Download Complete...installing";
                 try
                 {
                     if (!exeName.Equals(""))

@@ -1042,7 +1042,7 @@ namespace TelroTor
 
         }
 
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void updateArgumentsCheckBox_Checked(object sender, RoutedEventArgs e)
         {
             var commandLine = Environment.GetCommandLineArgs();
             // The hidden checkbox is ticked from login_loaded, so navigation happens after the
@@ -1268,7 +1268,7 @@ namespace TelroTor
                 // reads argument 1, which this check guarantees exists.
                 if (commandLine.ElementAt(1).Contains("Update:") || (commandLine.ElementAt(1).Contains("ValtedorUptodate:")))
                 {
-                    (checkBox1).IsChecked = true;
+                    (updateArgumentsCheckBox).IsChecked = true;
 
 
                 }
