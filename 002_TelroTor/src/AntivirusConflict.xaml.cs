@@ -31,7 +31,7 @@ namespace TelroTor
             valtedorWarning.Source = imgsrc;
             string kasperskySource = System.AppDomain.CurrentDomain.BaseDirectory + "Images\\kaspersky.png";
             ImageSource kaspersky = new BitmapImage(new Uri(kasperskySource));
-            image1.Source = kaspersky;
+            antivirusImage.Source = kaspersky;
         }
     }
 }

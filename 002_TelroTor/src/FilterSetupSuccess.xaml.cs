@@ -87,21 +87,21 @@ namespace TelroTor
                 }
             }
 
-            string path2 = AppDomain.CurrentDomain.BaseDirectory + "Images\\tick.png";
-            tickimage.Source = new BitmapImage(new Uri(path2));
-            string path = AppDomain.CurrentDomain.BaseDirectory + "Images\\profile-image.png";
+            string tickImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\tick.png";
+            tickimage.Source = new BitmapImage(new Uri(tickImagePath));
+            string profileImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\profile-image.png";
 
-            ImageBrush ib1 = new ImageBrush();
-            ib1.ImageSource = new BitmapImage(new Uri(path));
-            ellipse1.Fill = ib1;
+            ImageBrush profileBrush = new ImageBrush();
+            profileBrush.ImageSource = new BitmapImage(new Uri(profileImagePath));
+            profileEllipse.Fill = profileBrush;
 
-            ImageBrush ib2 = new ImageBrush();
+            ImageBrush thumbnailBrush = new ImageBrush();
             // A thumbnail containing "http" is treated as a picture URL. It is clipped to a
             // 26-pixel circle centred at (13,13) to match the ellipse size.
             if (imageAdd.Contains("https") || imageAdd.Contains("http"))
             {
-                ib2.ImageSource = new BitmapImage(new Uri(imageAdd));
-                userImageSmall.Fill = ib2;
+                thumbnailBrush.ImageSource = new BitmapImage(new Uri(imageAdd));
+                userImageSmall.Fill = thumbnailBrush;
                 EllipseGeometry eg = new EllipseGeometry(new Point(13, 13), 13, 13);
                 userImageSmall.Clip = eg;
                 userImageSmall.Margin = new System.Windows.Thickness(289, 309, 0, 0);
@@ -195,7 +195,7 @@ namespace TelroTor
 
             // The heading adds the account name to the XAML text "enabled for ". The disable
             // branch below replaces this heading entirely.
-            top2.Content = top2.Content + winUser.getUserName().ToString();
+            forUserLabel.Content = forUserLabel.Content + winUser.getUserName().ToString();
             userNameLabel.Content = winUser.getUserName().ToString();
             userTypeLabel.Content = winUser.getUserType().ToString();
             childProfileLabel.Content = winUser.getChildUser().ToString();
@@ -204,7 +204,7 @@ namespace TelroTor
             // The emptied content then skips the width layout below because its length is 0.
             if (childProfileLabel.Content.ToString().Contains("DISABLE WEB FILTERING"))
             {
-                top2.Content = "disabled for " + winUser.getUserName().ToString();
+                forUserLabel.Content = "disabled for " + winUser.getUserName().ToString();
                 childProfileLabel.Visibility = Visibility.Hidden;
                 userImageSmall.Visibility = Visibility.Hidden;
                 userRectangle.Visibility = Visibility.Hidden;

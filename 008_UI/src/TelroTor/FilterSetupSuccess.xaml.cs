@@ -93,7 +93,7 @@ namespace TelroTor
             String profileImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\profile-image.png";
             ImageBrush ibProfile = new System.Windows.Media.ImageBrush();
             ibProfile.ImageSource = new BitmapImage(new Uri(profileImagePath));
-            ellipse1.Fill = ibProfile;
+            profileEllipse.Fill = ibProfile;
 
             ImageBrush iSmall = new System.Windows.Media.ImageBrush();
 
@@ -181,7 +181,7 @@ namespace TelroTor
                 }
             }
 
-            top2.Content += winUser.getUserName().ToString();
+            forUserLabel.Content += winUser.getUserName().ToString();
             userNameLabel.Content = winUser.getUserName().ToString();
             userTypeLabel.Content = winUser.getUserType().ToString();
             childProfileLabel.Content = winUser.getChildUser().ToString();
@@ -191,7 +191,7 @@ namespace TelroTor
             // label, so lab is "" and the sizing block is skipped.
             if (childProfileLabel.Content.ToString().Contains("DISABLE WEB FILTERING"))
             {
-                top2.Content = "disabled for " + winUser.getUserName().ToString();
+                forUserLabel.Content = "disabled for " + winUser.getUserName().ToString();
                 childProfileLabel.Visibility = System.Windows.Visibility.Hidden;
                 userImageSmall.Visibility = System.Windows.Visibility.Hidden;
                 userRectangle.Visibility = System.Windows.Visibility.Hidden;
