@@ -98,43 +98,43 @@ namespace TelroTor
             {
                 if (currentDeviceIndex % 5 == 0)
                 {
-                    radioButton1.Content         = entry.Value.name;
-                    radioButton1.Tag             = entry.Value.UUID;
-                    radioButton1.Visibility      = Visibility.Visible;
-                    label1.Content               = entry.Value.type;
-                    label1.Visibility            = Visibility.Visible;
+                    deviceRadioButton1.Content         = entry.Value.name;
+                    deviceRadioButton1.Tag             = entry.Value.UUID;
+                    deviceRadioButton1.Visibility      = Visibility.Visible;
+                    deviceTypeLabel1.Content               = entry.Value.type;
+                    deviceTypeLabel1.Visibility            = Visibility.Visible;
                 }
                 else if (currentDeviceIndex % 5 == 1)
                 {
-                    radioButton2.Content         = entry.Value.name;
-                    radioButton2.Tag             = entry.Value.UUID;
-                    radioButton2.Visibility      = Visibility.Visible;
-                    label2.Content               = entry.Value.type;
-                    label2.Visibility            = Visibility.Visible;
+                    deviceRadioButton2.Content         = entry.Value.name;
+                    deviceRadioButton2.Tag             = entry.Value.UUID;
+                    deviceRadioButton2.Visibility      = Visibility.Visible;
+                    deviceTypeLabel2.Content               = entry.Value.type;
+                    deviceTypeLabel2.Visibility            = Visibility.Visible;
                 }
                 else if (currentDeviceIndex % 5 == 2)
                 {
-                    radioButton3.Content         = entry.Value.name;
-                    radioButton3.Tag             = entry.Value.UUID;
-                    radioButton3.Visibility      = Visibility.Visible;
-                    label3.Content               = entry.Value.type;
-                    label3.Visibility            = Visibility.Visible;
+                    deviceRadioButton3.Content         = entry.Value.name;
+                    deviceRadioButton3.Tag             = entry.Value.UUID;
+                    deviceRadioButton3.Visibility      = Visibility.Visible;
+                    deviceTypeLabel3.Content               = entry.Value.type;
+                    deviceTypeLabel3.Visibility            = Visibility.Visible;
                 }
                 else if (currentDeviceIndex % 5 == 3)
                 {
-                    radioButton4.Content         = entry.Value.name;
-                    radioButton4.Tag             = entry.Value.UUID;
-                    radioButton4.Visibility      = Visibility.Visible;
-                    label4.Content               = entry.Value.type;
-                    label4.Visibility            = Visibility.Visible;
+                    deviceRadioButton4.Content         = entry.Value.name;
+                    deviceRadioButton4.Tag             = entry.Value.UUID;
+                    deviceRadioButton4.Visibility      = Visibility.Visible;
+                    deviceTypeLabel4.Content               = entry.Value.type;
+                    deviceTypeLabel4.Visibility            = Visibility.Visible;
                 }
                 else if (currentDeviceIndex % 5 == 4)
                 {
-                    radioButton5.Content         = entry.Value.name;
-                    radioButton5.Tag             = entry.Value.UUID;
-                    radioButton5.Visibility      = Visibility.Visible;
-                    label5.Content               = entry.Value.type;
-                    label5.Visibility            = Visibility.Visible;
+                    deviceRadioButton5.Content         = entry.Value.name;
+                    deviceRadioButton5.Tag             = entry.Value.UUID;
+                    deviceRadioButton5.Visibility      = Visibility.Visible;
+                    deviceTypeLabel5.Content               = entry.Value.type;
+                    deviceTypeLabel5.Visibility            = Visibility.Visible;
                 }
                 currentDeviceIndex++;
                 if (currentDeviceIndex == 5)
@@ -167,33 +167,33 @@ namespace TelroTor
                 }
                 if (currentDeviceIndex % 5 == 0)
                 {
-                    radioButton1.Content    = entry.Value.name;
-                    radioButton1.Tag        = entry.Value.UUID;
-                    label1.Content          = entry.Value.type;
+                    deviceRadioButton1.Content    = entry.Value.name;
+                    deviceRadioButton1.Tag        = entry.Value.UUID;
+                    deviceTypeLabel1.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 1)
                 {
-                    radioButton2.Content    = entry.Value.name;
-                    radioButton2.Tag        = entry.Value.UUID;
-                    label2.Content          = entry.Value.type;
+                    deviceRadioButton2.Content    = entry.Value.name;
+                    deviceRadioButton2.Tag        = entry.Value.UUID;
+                    deviceTypeLabel2.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 2)
                 {
-                    radioButton3.Content    = entry.Value.name;
-                    radioButton3.Tag        = entry.Value.UUID;
-                    label3.Content          = entry.Value.type;
+                    deviceRadioButton3.Content    = entry.Value.name;
+                    deviceRadioButton3.Tag        = entry.Value.UUID;
+                    deviceTypeLabel3.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 3)
                 {
-                    radioButton4.Content    = entry.Value.name;
-                    radioButton4.Tag        = entry.Value.UUID;
-                    label4.Content          = entry.Value.type;
+                    deviceRadioButton4.Content    = entry.Value.name;
+                    deviceRadioButton4.Tag        = entry.Value.UUID;
+                    deviceTypeLabel4.Content          = entry.Value.type;
                 }
                 else if (currentDeviceIndex % 5 == 4)
                 {
-                    radioButton5.Content    = entry.Value.name;
-                    radioButton5.Tag        = entry.Value.UUID;
-                    label5.Content          = entry.Value.type;
+                    deviceRadioButton5.Content    = entry.Value.name;
+                    deviceRadioButton5.Tag        = entry.Value.UUID;
+                    deviceTypeLabel5.Content          = entry.Value.type;
                 }
                 currentDeviceIndex++;
                 
@@ -215,25 +215,25 @@ namespace TelroTor
         private void replace_device(object sender, RoutedEventArgs e)
         {
             String device_name_uuid="";
-            if (radioButton1.IsChecked.Value)
+            if (deviceRadioButton1.IsChecked.Value)
             {
-                device_name_uuid = radioButton1.Tag.ToString();
+                device_name_uuid = deviceRadioButton1.Tag.ToString();
             }
-            else if (radioButton2.IsChecked.Value)
+            else if (deviceRadioButton2.IsChecked.Value)
             {
-                device_name_uuid = radioButton2.Tag.ToString();
+                device_name_uuid = deviceRadioButton2.Tag.ToString();
             }
-            else if (radioButton3.IsChecked.Value)
+            else if (deviceRadioButton3.IsChecked.Value)
             {
-                device_name_uuid = radioButton3.Tag.ToString();
+                device_name_uuid = deviceRadioButton3.Tag.ToString();
             }
-            else if (radioButton4.IsChecked.Value)
+            else if (deviceRadioButton4.IsChecked.Value)
             {
-                device_name_uuid = radioButton4.Tag.ToString();
+                device_name_uuid = deviceRadioButton4.Tag.ToString();
             }
-            else if (radioButton5.IsChecked.Value)
+            else if (deviceRadioButton5.IsChecked.Value)
             {
-                device_name_uuid = radioButton5.Tag.ToString();
+                device_name_uuid = deviceRadioButton5.Tag.ToString();
             }  
 
             AuthenticationCommand authenticationCommand     = new AuthenticationCommand();            
