@@ -38,10 +38,10 @@ namespace TelroTor
         /// </summary>
         public string before(string input, string pos)
         {
-            int pp = input.IndexOf(pos);
-            if (pp == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
-            return input.Substring(0, pp);
+            return input.Substring(0, index);
         }
 
         /// <summary>
@@ -50,10 +50,10 @@ namespace TelroTor
         /// </summary>
         public string after(string input, string pos)
         {
-            int pp = input.IndexOf(pos);
-            if (pp == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
-            return input.Substring(pp + pos.Length);
+            return input.Substring(index + pos.Length);
         }
 
         /// <summary>
@@ -78,29 +78,29 @@ namespace TelroTor
             c.A = 255; c.R = 254; c.G = 246; c.B = 255;
             border.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDEBBE2");
             border.Background = new SolidColorBrush(c);
-            foreach (Border bb in borderList)
+            foreach (Border otherBorder in borderList)
             {
-                if (bb != border)
+                if (otherBorder != border)
                 {
-                    bb.Background = new SolidColorBrush(Colors.White);
-                    bb.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFFFFFF");
+                    otherBorder.Background = new SolidColorBrush(Colors.White);
+                    otherBorder.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFFFFFF");
                 }
             }
-            foreach (Ellipse rb in radioImageList)
+            foreach (Ellipse otherRadioImage in radioImageList)
             {
-                if (rb != radioImage)
+                if (otherRadioImage != radioImage)
                 {
-                    String imagePath1 = AppDomain.CurrentDomain.BaseDirectory + "Images\\ovalempty.png";
-                    ImageBrush myImageBrush1 = new ImageBrush();
-                    myImageBrush1.ImageSource = new BitmapImage(new Uri(imagePath1));
-                    rb.Fill = myImageBrush1;
+                    String emptyOvalPath = AppDomain.CurrentDomain.BaseDirectory + "Images\\ovalempty.png";
+                    ImageBrush emptyOvalBrush = new ImageBrush();
+                    emptyOvalBrush.ImageSource = new BitmapImage(new Uri(emptyOvalPath));
+                    otherRadioImage.Fill = emptyOvalBrush;
                 }
             }
-            foreach (Ellipse ee in tickEllipseList)
+            foreach (Ellipse otherTickEllipse in tickEllipseList)
             {
-                if (ee != tickImage)
+                if (otherTickEllipse != tickImage)
                 {
-                    ee.Visibility= Visibility.Hidden;
+                    otherTickEllipse.Visibility= Visibility.Hidden;
                 }
             }
         }
@@ -226,16 +226,16 @@ namespace TelroTor
                     border.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFEF6FF");
                     border.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDEBBE2");
                     String imagepath = AppDomain.CurrentDomain.BaseDirectory + "Images\\oval.png";
-                    ImageBrush myImageBrush1 = new ImageBrush();
-                    myImageBrush1.ImageSource = new BitmapImage(new Uri(imagepath));
-                    radioImage.Fill = myImageBrush1;
+                    ImageBrush ovalBrush = new ImageBrush();
+                    ovalBrush.ImageSource = new BitmapImage(new Uri(imagepath));
+                    radioImage.Fill = ovalBrush;
                 }
                 else
                 {
                     String imagepath = AppDomain.CurrentDomain.BaseDirectory + "Images\\ovalempty.png";
-                    ImageBrush myImageBrush1 = new ImageBrush();
-                    myImageBrush1.ImageSource = new BitmapImage(new Uri(imagepath));
-                    radioImage.Fill = myImageBrush1;
+                    ImageBrush ovalBrush = new ImageBrush();
+                    ovalBrush.ImageSource = new BitmapImage(new Uri(imagepath));
+                    radioImage.Fill = ovalBrush;
                 }
                 // A child id of "0" means no child is mapped, which save_Click sets as well. This
                 // overrides the name match so the disable row shows as selected. The row
@@ -245,9 +245,9 @@ namespace TelroTor
                     border.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFFFFFF");
                     border.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFDEBBE2");
                     String imagepath = AppDomain.CurrentDomain.BaseDirectory + "Images\\oval.png";
-                    ImageBrush myImageBrush1 = new ImageBrush();
-                    myImageBrush1.ImageSource = new BitmapImage(new Uri(imagepath));
-                    radioImage.Fill = myImageBrush1;
+                    ImageBrush ovalBrush = new ImageBrush();
+                    ovalBrush.ImageSource = new BitmapImage(new Uri(imagepath));
+                    radioImage.Fill = ovalBrush;
                 }
                 
                 // The radio ellipse is the only element wired to the click handler, so clicking
@@ -260,10 +260,10 @@ namespace TelroTor
                 Ellipse tickEllipse = new Ellipse();
                 tickEllipse.Height = 10.2;
                 tickEllipse.Width = 13.2;
-                String imagepath1 = AppDomain.CurrentDomain.BaseDirectory + "Images\\smalltick.png";
-                ImageBrush myImageBrush11 = new ImageBrush();
-                myImageBrush11.ImageSource = new BitmapImage(new Uri(imagepath1));
-                tickEllipse.Fill = myImageBrush11;
+                String tickImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\smalltick.png";
+                ImageBrush tickBrush = new ImageBrush();
+                tickBrush.ImageSource = new BitmapImage(new Uri(tickImagePath));
+                tickEllipse.Fill = tickBrush;
                 tickEllipse.HorizontalAlignment = HorizontalAlignment.Left;
                 tickEllipse.VerticalAlignment = VerticalAlignment.Top;
                 // The negative top margin pulls the tick up over the radio ellipse that precedes
