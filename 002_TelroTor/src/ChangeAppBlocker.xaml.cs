@@ -21,15 +21,15 @@ namespace TelroTor
         private WinUser winUser;
         private List<WinUser> winUserList;
         public string before(string input, string pos) {
-            int pos1 = input.IndexOf(pos);
-            if (pos1 == -1 || pos1 == 0) return "";
-            return input.Substring(0, pos1);
+            int index = input.IndexOf(pos);
+            if (index == -1 || index == 0) return "";
+            return input.Substring(0, index);
         }
 
         public string after(string input, string pos) {
-            int pos1 = input.IndexOf(pos);
-            if (pos1 == -1 || pos1 == 0) return "";
-            return input.Substring(pos1 + pos.Length);
+            int index = input.IndexOf(pos);
+            if (index == -1 || index == 0) return "";
+            return input.Substring(index + pos.Length);
         }
 
         public static void ProcessDirectory(string targetDirectory,ref List<string> eList) {

@@ -43,9 +43,9 @@ namespace TelroTor
          /// </summary>
          public string before(string input, string pos)
         {
-            int posi = input.IndexOf(pos);
-            if (posi == -1 || posi == 0) return "";
-            return input.Substring(0, posi);
+            int index = input.IndexOf(pos);
+            if (index == -1 || index == 0) return "";
+            return input.Substring(0, index);
         }
 
         /// <summary>
@@ -54,9 +54,9 @@ namespace TelroTor
         /// </summary>
         public string after(string input, string pos)
         {
-            int posi = input.IndexOf(pos);
-            if (posi == -1 || posi == 0) return "";
-            return input.Substring(posi + pos.Length);
+            int index = input.IndexOf(pos);
+            if (index == -1 || index == 0) return "";
+            return input.Substring(index + pos.Length);
         }
         /// <summary>
         /// Builds a paged list of three profile choices. Entry 0 is always the disable option,

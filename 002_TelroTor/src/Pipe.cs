@@ -20,15 +20,15 @@ namespace TelroTor
 
         public string before(string input, string pos)
         {
-            int p = input.IndexOf(pos);
-            if (p == -1) return "";
-            else return input.Substring(0, p);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            else return input.Substring(0, index);
         }
         public string after(string input, string pos)
         {
-            int p = input.IndexOf(pos);
-            if (p == -1) return "";
-            else return input.Substring(p + pos.Length);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            else return input.Substring(index + pos.Length);
         }
 
         public void setSequenceNo(int value)

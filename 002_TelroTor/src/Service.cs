@@ -20,16 +20,16 @@ namespace TelroTor
          /// </summary>
          public string before(string input, string pos)
         {
-            int posi = input.IndexOf(pos);
-            if (posi == -1) return "";
-            return input.Substring(0, posi);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            return input.Substring(0, index);
         }
 
         public string after(string input, string pos)
         {
-            int posi = input.IndexOf(pos);
-            if (posi == -1) return "";
-            return input.Substring(posi + pos.Length);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            return input.Substring(index + pos.Length);
         }
 
         protected Pipe mPipe = new Pipe();
