@@ -20,9 +20,9 @@ namespace SynoTec
         /// </summary>
         public string after(string input,string pos)
         {
-            int indx = input.IndexOf(pos);
-            if (indx == -1) return "";
-            else return input.Substring(indx + pos.Length); 
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            else return input.Substring(index + pos.Length); 
         }
         /// <summary>
         /// Returns the text before the first occurrence of pos, or an empty string when pos is
@@ -30,9 +30,9 @@ namespace SynoTec
         /// </summary>
         public string before(string input,string pos)
         {
-            int indx = input.IndexOf(pos);
-            if (indx == -1) return "";
-            else return input.Substring(0,indx);
+            int index = input.IndexOf(pos);
+            if (index == -1) return "";
+            else return input.Substring(0,index);
         }
         protected NamedPipeServerStream pServer = null;
         protected NamedPipeClientStream pClient = null;
