@@ -31,11 +31,11 @@ namespace TelroTor
         /// </summary>
         public String before(String input, String pos)
         {
-            int pos1 = input.IndexOf(pos);
-            if (pos1 == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
             else
-                return input.Substring(0, pos1);
+                return input.Substring(0, index);
         }
         /// <summary>
         /// Returns the text after the first separator, or "" if the separator is absent.
@@ -43,11 +43,11 @@ namespace TelroTor
         /// </summary>
         public String after(String input, String pos)
         {
-            int pos1= input.IndexOf(pos);
-            if(pos1==-1)
+            int index= input.IndexOf(pos);
+            if(index==-1)
                 return "";
             else
-                return input.Substring(pos1 + pos.Length);
+                return input.Substring(index + pos.Length);
         }
         
         /// <summary>

@@ -129,20 +129,20 @@ namespace TelroTor
         //find string until given position
         public string before(string input, string pos)
         {
-            int p = input.IndexOf(pos);
-            if (p == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
             else
-                return input.Substring(0, p);
+                return input.Substring(0, index);
         }
         //find string after given position
         public string after(string input, string pos)
         {
-            int p = input.IndexOf(pos);
-            if (p == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
                 return "";
             else
-                return input.Substring(p + pos.Length);
+                return input.Substring(index + pos.Length);
         }
 
         #region Certificate validation callback        
