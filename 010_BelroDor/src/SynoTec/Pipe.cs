@@ -26,12 +26,12 @@ namespace SynoTec
         /// </summary>
         public static string after(string input, string pos)
         {
-            int ind = input.IndexOf(pos);
-            if (ind == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
             {
                 return "";
             }
-            return input.Substring(ind + pos.Length);
+            return input.Substring(index + pos.Length);
         }
 
         /// <summary>
@@ -39,12 +39,12 @@ namespace SynoTec
         /// </summary>
         public static string before(string input, string pos)
         {
-            int ind = input.IndexOf(pos);
-            if (ind == -1)
+            int index = input.IndexOf(pos);
+            if (index == -1)
             {
                 return "";
             }
-            return input.Substring(0, ind);
+            return input.Substring(0, index);
         }
 
         public Pipe()
