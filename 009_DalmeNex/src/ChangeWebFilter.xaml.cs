@@ -310,10 +310,10 @@ namespace DalmeNex
             changeWebFilterBackgroundWorker.DoWork += new DoWorkEventHandler(this.changeWebFilter_Worker_DoWork);
             changeWebFilterBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.changeWebFilter_Worker_RunWorkerCompleted);
             
-            ImageBrush ib1 = new ImageBrush();
-            string path1 = AppDomain.CurrentDomain.BaseDirectory + "Images\\ic_back.png";
-            ib1.ImageSource = new BitmapImage(new Uri(path1));
-            backImage.Fill = ib1;
+            ImageBrush backBrush = new ImageBrush();
+            string backImagePath = AppDomain.CurrentDomain.BaseDirectory + "Images\\ic_back.png";
+            backBrush.ImageSource = new BitmapImage(new Uri(backImagePath));
+            backImage.Fill = backBrush;
             if (noOfSelectedUsers > 1)
                 UserNameLabel.Content = noOfSelectedUsers + " users selected";
             else
@@ -437,19 +437,18 @@ namespace DalmeNex
             border.Background = new SolidColorBrush(color);
             radioButton.Background = new SolidColorBrush(color);
 
-            foreach (Border b in borderList)
+            foreach (Border otherBorder in borderList)
             {
-                if (b != border)
+                if (otherBorder != border)
                 {
-                    Color color1 = Colors.Blue;
-                    color1.A = 255;
+                    Color defaultColor = Colors.Blue;
+                    defaultColor.A = 255;
                     // 234, 246, 243 is #FFEAF6F3, the same default background that rows get when
                     // they are built.
-                    color1.R = 234;
-                    color1.G = 246;
-                    color1.B = 243;
-                    b.Background = new SolidColorBrush(color1);
-                    b.Background = new SolidColorBrush(color1);
+                    defaultColor.R = 234;
+                    defaultColor.G = 246;
+                    defaultColor.B = 243;
+                    otherBorder.Background = new SolidColorBrush(defaultColor);
                 }
             }
             foreach (RadioButton button in radioButtonList)

@@ -169,15 +169,15 @@ namespace DalmeNex
             chk.Checked += (sender, e) => SelectAllEventHandler(sender, e, uID);
             chk.Unchecked += (sender, e) => UnSelectAllEventHandler(sender, e, uID);
 
-            TextBlock txt = new TextBlock();
-            txt.Text = "Select All";
-            txt.HorizontalAlignment = HorizontalAlignment.Center;
-            txt.FontSize = 16;
-            txt.FontWeight = FontWeights.Regular;
-            txt.Foreground = (Brush)bc.ConvertFrom("#FF999999");
-            txt.VerticalAlignment = VerticalAlignment.Center;
-            txt.Margin = new Thickness(5, -9, 0, 0);
-            sp.Children.Add(txt);
+            TextBlock selectAllText = new TextBlock();
+            selectAllText.Text = "Select All";
+            selectAllText.HorizontalAlignment = HorizontalAlignment.Center;
+            selectAllText.FontSize = 16;
+            selectAllText.FontWeight = FontWeights.Regular;
+            selectAllText.Foreground = (Brush)bc.ConvertFrom("#FF999999");
+            selectAllText.VerticalAlignment = VerticalAlignment.Center;
+            selectAllText.Margin = new Thickness(5, -9, 0, 0);
+            sp.Children.Add(selectAllText);
 
             sp.HorizontalAlignment = HorizontalAlignment.Left;
             File.AppendAllText("NetworkClientLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getExpanderHeader() end" + Environment.NewLine);
@@ -202,8 +202,8 @@ namespace DalmeNex
             if (selectedUsers.Count > 0)
                 changeMapToValtedor(true);
 
-            StackPanel nmsp = new StackPanel();
-            nmsp.Margin = new Thickness(10, 4, 0, 0);
+            StackPanel usersPanel = new StackPanel();
+            usersPanel.Margin = new Thickness(10, 4, 0, 0);
 
             ScrollViewer sv = new ScrollViewer();
             sv.Name = "UserImageScroll";
@@ -265,14 +265,14 @@ namespace DalmeNex
 
             sv.Content = outerWrapPanel;
             sv.Margin = new Thickness(10, 10, 0, 0);
-            nmsp.Children.Add(sv);
+            usersPanel.Children.Add(sv);
             // This replaces the grid built by Organisation_Selected and keeps its header and
             // separator. If the pane holds anything but that Border, myBorder is null and this
             // throws.
             Border myBorder = UsersListScroll.Content as Border;
             StackPanel myStackPanel = myBorder.Child as StackPanel;
             myStackPanel.Children.RemoveAt(myStackPanel.Children.Count - 1);
-            myStackPanel.Children.Add(nmsp);
+            myStackPanel.Children.Add(usersPanel);
         }
         /// <summary>
         /// Removes every direct user of the unit from the selection, including users picked one by
@@ -290,8 +290,8 @@ namespace DalmeNex
             // still be selected.
             if (!(selectedUsers.Count > 0))
                 changeMapToValtedor(false);
-            StackPanel nmsp = new StackPanel();
-            nmsp.Margin = new Thickness(10, 4, 0, 0);
+            StackPanel usersPanel = new StackPanel();
+            usersPanel.Margin = new Thickness(10, 4, 0, 0);
 
             ScrollViewer sv = new ScrollViewer();
             sv.Name = "UserImageScroll";
@@ -347,11 +347,11 @@ namespace DalmeNex
 
             sv.Content = outerWrapPanel;
             sv.Margin = new Thickness(10, 10, 0, 0);
-            nmsp.Children.Add(sv);
+            usersPanel.Children.Add(sv);
             Border myBorder = UsersListScroll.Content as Border;
             StackPanel myStackPanel = myBorder.Child as StackPanel;
             myStackPanel.Children.RemoveAt(myStackPanel.Children.Count - 1);
-            myStackPanel.Children.Add(nmsp);
+            myStackPanel.Children.Add(usersPanel);
         }
 
         private void changeMapToValtedor(Boolean status)
@@ -527,13 +527,13 @@ namespace DalmeNex
             // node and all its ancestors are reset to the default colour.
             TreeViewItem tvitem = sender as TreeViewItem;
 
-            StackPanel sp = tvitem.Header as StackPanel;
+            StackPanel headerPanel = tvitem.Header as StackPanel;
 
 
-            Label l1 = sp.Children[0] as Label;
+            Label unitNameLabel = headerPanel.Children[0] as Label;
 
 
-            l1.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#444444");
+            unitNameLabel.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#444444");
 
         }
         private void Organisation_Selected(object sender, RoutedEventArgs e)
@@ -550,17 +550,17 @@ namespace DalmeNex
                 // each run render the node actually selected.
                 TreeViewItem tvitem = (TreeViewItem)ADTree.SelectedItem;
                 OUListScroll.ScrollToLeftEnd();
-                StackPanel sp = tvitem.Header as StackPanel;
+                StackPanel headerPanel = tvitem.Header as StackPanel;
 
 
 
-                Label l1 = sp.Children[0] as Label;
+                Label unitNameLabel = headerPanel.Children[0] as Label;
 
-                l1.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#3c9ab9");
+                unitNameLabel.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#3c9ab9");
 
                 StackPanel OUInnerStackPanel = new StackPanel();
                 // The full unit name is passed; getStackPanelHeader does the truncation.
-                getStackPanelHeader(l1.Content.ToString(), tvitem.Uid, ref OUInnerStackPanel);
+                getStackPanelHeader(unitNameLabel.Content.ToString(), tvitem.Uid, ref OUInnerStackPanel);
 
                 Border mainBorder = new Border();
                 mainBorder.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#ebebeb");
