@@ -61,7 +61,7 @@ namespace TelroTor
             try
             {
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_UserAccount");
-                ManagementObjectCollection UserQueryCollection = searcher.Get();
+                ManagementObjectCollection userAccounts = searcher.Get();
 
                 string domainName = "";
                 int entriesread;
@@ -71,78 +71,77 @@ namespace TelroTor
                 // Level 1 enumeration supplies each account's privilege level, which WMI does not
                 // give. -1 asks for all entries in one buffer.
                 NetworkAPI.NetUserEnum(null, 1,0 , out userListPtr, -1, out entriesread, out totalentries, out resumeHandle);
-                NetworkAPI.USER_INFO_1[] us4 = new NetworkAPI.USER_INFO_1[entriesread];
+                NetworkAPI.USER_INFO_1[] userInfos = new NetworkAPI.USER_INFO_1[entriesread];
 
                 if (entriesread > 0)
                 {
                     File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() entries " + entriesread.ToString()+ Environment.NewLine);
-                    IntPtr iter1 = userListPtr;
+                    IntPtr entryPtr = userListPtr;
                     for (int i = 0; i < entriesread; i++)
                     {
-                        us4[i] = (NetworkAPI.USER_INFO_1)Marshal.PtrToStructure(iter1, typeof(NetworkAPI.USER_INFO_1));
-                        File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() " + us4[i].usri1_name.ToString()+Environment.NewLine);
+                        userInfos[i] = (NetworkAPI.USER_INFO_1)Marshal.PtrToStructure(entryPtr, typeof(NetworkAPI.USER_INFO_1));
+                        File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() " + userInfos[i].usri1_name.ToString()+Environment.NewLine);
                         // Moves to the next USER_INFO_1 record. Records are packed one after
                         // another, each one struct-size long.
-                        iter1 = IntPtr.Add(iter1, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
+                        entryPtr = IntPtr.Add(entryPtr, Marshal.SizeOf(typeof(NetworkAPI.USER_INFO_1)));
                     }
                     NetworkAPI.NetApiBufferFree(userListPtr);
                 }
                 File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "getwindowsuserlist() entries done" + Environment.NewLine);
-                foreach (ManagementObject UserEntry in UserQueryCollection)
+                foreach (ManagementObject userAccount in userAccounts)
                 {
-                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() name " + UserEntry["Name"].ToString() + Environment.NewLine);
-                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() AccountType " + UserEntry["AccountType"].ToString() + Environment.NewLine);
-                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() LocalAccount " + UserEntry["LocalAccount"].ToString() + Environment.NewLine);
-                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() Disabled " + UserEntry["Name"].ToString() + Environment.NewLine);
-                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() domain " + UserEntry["Domain"].ToString() + Environment.NewLine);
-                    WinUser temp = new WinUser();
+                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() name " + userAccount["Name"].ToString() + Environment.NewLine);
+                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() AccountType " + userAccount["AccountType"].ToString() + Environment.NewLine);
+                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() LocalAccount " + userAccount["LocalAccount"].ToString() + Environment.NewLine);
+                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() Disabled " + userAccount["Name"].ToString() + Environment.NewLine);
+                    File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + " getwindowsuserlist() domain " + userAccount["Domain"].ToString() + Environment.NewLine);
+                    WinUser user = new WinUser();
                     // Keeps only enabled, local, normal (AccountType 512) accounts, leaving out
                     // Administrator and HomeGroupUser$. For Administrator only its domain is
                     // recorded.
-                    if (!((UserEntry["Name"].ToString() == "Administrator") || (UserEntry["Name"].ToString() == "HomeGroupUser$") || (UserEntry["AccountType"].ToString() != "512")
-                     || (UserEntry["LocalAccount"].ToString() == "False") || (UserEntry["Disabled"].ToString() == "True")))
+                    if (!((userAccount["Name"].ToString() == "Administrator") || (userAccount["Name"].ToString() == "HomeGroupUser$") || (userAccount["AccountType"].ToString() != "512")
+                     || (userAccount["LocalAccount"].ToString() == "False") || (userAccount["Disabled"].ToString() == "True")))
                     {
                         // FullName is shown when it is set; otherwise the login name is used.
-                        if (UserEntry["FullName"].Equals(""))
-                            temp.setUserName(UserEntry["Name"].ToString());
+                        if (userAccount["FullName"].Equals(""))
+                            user.setUserName(userAccount["Name"].ToString());
                         else
-                            temp.setUserName(UserEntry["FullName"].ToString());
+                            user.setUserName(userAccount["FullName"].ToString());
 
                         for (int i = 0; i < entriesread; i++)
                         {
 
-                            if (us4[i].usri1_name.Equals(UserEntry["Name"]))
+                            if (userInfos[i].usri1_name.Equals(userAccount["Name"]))
                             {
                                 
-                                // 0, 1 and 2 are the guest, user and admin privilege levels. An
-                                // account with no match in the enumeration keeps no user type.
-                                if (us4[i].usri1_priv == 0)
+                                // An account with no match in the enumeration keeps no user type.
+                                if (userInfos[i].usri1_priv == NetworkAPI.USER_PRIV_GUEST)
                                 {
-                                    temp.setUserType("Guest User");
+                                    user.setUserType("Guest User");
                                 }
-                                else if (us4[i].usri1_priv == 1)
+                                else if (userInfos[i].usri1_priv == NetworkAPI.USER_PRIV_USER)
                                 {
-                                    temp.setUserType("Standard User");
+                                    user.setUserType("Standard User");
                                 }
-                                else if (us4[i].usri1_priv == 2)
+                                else if (userInfos[i].usri1_priv == NetworkAPI.USER_PRIV_ADMIN)
                                 {
-                                    temp.setUserType("Admin User");
+                                    user.setUserType("Admin User");
                                 }
 
 
                             }
                         }
 
-                        temp.setUserSid(UserEntry["SID"].ToString());
+                        user.setUserSid(userAccount["SID"].ToString());
                         // Child id "-1" and an empty child name mark the user as not yet mapped.
                         // getChildList overwrites both.
-                        temp.setChildId("-1");
-                        temp.setChildUser("");
-                        winuser.Add(temp);
+                        user.setChildId("-1");
+                        user.setChildUser("");
+                        winuser.Add(user);
 
                     }
-                    else if (UserEntry["Name"].ToString() == "Administrator")
-                        domainName = UserEntry["Domain"].ToString();
+                    else if (userAccount["Name"].ToString() == "Administrator")
+                        domainName = userAccount["Domain"].ToString();
 
                 }
 
@@ -154,29 +153,29 @@ namespace TelroTor
                 // Fallback when WMI or the enumeration fails. The list is not cleared first, so
                 // entries added before the failure remain.
                 DirectoryEntry dirEntry = new DirectoryEntry("WinNT://" + Environment.MachineName);
-                foreach (DirectoryEntry e1 in dirEntry.Children)
+                foreach (DirectoryEntry entry in dirEntry.Children)
                 {
-                    WinUser temp = new WinUser();
-                    if (e1.SchemaClassName == "User")
+                    WinUser user = new WinUser();
+                    if (entry.SchemaClassName == "User")
                     {
 
                         // Bit 2 of UserFlags is the account-disabled flag, so only enabled
                         // accounts are added.
-                        if (((int)e1.Properties["UserFlags"].Value & 2) != 2)
+                        if (((int)entry.Properties["UserFlags"].Value & 2) != 2)
                         {
-                            if (e1.Name.Length != 0)
+                            if (entry.Name.Length != 0)
                             {
-                                NTAccount f = new NTAccount(e1.Name.ToString());
-                                SecurityIdentifier s = (SecurityIdentifier)f.Translate(typeof(SecurityIdentifier));
-                                String sidString = s.ToString();
-                                e1.NativeGuid.ToString();
+                                NTAccount account = new NTAccount(entry.Name.ToString());
+                                SecurityIdentifier sid = (SecurityIdentifier)account.Translate(typeof(SecurityIdentifier));
+                                String sidString = sid.ToString();
+                                entry.NativeGuid.ToString();
                                 // This path cannot read privilege levels, so every account is
                                 // labelled "Admin User".
-                                temp.setUserType("Admin User");
-                                temp.setUserSid(sidString);
-                                temp.setUserName(e1.Name.ToString());
-                                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + temp.getUserName().ToString() + Environment.NewLine);
-                                winuser.Add(temp);
+                                user.setUserType("Admin User");
+                                user.setUserSid(sidString);
+                                user.setUserName(entry.Name.ToString());
+                                File.AppendAllText("TelroTorLog.txt", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + user.getUserName().ToString() + Environment.NewLine);
+                                winuser.Add(user);
                             }
 
                         }
