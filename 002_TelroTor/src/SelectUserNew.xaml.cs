@@ -92,30 +92,30 @@ namespace TelroTor
             else
                 ellipsePanel.Margin = new Thickness(0, 334, 0, 0);
 
-            foreach (Ellipse ep1 in dotEllipseList)
+            foreach (Ellipse dot in dotEllipseList)
             {
-                ep1.Uid = (eCount).ToString();
-                ep1.Width = 16;
-                ep1.Height = 16;
+                dot.Uid = (eCount).ToString();
+                dot.Width = 16;
+                dot.Height = 16;
                 if (eCount == 0)
                 {
                     xMargin = offsetValue;
-                    ep1.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF003A9E");
-                    ep1.Margin = new Thickness(xMargin, 0, 0, 0);
+                    dot.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF003A9E");
+                    dot.Margin = new Thickness(xMargin, 0, 0, 0);
                 }
                 else
                 {
                     xMargin = xMargin + 26;
-                    ep1.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
-                    ep1.Margin = new Thickness(xMargin, -16, 0, 0);
+                    dot.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
+                    dot.Margin = new Thickness(xMargin, -16, 0, 0);
                 }
-                ep1.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                ep1.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-                ep1.Stroke = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF003A9E");
-                ep1.StrokeThickness = 2;
-                this.ellipsePanel.Children.Add(ep1);
+                dot.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                dot.VerticalAlignment = System.Windows.VerticalAlignment.Top;
+                dot.Stroke = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF003A9E");
+                dot.StrokeThickness = 2;
+                this.ellipsePanel.Children.Add(dot);
                 ellipsePanel.Orientation = System.Windows.Controls.Orientation.Horizontal;
-                ep1.PreviewMouseLeftButtonDown += (object sender, System.Windows.Input.MouseButtonEventArgs e) => dotEllipseLeftDown(sender, e, ep1, wpCount);
+                dot.PreviewMouseLeftButtonDown += (object sender, System.Windows.Input.MouseButtonEventArgs e) => dotEllipseLeftDown(sender, e, dot, wpCount);
                 eCount++;
             }
 
@@ -501,12 +501,12 @@ namespace TelroTor
 
         }
 
-        private void dotEllipseLeftDown(object sender, System.Windows.Input.MouseButtonEventArgs e, Ellipse ep, int eCount)
+        private void dotEllipseLeftDown(object sender, System.Windows.Input.MouseButtonEventArgs e, Ellipse clickedDot, int eCount)
         {
             int xpPos = 0;
-            foreach (Ellipse ep1 in dotEllipseList)
+            foreach (Ellipse dot in dotEllipseList)
             {
-                if (ep1 == ep)
+                if (dot == clickedDot)
                 {
                     switch (xpPos)
                     {
@@ -514,16 +514,14 @@ namespace TelroTor
                             UserImageScroll.ScrollToHorizontalOffset(0);
                             break;
                         default:
-                            int tempXpos = 0;
-                            tempXpos = xpPos * 490 + xpPos * 30;
-                            UserImageScroll.ScrollToHorizontalOffset(tempXpos);
+                            UserImageScroll.ScrollToHorizontalOffset(xpPos * 490 + xpPos * 30);
                             break;
                     }
-                    ep1.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF003A9E");
+                    dot.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF003A9E");
                 }
                 else
                 {
-                    ep1.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
+                    dot.Fill = (SolidColorBrush)new BrushConverter().ConvertFrom("#FFFAFAFA");
                 }
                 xpPos++;
             }
