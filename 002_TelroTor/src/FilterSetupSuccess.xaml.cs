@@ -120,27 +120,27 @@ namespace TelroTor
                     string rgb = after(imageAdd, "bg_color");
                     rgb = after(rgb, "(");
                     rgb = before(rgb, ")");
-                    string hexval = "#FF";
-                    int intValue = Convert.ToInt32(before(rgb, ","));
+                    string hexColor = "#FF";
+                    int red = Convert.ToInt32(before(rgb, ","));
                     rgb = after(rgb, ",");
-                    int intValue2 = Convert.ToInt32(before(rgb, ","));
+                    int green = Convert.ToInt32(before(rgb, ","));
                     rgb = after(rgb, ",");
-                    int intValue3 = Convert.ToInt32(rgb);
-                    string hexValue = intValue.ToString("X");
-                    if (hexValue.Length == 1)
-                        hexValue = "0" + hexValue;
-                    hexval += hexValue;
-                    hexValue = intValue2.ToString("X");
-                    if (hexValue.Length == 1)
-                        hexValue = "0" + hexValue;
-                    hexval += hexValue;
-                    hexValue = intValue3.ToString("X");
-                    if (hexValue.Length == 1)
-                        hexValue = "0" + hexValue;
-                    hexval += hexValue;
+                    int blue = Convert.ToInt32(rgb);
+                    string channelHex = red.ToString("X");
+                    if (channelHex.Length == 1)
+                        channelHex = "0" + channelHex;
+                    hexColor += channelHex;
+                    channelHex = green.ToString("X");
+                    if (channelHex.Length == 1)
+                        channelHex = "0" + channelHex;
+                    hexColor += channelHex;
+                    channelHex = blue.ToString("X");
+                    if (channelHex.Length == 1)
+                        channelHex = "0" + channelHex;
+                    hexColor += channelHex;
 
-                    userImageSmall.Fill = new BrushConverter().ConvertFrom(hexval) as SolidColorBrush;
-                    childFirstLetter.Background = new BrushConverter().ConvertFrom(hexval) as SolidColorBrush;
+                    userImageSmall.Fill = new BrushConverter().ConvertFrom(hexColor) as SolidColorBrush;
+                    childFirstLetter.Background = new BrushConverter().ConvertFrom(hexColor) as SolidColorBrush;
                     EllipseGeometry eg = new EllipseGeometry(new Point(13, 13), 13, 13);
                     childFirstLetter.Clip = eg;
                     userImageSmall.Visibility = Visibility.Hidden;
@@ -168,26 +168,26 @@ namespace TelroTor
                         string rgb = after(imageAdd, "text_color");
                         rgb = after(rgb, "(");
                         rgb = before(rgb, ")");
-                        string hexval = "#FF";
-                        int intValue = Convert.ToInt32(before(rgb, ","));
+                        string hexColor = "#FF";
+                        int red = Convert.ToInt32(before(rgb, ","));
                         rgb = after(rgb, ",");
-                        int intValue2 = Convert.ToInt32(before(rgb, ","));
+                        int green = Convert.ToInt32(before(rgb, ","));
                         rgb = after(rgb, ",");
-                        int intValue3 = Convert.ToInt32(rgb);
-                        string hexValue = intValue.ToString("X");
-                        if (hexValue.Length == 1)
-                            hexValue = "0" + hexValue;
-                        hexval += hexValue;
-                        hexValue = intValue2.ToString("X");
-                        if (hexValue.Length == 1)
-                            hexValue = "0" + hexValue;
-                        hexval += hexValue;
-                        hexValue = intValue3.ToString("X");
-                        if (hexValue.Length == 1)
-                            hexValue = "0" + hexValue;
-                        hexval += hexValue;
+                        int blue = Convert.ToInt32(rgb);
+                        string channelHex = red.ToString("X");
+                        if (channelHex.Length == 1)
+                            channelHex = "0" + channelHex;
+                        hexColor += channelHex;
+                        channelHex = green.ToString("X");
+                        if (channelHex.Length == 1)
+                            channelHex = "0" + channelHex;
+                        hexColor += channelHex;
+                        channelHex = blue.ToString("X");
+                        if (channelHex.Length == 1)
+                            channelHex = "0" + channelHex;
+                        hexColor += channelHex;
 
-                        childFirstLetter.Foreground = new BrushConverter().ConvertFrom(hexval) as SolidColorBrush;
+                        childFirstLetter.Foreground = new BrushConverter().ConvertFrom(hexColor) as SolidColorBrush;
                     }
 
                 }
